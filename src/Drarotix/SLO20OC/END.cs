@@ -1,0 +1,12 @@
+namespace CyroNor.Drarotix.SLO20OC {
+    /// <summary>
+    /// Closing record, holding only its segment code.
+    /// </summary>
+    public class END {
+        public string SegmentId { get; set; }
+
+        public END() {
+            SegmentId = "END";
+        }
+    }
+}

@@ -1,0 +1,16 @@
+namespace CyroNor.Kodak.Export
+{
+    using System.Xml.Serialization;
+    /// <summary>
+    /// Written as attributes, so a null value leaves that attribute out.
+    /// </summary>
+    [XmlRoot(ElementName = "ProductionQuality")]
+    public class ProductionQuality
+    {
+
+        [XmlAttribute(AttributeName = "Code")]
+        public string Code { get; set; }
+        [XmlAttribute(AttributeName = "Description")]
+        public string Description { get; set; }
+    }
+}
