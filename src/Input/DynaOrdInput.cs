@@ -1,5 +1,6 @@
 using ERP.Database;
 using ERP.Domain.Constants;
+using ERP.Domain;
 using ERP.Domain.DatabaseContextManager;
 using ERP.Domain.Helpers;
 using ERP.Domain.Services;

@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using System.Data.Entity;
+using ERP.Domain;
 using ERP.Domain.DatabaseContextManager;
 using ERP.Domain.Components;
 using Renci.SshNet;

@@ -14,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using CyroNor.Utilities;
 using ERP.Domain.DataAccess;
 using ERP.Domain.ViewManager;
 using Microsoft.Identity.Client;

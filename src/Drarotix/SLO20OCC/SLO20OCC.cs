@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using CsvHelper;
-using CyroNor.Drarotix.SLO20OCC.Models;
 using ERP.Database;
 using ERP.Domain.Components;
 using ERP.Domain.Extensions;

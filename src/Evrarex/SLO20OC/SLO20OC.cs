@@ -16,7 +16,6 @@ using CsvHelper.Configuration;
 using CsvHelper.Configuration;
 using System.IO;
 using System.Data.Entity;
-using static CyroNor.Evrarex.EvrarexDeliveryNote;
 using static MongoDB.Driver.WriteConcern;
 using ERP.Domain;
 using System.ComponentModel;

@@ -1,6 +1,5 @@
 using CsvHelper;
 using CsvHelper.Configuration;
-using CyroNor.Core;
 using ERP.Database;
 using ERP.Domain;
 using ERP.Domain.Extensions;

@@ -9,9 +9,8 @@ using CsvHelper.Configuration;
 
 using CsvHelper.Configuration.Attributes;
 using MongoDB.Bson.Serialization.Attributes;
-using EvrarexUtils = CyroNor.Evrarex.Shared.EvrarexUtils;
-using CyroNor.ERP.Lib.Assistance;
-using static CyroNor.Evrarex.Shared.EvrarexUtils;
+using EvrarexUtils = CyroNor.Evrarex.EvrarexUtils;
+using static CyroNor.Evrarex.EvrarexUtils;
 using CsvHelper.TypeConversion;
 
 namespace CyroNor.Evrarex.SLO20OFC

@@ -1,5 +1,6 @@
 using ERP.Database;
 using ERP.Domain.Components;
+using ERP.Domain;
 using ERP.Domain.DatabaseContextManager;
 using ERP.Domain.Factories;
 using ERP.Domain.Utilities.DataComparison;

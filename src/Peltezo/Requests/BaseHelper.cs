@@ -170,7 +170,7 @@ namespace CyroNor.Peltezo.Requests
         /// Only the Packaging unit maps product groups to shared SKUs. Products with no group keep
         /// their own code.
         /// </summary>
-        public static string GetPKGSku(Product product)
+        public static string GetPKGSku(ERP.Database.Product product)
         {
             if (product.ProductGroup == null)
             {

@@ -1,6 +1,8 @@
 using CyroNor.ApiSAP.Objects.InventoryGen;
 using ERP.Database;
+using ERP.Domain;
 using ERP.Domain.DatabaseContextManager;
+using RestSharp;
 
 using System;
 using System.Collections.Generic;

@@ -2,6 +2,7 @@ using CyroNor.Peltezo.Objects.Authentication;
 using System;
 using System.Net;
 using System.Threading.Tasks;
+using RestSharp;
 using Request = RestSharp.RestRequest;
 
 namespace CyroNor.Peltezo.Requests.Authentication

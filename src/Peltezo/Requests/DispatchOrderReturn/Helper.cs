@@ -7,6 +7,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using RestSharp;
 using Request = RestSharp.RestRequest;
 
 namespace CyroNor.Peltezo.Requests.DispatchOrderReturn

@@ -6,6 +6,7 @@ using System.Net;
 using System.Threading.Tasks;
 using CyroNor.Peltezo.Objects.GenericIngress;
 using ERP.Database;
+using ERP.Domain;
 using ERP.Domain.DatabaseContextManager;
 using RestSharp;
 

@@ -8,6 +8,7 @@ using CyroNor.Peltezo.Objects.ProductionOrder;
 using ERP.Database;
 using ERP.Domain.Components;
 using ERP.Domain.ComboBoxItems;
+using ERP.Domain;
 using ERP.Domain.DatabaseContextManager;
 using ERP.Domain.Helpers;
 using ERP.Domain.Objects.IntegratedUnits.Dispatches;
@@ -385,7 +386,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
             }
         }
 
-        private static async Task<ExpenseLine> _buildUsedRowBody(Product product, string measureUnitExternalCode, decimal quantity, bool shoudlAddCode)
+        private static async Task<ExpenseLine> _buildUsedRowBody(ERP.Database.Product product, string measureUnitExternalCode, decimal quantity, bool shoudlAddCode)
         {
             var expenseLine = new ExpenseLine
             {
@@ -397,7 +398,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
             return expenseLine;
         }
 
-        private static async Task<ExpenseLine> _buildUsedRowBody(Product product, string measureUnitExternalCode, decimal quantity)
+        private static async Task<ExpenseLine> _buildUsedRowBody(ERP.Database.Product product, string measureUnitExternalCode, decimal quantity)
         {
             var expenseLine = new ExpenseLine
             {
@@ -424,7 +425,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
         /// The SKU is "STD-" plus the paper type for the bags and corrugated units. For any other
         /// unit it is empty.
         /// </summary>
-        private static async Task<ExpenseLine> _buildUsedRowBody(Product product, string measureUnitExternalCode ,decimal quantity, string paperType, ErpDatabaseContainer dbContext, DateTime productionDate)
+        private static async Task<ExpenseLine> _buildUsedRowBody(ERP.Database.Product product, string measureUnitExternalCode ,decimal quantity, string paperType, ErpDatabaseContainer dbContext, DateTime productionDate)
         {
             var sku = string.Empty;
             switch (BaseHelper.GetBusinessUnit())

@@ -1,4 +1,4 @@
-using CyroNor.TALLARIA.Objects.TALLARIAObjects;
+using static CyroNor.TALLARIA.Objects.TALLARIAObjects;
 using RestSharp;
 using System;
 using System.Net;

@@ -1,4 +1,4 @@
-using CyroNor.TALLARIA.Objects.TALLARIAObjects;
+using static CyroNor.TALLARIA.Objects.TALLARIAObjects;
 using ERP.Database;
 using ERP.Domain;
 using ERP.Domain.Components;

@@ -705,7 +705,7 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
         /// </summary>
         private static async Task<int> _parseLaminatorSequence(DRDataTransferOutOrderStatus orderStatus, int productionOrderRowId, ErpDatabaseContainer dbContext)
         {
-            var sequence = orderStatus.Sequence;
+            int sequence = orderStatus.Sequence;
 
             if (orderStatus.PartNumber.Length > 2)
             {

@@ -10,6 +10,7 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
     using ERP.Domain.Components;
     using ERP.Domain.Components.Notification;
     using ERP.Domain.ComboBoxItems;
+    using ERP.Domain;
     using ERP.Domain.DatabaseContextManager;
     using ERP.Domain.Extensions;
     using ERP.Domain.Helpers;

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace ERP.Database
+{
+    public partial class Cost
+    {
+        public int Id { get; set; }
+        public string Code { get; set; }
+    }
+}

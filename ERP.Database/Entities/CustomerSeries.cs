@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+
+namespace ERP.Database
+{
+    public partial class CustomerSeries
+    {
+        public int Id { get; set; }
+        public int? CustomerId { get; set; }
+        public bool IsDeleted { get; set; }
+        public bool IsNew { get; set; }
+        public int? SeriesId { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace ERP.Database
+{
+    public partial class CustomersStatisticalGroup
+    {
+        public int Id { get; set; }
+        public string Description { get; set; }
+        public bool IsDeleted { get; set; }
+    }
+}

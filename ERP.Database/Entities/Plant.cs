@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+namespace ERP.Database
+{
+    public partial class Plant
+    {
+        public int Id { get; set; }
+        public string Address { get; set; }
+        public string Cap { get; set; }
+        public int? CityId { get; set; }
+        public string Code { get; set; }
+        public string ExternalCode { get; set; }
+        public bool IsDefault { get; set; }
+        public bool IsDeleted { get; set; }
+        public string Name1 { get; set; }
+        public string Name2 { get; set; }
+        public virtual City City { get; set; }
+    }
+}

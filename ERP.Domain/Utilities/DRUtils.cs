@@ -1,0 +1,19 @@
+using ERP.Domain.Components;
+
+namespace ERP.Domain.Utilities
+{
+    /// <summary>Settings of the exchange with the plant's scheduling system (category "DR").</summary>
+    public static class DRUtils
+    {
+        public static bool IsPalletStatusEnabled => AppSettings.GetValue<bool>("DR.IsPalletStatusEnabled");
+        public static bool IsCombinationStatusEnabled => AppSettings.GetValue<bool>("DR.IsCombinationStatusEnabled");
+        public static bool IsOrderStatusEnabled => AppSettings.GetValue<bool>("DR.IsOrderStatusEnabled");
+        public static bool IsOrderStatusProductTransactionsEnabled => AppSettings.GetValue<bool>("DR.IsOrderStatusProductTransactionsEnabled");
+        public static bool IsMachineLoadEnabled => AppSettings.GetValue<bool>("DR.IsMachineLoadEnabled");
+        public static bool IsLoadingListStatusEnabled => AppSettings.GetValue<bool>("DR.IsLoadingListStatusEnabled");
+        public static bool IsArticleStatusEnabled => AppSettings.GetValue<bool>("DR.IsArticleStatusEnabled");
+        public static string PalletStatusLocation99TransactionTypeCode => AppSettings.GetValue("DR.PalletStatusLocation99TransactionTypeCode");
+        public static string PalletStatusProductionTransactionTypeCode => AppSettings.GetValue("DR.PalletStatusProductionTransactionTypeCode");
+        public static bool PalletStatusProduceIsSuspended => AppSettings.GetValue<bool>("DR.PalletStatusProduceIsSuspended");
+    }
+}
