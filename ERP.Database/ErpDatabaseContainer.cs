@@ -26,7 +26,7 @@ namespace ERP.Database
             }
         }
 
-        /// <summary>Applies Schema.sql to a database that has no tables yet (a new file).</summary>
+        /// <summary>Applies Schema.sql and Views/Views.sql to a database that has no tables yet (a new file).</summary>
         public static void EnsureSchema(string connectionString) {
             if (_prepared.ContainsKey(connectionString)) return;
             using (var connection = new SQLiteConnection(connectionString)) {
@@ -34,11 +34,14 @@ namespace ERP.Database
                 using (var count = connection.CreateCommand()) {
                     count.CommandText = "SELECT COUNT(*) FROM sqlite_master WHERE type = 'table'";
                     if (Convert.ToInt64(count.ExecuteScalar()) == 0) {
-                        using (var stream = typeof(ErpDatabaseContainer).Assembly.GetManifestResourceStream("ERP.Database.Schema.sql"))
-                        using (var reader = new StreamReader(stream))
-                        using (var apply = connection.CreateCommand()) {
-                            apply.CommandText = reader.ReadToEnd();
-                            apply.ExecuteNonQuery();
+                        // The tables, then the views over them.
+                        foreach (var script in new[] { "ERP.Database.Schema.sql", "ERP.Database.Views.sql" }) {
+                            using (var stream = typeof(ErpDatabaseContainer).Assembly.GetManifestResourceStream(script))
+                            using (var reader = new StreamReader(stream))
+                            using (var apply = connection.CreateCommand()) {
+                                apply.CommandText = reader.ReadToEnd();
+                                apply.ExecuteNonQuery();
+                            }
                         }
                     }
                 }

@@ -1,0 +1,1 @@
+-- Views of the ERP database (SQLite), applied after Schema.sql.
