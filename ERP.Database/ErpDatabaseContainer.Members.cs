@@ -36,21 +36,46 @@ namespace ERP.Database
             }
         }
 
-        /// <summary>Refreshes the quality data of a production order row from its reports. TODO-REAL</summary>
-        public Task UpdateQualityDataAsync(string orderNumber, string partNumber) => throw new NotImplementedException("TODO-REAL");
+        /// <summary>
+        /// Refreshes the quality of a production order row (its order's number, and its part number: 1-based, first two
+        /// characters) from the board its corrugator reported last: the production quality of the same flute and
+        /// papers, made when there is none, becomes the row's quality. A row without reports keeps its quality.
+        /// </summary>
+        public async Task UpdateQualityDataAsync(string orderNumber, string partNumber) {
+            int rowNumber = int.Parse(partNumber.Length > 2 ? partNumber.Substring(0, 2) : partNumber) - 1;
+            ProductionOrderRow row = await ProductionOrderRows.FirstOrDefaultAsync(x => x.Order.DocumentNumber == orderNumber && x.RowNumber == rowNumber && !x.IsDeleted);
+            if (row == null) return;
+            ProductionOrderRowRoutingCombinationStatus report = await ProductionOrderRowRoutingCombinationStatus
+                .Where(x => x.ProductionOrderRowId == row.Id)
+                .OrderByDescending(x => x.TimeStamp).ThenByDescending(x => x.Id)
+                .FirstOrDefaultAsync();
+            if (report == null) return;
 
-        /// <summary>Stock per production-order row and product at a date. TODO-REAL (Peltezo)</summary>
-        public Task<List<GetProductionOrderRowStocksResult>> GetProductionOrderRowStocksAsync(int? userId, DateTime atDate, int? productId, int? productGroupId, int? productCategoryId,
-            bool flag1, bool flag2, int? productionOrderRowId, bool flag3, int? arg10, int? arg11, int? depositId, bool flag4, int arg14, int? arg15, List<int> ids, bool flag5, bool flag6)
-            => throw new NotImplementedException("TODO-REAL");
-    }
+            Quality quality = await Qualities.FirstOrDefaultAsync(x => !x.IsDeleted && x.IsProductionQuality
+                && x.FluteId == report.FluteDefinitionId && x.OuterlinerId == report.OuterlinerId
+                && x.Flute1Id == report.Flute1Id && x.Innerliner1Id == report.Innerliner1Id
+                && x.Flute2Id == report.Flute2Id && x.Innerliner2Id == report.Innerliner2Id
+                && x.Flute3Id == report.Flute3Id && x.Innerliner3Id == report.Innerliner3Id);
+            if (quality == null) {
+                quality = Qualities.Add(new Quality {
+                    Code = report.BoardGrade,
+                    Description = report.BoardGrade,
+                    IsProductionQuality = true,
+                    FluteId = report.FluteDefinitionId,
+                    FluteDefinitionId = report.FluteDefinitionId,
+                    OuterlinerId = report.OuterlinerId,
+                    Flute1Id = report.Flute1Id,
+                    Innerliner1Id = report.Innerliner1Id,
+                    Flute2Id = report.Flute2Id,
+                    Innerliner2Id = report.Innerliner2Id,
+                    Flute3Id = report.Flute3Id,
+                    Innerliner3Id = report.Innerliner3Id
+                });
+                await SaveChangesAsync();
+            }
 
-    public class GetProductionOrderRowStocksResult
-    {
-        public int ProductId { get; set; }
-        public int ProductionOrderRowId { get; set; }
-        public string MeasureUnitCode { get; set; }
-        public decimal StocksReportTotalDepositsStock { get; set; }
-        public string OrderDocumentNumber { get; set; }
+            row.QualityId = quality.Id;
+            await SaveChangesAsync();
+        }
     }
 }

@@ -30,8 +30,8 @@ namespace ERP.Database
         public virtual DbSet<Counter> Counters { get; set; }
         public virtual DbSet<Currency> Currencies { get; set; }
         public virtual DbSet<Customer> Customers { get; set; }
+        public virtual DbSet<CustomerDestination> CustomersDestinations { get; set; }
         public virtual DbSet<CustomerSeries> CustomerSeries { get; set; }
-        public virtual DbSet<CustomersDestination> CustomersDestinations { get; set; }
         public virtual DbSet<CustomersStatisticalGroup> CustomersStatisticalGroups { get; set; }
         public virtual DbSet<CyroNorion> CyroNorions { get; set; }
         public virtual DbSet<Deadline> Deadlines { get; set; }
@@ -42,7 +42,9 @@ namespace ERP.Database
         public virtual DbSet<Deposit> Deposits { get; set; }
         public virtual DbSet<DepositLocation> DepositLocations { get; set; }
         public virtual DbSet<Destination> Destinations { get; set; }
+        public virtual DbSet<Estimate> Estimates { get; set; }
         public virtual DbSet<EstimateDetail> EstimateDetails { get; set; }
+        public virtual DbSet<EstimateStructureDetail> EstimateStructureDetails { get; set; }
         public virtual DbSet<ExchangeRate> ExchangeRates { get; set; }
         public virtual DbSet<FefcoBox> FefcoBoxes { get; set; }
         public virtual DbSet<Finishing> Finishings { get; set; }
@@ -54,6 +56,7 @@ namespace ERP.Database
         public virtual DbSet<MachineProcessing> MachineProcessings { get; set; }
         public virtual DbSet<MachinesMaterial> MachinesMaterials { get; set; }
         public virtual DbSet<MeasureUnit> MeasureUnits { get; set; }
+        public virtual DbSet<MonthlyValue> MonthlyValues { get; set; }
         public virtual DbSet<MultiBom> MultiBoms { get; set; }
         public virtual DbSet<MultiBomComponent> MultiBomComponents { get; set; }
         public virtual DbSet<Note> Notes { get; set; }
@@ -102,6 +105,7 @@ namespace ERP.Database
         public virtual DbSet<Subject> Subjects { get; set; }
         public virtual DbSet<Supplier> Suppliers { get; set; }
         public virtual DbSet<SuppliersPlant> SuppliersPlants { get; set; }
+        public virtual DbSet<SyncDataLogEntry> SyncDataLogEntries { get; set; }
         public virtual DbSet<Table> Tables { get; set; }
         public virtual DbSet<TableField> TableFields { get; set; }
         public virtual DbSet<TransactionType> TransactionTypes { get; set; }

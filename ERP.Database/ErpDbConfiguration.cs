@@ -12,6 +12,8 @@ namespace ERP.Database
             SetProviderFactory("System.Data.SQLite", SQLiteFactory.Instance);
             SetProviderFactory("System.Data.SQLite.EF6", SQLiteProviderFactory.Instance);
             SetProviderServices("System.Data.SQLite", (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices)));
+            SQLiteFunction.RegisterFunction(typeof(TruncateTimeFunction));
+            SQLiteFunction.RegisterFunction(typeof(CharIndexFunction));
         }
     }
 }

@@ -83,13 +83,16 @@ CREATE TABLE [BomComponents] (
 );
 CREATE TABLE [BomDetails] (
     [Id] int NOT NULL DEFAULT 0,
+    [BomStatusId] int,
     [BoxHeight] decimal(28,10),
     [BoxInternalHeight] decimal(28,10),
     [BoxInternalLength] decimal(28,10),
     [BoxInternalWidth] decimal(28,10),
     [BoxLength] decimal(28,10),
     [BoxWidth] decimal(28,10),
+    [CertificationId] int,
     [ConaiWeight] decimal(28,10) NOT NULL DEFAULT 0,
+    [DeclarationId] int,
     [FefcoBoxId] int,
     [FinishingId] int,
     [GrossM2Unit] decimal(28,10) NOT NULL DEFAULT 0,
@@ -104,6 +107,7 @@ CREATE TABLE [BomDetails] (
     [ProductId] int,
     [ProductionQualityId] int,
     [ProductionQualityProductId] int,
+    [RequestQualityId] int,
     [SheetLength] int NOT NULL DEFAULT 0,
     [SheetWidth] int NOT NULL DEFAULT 0,
     [StandardLabelQuantity] decimal(28,10),
@@ -154,6 +158,7 @@ CREATE TABLE [Boms] (
     [CreatedAt] datetime NOT NULL,
     [CustomerId] int NOT NULL DEFAULT 0,
     [IsDeleted] bit NOT NULL DEFAULT 0,
+    [OriginalVersionId] int,
     [ProductId] int NOT NULL DEFAULT 0,
     [Type] int
 );
@@ -200,7 +205,7 @@ CREATE TABLE [ComboBoxItems] (
     [IsDeleted] bit NOT NULL DEFAULT 0,
     [Name] nvarchar,
     [NameResourceKey] nvarchar,
-    [SortIndex] int NOT NULL DEFAULT 0
+    [SortIndex] int
 );
 CREATE TABLE [Commercials] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -252,6 +257,12 @@ CREATE TABLE [Currencies] (
     [Description] nvarchar,
     [IsDeleted] bit NOT NULL DEFAULT 0
 );
+CREATE TABLE [CustomerDestinations] (
+    [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [CustomerId] int,
+    [DestinationId] int,
+    [IsDeleted] bit NOT NULL DEFAULT 0
+);
 CREATE TABLE [Customers] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
     [AccountingRisk] decimal(28,10) NOT NULL DEFAULT 0,
@@ -282,7 +293,6 @@ CREATE TABLE [Customers] (
     [IsActive] bit NOT NULL DEFAULT 0,
     [IsDeleted] bit NOT NULL DEFAULT 0,
     [IsExonerated] bit NOT NULL DEFAULT 0,
-    [IsNew] bit NOT NULL DEFAULT 0,
     [MachineWasteTolerance] decimal(28,10),
     [MachineWasteTolerancePercent] decimal(28,10),
     [MustShipSameProduct] bit NOT NULL DEFAULT 0,
@@ -309,17 +319,10 @@ CREATE TABLE [Customers] (
     [VatId] int,
     [VatNumber] nvarchar
 );
-CREATE TABLE [CustomersDestinations] (
-    [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
-    [CustomerId] int,
-    [DestinationId] int,
-    [IsDeleted] bit NOT NULL DEFAULT 0
-);
 CREATE TABLE [CustomerSeries] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
     [CustomerId] int,
     [IsDeleted] bit NOT NULL DEFAULT 0,
-    [IsNew] bit NOT NULL DEFAULT 0,
     [SeriesId] int
 );
 CREATE TABLE [CustomersStatisticalGroups] (
@@ -330,14 +333,12 @@ CREATE TABLE [CustomersStatisticalGroups] (
 CREATE TABLE [CyroNorions] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
     [ApplicantUserId] int,
-    [ClassName] nvarchar,
     [CyroNorClass] nvarchar,
     [ErrorMessage] nvarchar,
     [ImportCode] nvarchar,
     [IsDeleted] bit NOT NULL DEFAULT 0,
     [Processed] bit NOT NULL DEFAULT 0,
     [Read] bit NOT NULL DEFAULT 0,
-    [RequestName] nvarchar,
     [TableRecordId] int NOT NULL DEFAULT 0
 );
 CREATE TABLE [Deadlines] (
@@ -495,6 +496,7 @@ CREATE TABLE [InvoiceRows] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
     [InvoiceId] int,
     [IsDeleted] bit NOT NULL DEFAULT 0,
+    [ProductId] int,
     [ProductTransactionRowId] int,
     [Quantity] decimal(28,10),
     [RowNumber] int NOT NULL DEFAULT 0,
@@ -541,6 +543,7 @@ CREATE TABLE [Machines] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
     [Code] nvarchar,
     [CuttingModeId] int,
+    [Description] nvarchar,
     [FirstFreeDate] datetime,
     [IsDeleted] bit NOT NULL DEFAULT 0,
     [MachineGroupId] int NOT NULL DEFAULT 0,
@@ -582,6 +585,15 @@ CREATE TABLE [MeasureUnits] (
     [IsDeleted] bit NOT NULL DEFAULT 0,
     [Type] int NOT NULL DEFAULT 0
 );
+CREATE TABLE [MonthlyValues] (
+    [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [IsDeleted] bit NOT NULL DEFAULT 0,
+    [Month] int NOT NULL DEFAULT 0,
+    [ProductId] int NOT NULL DEFAULT 0,
+    [Quantity] decimal(28,10) NOT NULL DEFAULT 0,
+    [Value] real NOT NULL DEFAULT 0,
+    [Year] int NOT NULL DEFAULT 0
+);
 CREATE TABLE [MultiBomComponents] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
     [BomId] int,
@@ -605,7 +617,9 @@ CREATE TABLE [Notes] (
 CREATE TABLE [NoteUsageLinkingRules] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
     [IsDeleted] bit NOT NULL DEFAULT 0,
-    [LinkedEntityName] nvarchar
+    [IsPrintable] bit NOT NULL DEFAULT 0,
+    [LinkedEntityName] nvarchar,
+    [NoteUsageId] int NOT NULL DEFAULT 0
 );
 CREATE TABLE [NoteUsages] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -809,6 +823,7 @@ CREATE TABLE [ProductionOrderRowRoutingStatus] (
     [FileName] nvarchar,
     [FileName1] nvarchar,
     [FileName2] nvarchar,
+    [FromStockCurrentValue] decimal(28,10),
     [FromStockQuantity] decimal(28,10),
     [GoodQuantity] decimal(28,10),
     [IsClosure] bit NOT NULL DEFAULT 0,
@@ -816,25 +831,26 @@ CREATE TABLE [ProductionOrderRowRoutingStatus] (
     [IsLastMachine] bit NOT NULL DEFAULT 0,
     [IsWaste] bit NOT NULL DEFAULT 0,
     [MachineId] int,
-    [NetRunTime] int NOT NULL DEFAULT 0,
-    [NetSetUpTime] int NOT NULL DEFAULT 0,
+    [NetRunTime] int,
+    [NetSetUpTime] int,
     [NumberOut] decimal(28,10),
     [ProductionDataEndTime] datetime,
     [ProductionOrderRowId] int NOT NULL DEFAULT 0,
     [Quantity] decimal(28,10),
     [QuantityDone] decimal(28,10) NOT NULL DEFAULT 0,
     [RouteValue] decimal(28,10),
-    [RunTime] int NOT NULL DEFAULT 0,
+    [RunTime] int,
     [RunWasteQuantity] decimal(28,10),
-    [ScheduleStatus] int NOT NULL DEFAULT 0,
+    [ScheduleStatus] int,
     [Sequence] int,
     [SetUpTime] int,
     [SetUpWasteQuantity] decimal(28,10),
     [StartRunTime] datetime,
     [StartSetUpTime] datetime,
-    [StartTime] datetime,
+    [StartTime] datetime NOT NULL,
     [StatusId] int,
     [TimeStamp] datetime NOT NULL,
+    [ToStockCurrentValue] decimal(28,10),
     [ToStockQuantity] decimal(28,10),
     [TransactionDate] datetime,
     [WorkPhaseId] int,
@@ -892,7 +908,6 @@ CREATE TABLE [Products] (
     [Dimension3] decimal(28,10),
     [Grammage] decimal(28,10),
     [IsDeleted] bit NOT NULL DEFAULT 0,
-    [IsNew] bit NOT NULL DEFAULT 0,
     [MainMeasureUnitId] int NOT NULL DEFAULT 0,
     [MultiBomAssemblyRowProductId] int,
     [ProductCategoryId] int,
@@ -967,8 +982,8 @@ CREATE TABLE [ProductTransactionRows] (
     [InvoiceValuePerUnit] decimal(28,10),
     [IsAssembled] bit NOT NULL DEFAULT 0,
     [IsClosed] bit NOT NULL DEFAULT 0,
+    [IsClosure] bit NOT NULL DEFAULT 0,
     [IsDeleted] bit NOT NULL DEFAULT 0,
-    [IsNew] bit NOT NULL DEFAULT 0,
     [IsPalletMovement] bit NOT NULL DEFAULT 0,
     [IsSuspended] bit NOT NULL DEFAULT 0,
     [LinkedProductId] int,
@@ -1010,7 +1025,6 @@ CREATE TABLE [ProductTransactions] (
     [InvoiceDate] datetime,
     [InvoiceNumber] nvarchar,
     [IsDeleted] bit NOT NULL DEFAULT 0,
-    [IsNew] bit NOT NULL DEFAULT 0,
     [IssueDate] datetime,
     [IssueDateTime] datetime,
     [LicensePlate] nvarchar,
@@ -1073,7 +1087,6 @@ CREATE TABLE [PurchaseOrderRows] (
     [InvoiceValuePerUnit] decimal(28,10) NOT NULL DEFAULT 0,
     [IsClosed] bit NOT NULL DEFAULT 0,
     [IsDeleted] bit NOT NULL DEFAULT 0,
-    [IsNew] bit NOT NULL DEFAULT 0,
     [MainMeasureUnitId] int NOT NULL DEFAULT 0,
     [MainQuantity] decimal(28,10) NOT NULL DEFAULT 0,
     [ManufacturerSupplierId] int,
@@ -1101,7 +1114,6 @@ CREATE TABLE [PurchaseOrders] (
     [DocumentNumber] nvarchar,
     [ExchangeRateValue] decimal(28,10),
     [IsDeleted] bit NOT NULL DEFAULT 0,
-    [IsNew] bit NOT NULL DEFAULT 0,
     [PaymentMethodId] int,
     [PurchaseOrderReasonId] int,
     [PurchaseRequestReference] nvarchar,
@@ -1277,7 +1289,6 @@ CREATE TABLE [Suppliers] (
     [InboundSheetsTolerance] decimal(28,10),
     [InboundSheetsTolerancePercent] decimal(28,10),
     [IsDeleted] bit NOT NULL DEFAULT 0,
-    [IsNew] bit NOT NULL DEFAULT 0,
     [Name1] nvarchar,
     [PaymentMethodId] int,
     [PhoneNumber] nvarchar,
@@ -1292,6 +1303,15 @@ CREATE TABLE [SuppliersPlants] (
     [IsDeleted] bit NOT NULL DEFAULT 0,
     [PlantId] int,
     [SupplierId] int
+);
+CREATE TABLE [SyncDataLogEntries] (
+    [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
+    [CreatedAt] datetime NOT NULL,
+    [DataClass] int NOT NULL DEFAULT 0,
+    [IsRecordDeleted] bit NOT NULL DEFAULT 0,
+    [ParentId] int,
+    [RecordId] int NOT NULL DEFAULT 0,
+    [UserName] nvarchar
 );
 CREATE TABLE [TableFields] (
     [Id] INTEGER PRIMARY KEY AUTOINCREMENT,

@@ -10,7 +10,7 @@ namespace ERP.Database
         public bool IsDeleted { get; set; }
         public string Name { get; set; }
         public string NameResourceKey { get; set; }
-        public int SortIndex { get; set; }
+        public int? SortIndex { get; set; }
         public virtual ComboBox ComboBox { get; set; }
     }
 }

@@ -34,7 +34,6 @@ namespace ERP.Database
         public bool IsActive { get; set; }
         public bool IsDeleted { get; set; }
         public bool IsExonerated { get; set; }
-        public bool IsNew { get; set; }
         public decimal? MachineWasteTolerance { get; set; }
         public decimal? MachineWasteTolerancePercent { get; set; }
         public bool MustShipSameProduct { get; set; }
@@ -71,7 +70,7 @@ namespace ERP.Database
         public virtual SalesAgent SalesAgent { get; set; }
         public virtual TransportType TransportType { get; set; }
         public virtual ICollection<AddressBook> AddressBooks { get; set; } = new HashSet<AddressBook>();
-        public virtual ICollection<CustomersDestination> CustomerDestinations { get; set; } = new HashSet<CustomersDestination>();
+        public virtual ICollection<CustomerDestination> CustomerDestinations { get; set; } = new HashSet<CustomerDestination>();
         public virtual ICollection<CustomerSeries> CustomerSeries { get; set; } = new HashSet<CustomerSeries>();
     }
 }

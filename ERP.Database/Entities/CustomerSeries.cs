@@ -8,7 +8,6 @@ namespace ERP.Database
         public int Id { get; set; }
         public int? CustomerId { get; set; }
         public bool IsDeleted { get; set; }
-        public bool IsNew { get; set; }
         public int? SeriesId { get; set; }
     }
 }

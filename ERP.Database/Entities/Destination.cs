@@ -20,6 +20,6 @@ namespace ERP.Database
         public bool PalletServiceFallBacksToDefault { get; set; }
         public virtual City City { get; set; }
         public virtual Customer Customer { get; set; }
-        public virtual ICollection<CustomersDestination> CustomerDestinations { get; set; } = new HashSet<CustomersDestination>();
+        public virtual ICollection<CustomerDestination> CustomerDestinations { get; set; } = new HashSet<CustomerDestination>();
     }
 }

@@ -8,6 +8,7 @@ namespace ERP.Database
         public int Id { get; set; }
         public string Code { get; set; }
         public int? CuttingModeId { get; set; }
+        public string Description { get; set; }
         public DateTime? FirstFreeDate { get; set; }
         public bool IsDeleted { get; set; }
         public int MachineGroupId { get; set; }

@@ -7,6 +7,9 @@ namespace ERP.Database
     {
         public int Id { get; set; }
         public bool IsDeleted { get; set; }
+        public bool IsPrintable { get; set; }
         public string LinkedEntityName { get; set; }
+        public int NoteUsageId { get; set; }
+        public virtual NoteUsage NoteUsage { get; set; }
     }
 }

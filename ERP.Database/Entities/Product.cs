@@ -20,7 +20,6 @@ namespace ERP.Database
         public decimal? Dimension3 { get; set; }
         public decimal? Grammage { get; set; }
         public bool IsDeleted { get; set; }
-        public bool IsNew { get; set; }
         public int MainMeasureUnitId { get; set; }
         public int? MultiBomAssemblyRowProductId { get; set; }
         public int? ProductCategoryId { get; set; }
@@ -30,6 +29,7 @@ namespace ERP.Database
         public decimal? StandardPriceD { get; set; }
         public int? VatId { get; set; }
         public virtual MeasureUnit AlternativeMeasureUnit { get; set; }
+        public virtual Certification Certification { get; set; }
         public virtual MeasureUnit MainMeasureUnit { get; set; }
         public virtual ProductCategory ProductCategory { get; set; }
         public virtual ProductGroup ProductGroup { get; set; }

@@ -10,5 +10,6 @@ namespace ERP.Database
         public bool IsDeleted { get; set; }
         public int? ProductId { get; set; }
         public string Reference { get; set; }
+        public virtual Customer Customer { get; set; }
     }
 }

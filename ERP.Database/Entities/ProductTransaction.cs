@@ -25,7 +25,6 @@ namespace ERP.Database
         public DateTime? InvoiceDate { get; set; }
         public string InvoiceNumber { get; set; }
         public bool IsDeleted { get; set; }
-        public bool IsNew { get; set; }
         public DateTime? IssueDate { get; set; }
         public DateTime? IssueDateTime { get; set; }
         public string LicensePlate { get; set; }

@@ -36,8 +36,8 @@ namespace ERP.Database
         public decimal? InvoiceValuePerUnit { get; set; }
         public bool IsAssembled { get; set; }
         public bool IsClosed { get; set; }
+        public bool IsClosure { get; set; }
         public bool IsDeleted { get; set; }
-        public bool IsNew { get; set; }
         public bool IsPalletMovement { get; set; }
         public bool IsSuspended { get; set; }
         public int? LinkedProductId { get; set; }

@@ -17,7 +17,6 @@ namespace ERP.Database
         public string DocumentNumber { get; set; }
         public decimal? ExchangeRateValue { get; set; }
         public bool IsDeleted { get; set; }
-        public bool IsNew { get; set; }
         public int? PaymentMethodId { get; set; }
         public int? PurchaseOrderReasonId { get; set; }
         public string PurchaseRequestReference { get; set; }
@@ -30,6 +29,7 @@ namespace ERP.Database
         public virtual Deposit Deposit { get; set; }
         public virtual Destination Destination { get; set; }
         public virtual PaymentMethod PaymentMethod { get; set; }
+        public virtual PurchaseOrderReason PurchaseOrderReason { get; set; }
         public virtual Supplier Supplier { get; set; }
         public virtual TransportType TransportType { get; set; }
         public virtual ICollection<PurchaseOrderRow> PurchaseOrderRows { get; set; } = new HashSet<PurchaseOrderRow>();

@@ -28,7 +28,6 @@ namespace ERP.Database
         public decimal InvoiceValuePerUnit { get; set; }
         public bool IsClosed { get; set; }
         public bool IsDeleted { get; set; }
-        public bool IsNew { get; set; }
         public int MainMeasureUnitId { get; set; }
         public decimal MainQuantity { get; set; }
         public int? ManufacturerSupplierId { get; set; }

@@ -23,7 +23,6 @@ namespace ERP.Database
         public decimal? InboundSheetsTolerance { get; set; }
         public decimal? InboundSheetsTolerancePercent { get; set; }
         public bool IsDeleted { get; set; }
-        public bool IsNew { get; set; }
         public string Name1 { get; set; }
         public int? PaymentMethodId { get; set; }
         public string PhoneNumber { get; set; }

@@ -41,6 +41,8 @@ namespace ERP.Domain.Components
                 attachment.ContentStream.Position = 0;
                 attachment.ContentStream.CopyTo(content);
                 body.Attachments.Add(attachment.Name, content.ToArray());
+                // The message keeps its own copy: the file behind the attachment is released at once.
+                attachment.Dispose();
             }
             message.Body = body.ToMessageBody();
             return message;

@@ -12,8 +12,20 @@ namespace ERP.Domain.Helpers
         ProductionOrderRowRoutings
     }
 
+    /// <summary>The log of records to exchange with the plant's scheduling system: what changed, when and by whom.</summary>
     public static class SyncDataLog
     {
-        public static void Write(ErpDatabaseContainer dbContext, DrDataTransferClass dataClass, int recordId, int? parentId, bool isDeleted = false, string user = null) => throw new NotImplementedException("TODO-REAL");
+        /// <summary>Logs a record (its id, and its parent's) of a kind as changed, or deleted, and saves the context.</summary>
+        public static void Write(ErpDatabaseContainer dbContext, DrDataTransferClass dataClass, int recordId, int? parentId, bool isDeleted = false, string user = null) {
+            dbContext.SyncDataLogEntries.Add(new SyncDataLogEntry {
+                DataClass = (int)dataClass,
+                RecordId = recordId,
+                ParentId = parentId,
+                IsRecordDeleted = isDeleted,
+                UserName = user,
+                CreatedAt = DateTime.Now
+            });
+            dbContext.SaveChanges();
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Net.Http;
 using System.Threading.Tasks;
 
 namespace ERP.Domain.OAuth2.Office365
@@ -9,7 +10,8 @@ namespace ERP.Domain.OAuth2.Office365
         public Helper(string tenantId, string clientId, string secret) {
         }
 
-        public Task<TokenResponse> AuthenticateAsync() => throw new InvalidOperationException("The Office 365 sign-in service is not available.");
+        /// <summary>The token request fails as it does when the sign-in service can't be reached.</summary>
+        public Task<TokenResponse> AuthenticateAsync() => Task.FromException<TokenResponse>(new HttpRequestException("The Office 365 sign-in service is not available."));
 
         public void Dispose() {
         }

@@ -330,7 +330,7 @@ namespace CyroNor.BRANOLIX
                         // file name are handled by MakeValidFileName.
                         string fileName = $"{formatteds.First().DocumentNumber}_({formatteds.First().DocumentDate.ToString("dd-MM-yyyy")})";
                         fileName = fileName.MakeValidFileName();
-                        var initialPath = $@"{AttachmentPath}\{fileName}";
+                        var initialPath = Path.Combine(AttachmentPath, fileName);
                         if (File.Exists(initialPath + ".xlsx"))
                         {
                             int addNumber = 1;

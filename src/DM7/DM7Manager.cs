@@ -29,6 +29,9 @@ namespace CyroNor.DM7
         /// Read from settings on each access; each send method throws when this is false.
         /// </summary>
         public static bool IsConnected => AppSettings.GetValue<bool>("CyroNor.DM7.IsConnected");
+        public static string Domain => AppSettings.GetValue("CyroNor.DM7.Domain");
+        public static string Username => AppSettings.GetValue("CyroNor.DM7.Username");
+        public static string Password => AppSettings.GetValue("CyroNor.DM7.Password");
         public static string InvoicesDocumentTypeId => "58c80d5c5069943ae03d03f3";
         public static string InboundDocumentTypeId => "6239e7b9dc4a1a53820f009b";
         public static string PurchaseOrderDocumentTypeId => "6239e84e78a6e551fd0abfcf";

@@ -362,7 +362,7 @@ namespace CyroNor.Drarotix
 			foreach (var depositCode in await GetDepositCodes())
 			{
 				var ftpFolder = _getFtpPath(depositCode, "SLO20OCC");
-				var localFolder = $"{AttachmentPath}\\SLO20OCC";
+				var localFolder = Path.Combine(AttachmentPath, "SLO20OCC");
 
 				using (var sFtp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 				{
@@ -377,10 +377,10 @@ namespace CyroNor.Drarotix
 					foreach (var ftpFile in ftpFiles)
 					{
 						// A local file with the same name is overwritten.
-						using (Stream fileStream = File.Create($"{localFolder}\\{Path.GetFileName(ftpFile)}"))
+						using (Stream fileStream = File.Create(Path.Combine(localFolder, Path.GetFileName(ftpFile))))
 						{
 							sFtp.DownloadFile(ftpFile, fileStream);
-							files.Add((ftpFile, $"{localFolder}\\{Path.GetFileName(ftpFile)}"));
+							files.Add((ftpFile, Path.Combine(localFolder, Path.GetFileName(ftpFile))));
 						}
 					}
 

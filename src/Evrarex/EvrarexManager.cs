@@ -142,7 +142,7 @@ namespace CyroNor.Evrarex
                 // deposit.
                 if (!trip.TripRows.Where(x => !x.IsDeleted && depositIds.Contains(x.DepositId)).Any()) return;
                 var result = await SLO20OC.SLO20OC.Write(dbContext, trip);
-                UploadFile(result.depositCode, nameof(SLO20OC.SLO20OC), result.filename);
+                UploadFile(result.depositCode, nameof(SLO20OC.SLO20OC), result.filePath);
             }
             catch (Exception)
             {

@@ -16,11 +16,12 @@ namespace CyroNor.GoogleMaps
 		public static string ApiKey => AppSettings.GetValue("Trips.MapKey");
 		public static double CenterLatitude => AppSettings.GetValue<double>("Trips.CenterLatitude");
 		public static double CenterLongitude => AppSettings.GetValue<double>("Trips.CenterLongitude");
+		public static string GeocodeUrl => AppSettings.GetValue("CyroNor.GoogleMaps.GeocodeURL") ?? "https://maps.googleapis.com/maps/api/geocode/json";
 
 		public static string GetHTML()
 		{
 			StringBuilder stringBuilder = new StringBuilder();
-			string path = Path.Combine(DynaAssetsManager.GetClientUtilitiesPath(), "GoogleMaps\\Map.html");
+			string path = Path.Combine(DynaAssetsManager.GetClientUtilitiesPath(), "GoogleMaps", "Map.html");
 			using (StreamReader file = new StreamReader(path))
 			{
 				while (!file.EndOfStream)

@@ -114,10 +114,10 @@ namespace CyroNor.InkInbound
 				{
 					// The local copy keeps the remote file name, so a later file with the same
 					// name overwrites an earlier local copy.
-					using (Stream fileStream = File.Create(ImportPath + "\\" + Path.GetFileName(filePath)))
+					using (Stream fileStream = File.Create(Path.Combine(ImportPath, Path.GetFileName(filePath))))
 					{
 						client.DownloadFile(filePath, fileStream);
-						files.Add(ImportPath + "\\" + Path.GetFileName(filePath));
+						files.Add(Path.Combine(ImportPath, Path.GetFileName(filePath)));
 
 						// The remote file is deleted right after download, before it is parsed; a
 						// file that later fails to import is no longer on the server.
@@ -245,9 +245,8 @@ namespace CyroNor.InkInbound
 						if (!exists)
 						{
 							context.ProductTransactions.Add(header);
-							// SaveChanges counts rows too, so a header with any lines returns more
-							// than 1 and is reported as a save error even when the save succeeded.
-							if (context.SaveChanges() != 1)
+							// SaveChanges counts the header and its rows: nothing written is a save error.
+							if (context.SaveChanges() == 0)
 							{
 								fileErrors.Row = t.First().OriginalRow;
 								fileErrors.Errors.Add("Errore salvataggio documento" + header.DocumentNumber);

@@ -286,12 +286,6 @@ namespace CyroNor.Input
             var position = 0;
             foreach (InputFieldNames name in Enum.GetValues(typeof(InputFieldNames)))
             {
-                // When _isFenlelio is false the CERT_FSC width is not consumed, so the fields after
-                // it are read from an offset that is that width smaller.
-                if (name == InputFieldNames.CERT_FSC && WebOrd.WebordManager._isFenlelio == false)
-                {
-                    continue; // Salta il campo se _isFenlelio è falso
-                }
                 var length = _fieldsLength[(int)name];
                 // Substring throws if the line is shorter than the running total of widths, so
                 // short or truncated lines fail here.

@@ -176,7 +176,7 @@ namespace CyroNor.Lordarix
             // "yyyyMMdd-123-01.csv".
             var filename = $"{productTransaction.DocumentDate:yyyyMMdd}-{productTransaction.DocumentNumber}-01";
             filename = filename.MakeValidFileName();
-            var path = $@"{AttachmentPath}\{filename}.csv";
+            var path = Path.Combine(AttachmentPath, $"{filename}.csv");
             using (var outputFile = new StreamWriter(path))
             {
                 outputFile.Write(content.ToString());

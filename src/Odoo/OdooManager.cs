@@ -65,7 +65,7 @@ namespace CyroNor.Odoo
                 }
                 catch (Exception ex)
                 {
-                    string message = string.Empty;
+                    string message = string.Empty; Console.WriteLine("DEBUG " + ex);
                     if (ex is OdooExceptions)
                     {
                         // An OdooExceptions carries its messages in Exceptions and not in Message,

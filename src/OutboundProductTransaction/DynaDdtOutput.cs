@@ -56,7 +56,7 @@ namespace CyroNor.OutboundProductTransaction
 
                 // Opens the file with its associated application before the null check, so a null
                 // path throws here and is caught above.
-                Process.Start(customerDdtFilePath);
+                Process.Start(new ProcessStartInfo(customerDdtFilePath) { UseShellExecute = true });
 
                 if (customerDdtFilePath != null)
                 {

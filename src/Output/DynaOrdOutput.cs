@@ -2,6 +2,7 @@ using ERP.Database;
 using ERP.Domain.Components;
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -76,7 +77,7 @@ namespace CyroNor.Output
             {
                 // Process.Start on a file path opens it with the shell's associated program, so
                 // this needs a desktop session.
-                Process.Start(filePath);
+                Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
 
                 var mailSender = new MailSender(
                     AppSettings.GetValue("Webord.MailSettings.Sender"),
@@ -432,6 +433,7 @@ namespace CyroNor.Output
                         outputRow.Append(String.Empty.PadLeft(1, ' '), 0, 1);
                         outputRow.Append(String.Empty.PadRight(3, ' '), 0, 3);
                         outputRow.Append(String.Empty.PadRight(2, ' '), 0, 2);
+                        outputRow.Append(String.Empty.PadRight(7, ' '), 0, 7);
                     }
                 }
                 else
@@ -793,6 +795,7 @@ namespace CyroNor.Output
                         outputRow.Append(String.Empty.PadLeft(1, ' '), 0, 1);
                         outputRow.Append(String.Empty.PadRight(3, ' '), 0, 3);
                         outputRow.Append(String.Empty.PadRight(2, ' '), 0, 2);
+                        outputRow.Append(String.Empty.PadRight(7, ' '), 0, 7);
                     }
                 }
                 else

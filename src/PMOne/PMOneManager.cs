@@ -50,7 +50,7 @@ namespace CyroNor.PMOne
                 if (mode == 0) {
                     foreach (var roll in rolls)
                     {
-                        await Requests.Api.ReadRoll(roll.Barcode);
+                        await Requests.Api.ReadRoll(roll.Sscc);
                     }
                 }
 
@@ -58,7 +58,7 @@ namespace CyroNor.PMOne
                 {
                     foreach (var roll in rolls)
                     {
-                        await Requests.Api.APIS_ReadRoll(roll.Barcode);
+                        await Requests.Api.APIS_ReadRoll(roll.Sscc);
                     }
                 }
             }
@@ -96,7 +96,7 @@ namespace CyroNor.PMOne
 
                     if (!string.IsNullOrEmpty(machineCode))
                     {
-                        if (MathExtensions.IsNullOrZero(dbContext.Deposits.Where(x => x.Code == machineCode).Select(x => x.Id).FirstOrDefault()))
+                        if (MathExtensions.IsNullOrZero(dbContext.Machines.Where(x => x.Code == machineCode).Select(x => x.Id).FirstOrDefault()))
                         {
                             callbackAction.Invoke("ERROR PARSING! MISSING MACHINE " + machineCode);
                             return false;
@@ -297,7 +297,7 @@ namespace CyroNor.PMOne
 
             dbContext.ProductTransactionRows.Add(productTransactionRow);
 
-            if (dbContext.SaveChanges() == 1)
+            if (dbContext.SaveChanges() > 0)
             {
                 return productTransactionRow;
             }

@@ -253,7 +253,7 @@ namespace CyroNor.Peltezo
                 return true;
             }
 
-            var productTransactionIds = new List<int>();
+            var returnGuids = new List<string>();
             using (var dbContext = new ErpDatabaseContainer(DatabaseContextManager.ConnectionStringsManager.SelectedConnectionString))
             {
                 foreach (var @return in data.Returns)
@@ -269,11 +269,11 @@ namespace CyroNor.Peltezo
                         if (productTransactionId == 0)
                         {
                             productTransactionId = await dbContext.ProductTransactions
-                                .Where(x => x.DocumentNumber == @return.dynapackRemissionNote && !x.IsDeleted).Select(x => x.Id).FirstOrDefaultAsync();
+                                .Where(x => x.DocumentNumber == @return.jalvovikRemissionNote && !x.IsDeleted).Select(x => x.Id).FirstOrDefaultAsync();
                         }
                         if (productTransactionId == 0)
                         {
-                            throw new PeltezoException("GetIdFromGuid", "Failed to retrive Id 4 " + guid);
+                            throw new PeltezoExceptions("GetIdFromGuid", "Failed to retrive Id 4 " + guid);
                         }
 
                         var productTransaction = await dbContext.ProductTransactions
@@ -283,7 +283,7 @@ namespace CyroNor.Peltezo
                         // the service has accepted the confirmation below.
                         productTransaction.StateId = AppSettings.GetValue<int>("Advanced.ComboBoxItemsIds.ProductTransactionStates:Printed"); ;
 
-                        productTransactionIds.Add(productTransactionId);
+                        returnGuids.Add(@return.returnGUID);
 
                     }
                     catch (PeltezoExceptions peltezoExceptions)
@@ -301,7 +301,7 @@ namespace CyroNor.Peltezo
 
                 // The confirmation goes out before SaveChangesAsync. If saving fails afterwards,
                 // the service already treats these returns as handled.
-                await Requests.DispatchOrderReturn.Helper.Confirm(productTransactionIds);
+                await Requests.DispatchOrderReturn.Helper.Confirm(returnGuids);
 
                 // SaveChangesAsync returns the number of rows written and is never -1, so this
                 // yields true whenever saving does not throw.

@@ -305,7 +305,7 @@ namespace CyroNor.Pelvinex
                             filename = filename.MakeValidFileName();
 
                             //ATTRIBUISCI PERCORSO COMPLETO FILE
-                            string path = AttachmentPath + "\\" + filename;
+                            string path = Path.Combine(AttachmentPath, filename);
 
                             //EVITA SEGMENTO NOME FILE GIà ESISTENTE
                             if (File.Exists(path + ".xlsx"))
@@ -398,10 +398,10 @@ namespace CyroNor.Pelvinex
                     foreach (string item in files)
                     {
                         // A local file with the same name in AttachmentPath is overwritten.
-                        using (Stream fileStream = File.Create(AttachmentPath + "\\" + Path.GetFileName(item)))
+                        using (Stream fileStream = File.Create(Path.Combine(AttachmentPath, Path.GetFileName(item))))
                         {
                             sftp.DownloadFile(item, fileStream);
-                            filenames.Add(AttachmentPath + "\\" + Path.GetFileName(item));
+                            filenames.Add(Path.Combine(AttachmentPath, Path.GetFileName(item)));
                             // The remote file is deleted right after download, before it is
                             // parsed, so a file that later fails to parse exists only in the local
                             // copy.
@@ -775,7 +775,7 @@ namespace CyroNor.Pelvinex
                     filename = filename.MakeValidFileName();
 
                     //ATTRIBUISCI PERCORSO COMPLETO FILE
-                    string path = AttachmentPath + "\\" + filename;
+                    string path = Path.Combine(AttachmentPath, filename);
 
                     //EVITA SEGMENTO NOME FILE GIà ESISTENTE
                     if (File.Exists(path + ".xlsx"))

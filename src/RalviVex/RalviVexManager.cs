@@ -236,7 +236,7 @@ namespace CyroNor.RalviVex
                 // handled.
                 var filename = productTransaction.DocumentNumber + "-" + productTransaction.DocumentDate.ToString("yyyyMMdd");
                 filename = filename.MakeValidFileName();
-                var path = $@"{AttachmentPath}\{filename}.xlsx";
+                var path = System.IO.Path.Combine(AttachmentPath, $"{filename}.xlsx");
                 sl.SaveAs(path);
                 return path;
             }

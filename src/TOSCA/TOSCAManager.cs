@@ -234,8 +234,7 @@ namespace CyroNor.TOSCA
             // follows.
             var fileName = $"TOSCA_{productTransaction.DocumentDate:yyyyMMdd}-{productTransaction.DocumentNumber}-{DateTime.Now}";
             fileName = fileName.MakeValidFileName();
-            // Backslash separator assumes a Windows path in AttachmentPath.
-            var filePath = AttachmentPath + "\\" + fileName + ".csv";
+            var filePath = Path.Combine(AttachmentPath, fileName + ".csv");
 
             // The local copy is kept after upload; nothing here deletes it.
             using (StreamWriter sw = new StreamWriter(filePath))

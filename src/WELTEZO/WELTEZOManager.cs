@@ -100,10 +100,10 @@ namespace CyroNor.WELTEZO
                         foreach (string file in connection.ListDirectory(FTPPath).Select(x => x.FullName).ToList().Where(x => Path.GetExtension(x) != string.Empty).ToList())
                         {
                             // A local file with the same name is overwritten by File.Create.
-                            using (var stream = File.Create(AttachmentPath + "\\" + Path.GetFileName(file)))
+                            using (var stream = File.Create(Path.Combine(AttachmentPath, Path.GetFileName(file))))
                             {
                                 connection.DownloadFile(file, stream);
-                                files.Add(AttachmentPath + "\\" + Path.GetFileName(file));
+                                files.Add(Path.Combine(AttachmentPath, Path.GetFileName(file)));
                                 // The remote file is deleted right after download, before parsing,
                                 // so a file that later fails to parse survives only in the local
                                 // copy.
@@ -165,11 +165,11 @@ namespace CyroNor.WELTEZO
                             var containerName = fileName.Split('_')[2];
                             // CreateDirectory returns the existing folder if it is already there,
                             // so files of the same container share one folder.
-                            var dir = Directory.CreateDirectory(AttachmentPath + "\\" + containerName);
-                            using (var stream = File.Create(dir.FullName + "\\" + Path.GetFileName(file)))
+                            var dir = Directory.CreateDirectory(Path.Combine(AttachmentPath, containerName));
+                            using (var stream = File.Create(Path.Combine(dir.FullName, Path.GetFileName(file))))
                             {
                                 connection.DownloadFile(file, stream);
-                                files.Add(dir.FullName + "\\" + Path.GetFileName(file));
+                                files.Add(Path.Combine(dir.FullName, Path.GetFileName(file)));
                                 connection.DeleteFile(file);
                             }
                         }
@@ -414,7 +414,7 @@ namespace CyroNor.WELTEZO
                 // the same second are resolved below.
                 var name = $"Export_Errors_WELTEZO_IMPORT-{DateTime.Now.ToString("yyyyMMddHHmmss")}";
                 name = name.MakeValidFileName();
-                var path = AttachmentPath + $"\\{name}";
+                var path = Path.Combine(AttachmentPath, name);
                 if (File.Exists(path + ".xlsx"))
                 {
                     int num = 1;

@@ -445,7 +445,7 @@ namespace CyroNor.ZenneRia
             // JSON file shares this name and differs only in its extension.
             string filename = string.Format("{0:yyyyMMdd}-{1}", productTransaction.DocumentDate, productTransaction.DocumentNumber);
             filename = filename.MakeValidFileName();
-            string filepath = AttachmentPath + "\\" + filename + ".ven";
+            string filepath = Path.Combine(AttachmentPath, filename + ".ven");
             using (StreamWriter writer = new StreamWriter(filepath))
             {
                 writer.Write(sb.ToString());
@@ -607,7 +607,7 @@ namespace CyroNor.ZenneRia
             }
             string filename = string.Format("{0:yyyyMMdd}-{1}", productTransaction.DocumentDate, productTransaction.DocumentNumber);
             filename = filename.MakeValidFileName();
-            string filepath = AttachmentPath + "\\" + filename + ".json";
+            string filepath = Path.Combine(AttachmentPath, filename + ".json");
             using (StreamWriter file = System.IO.File.CreateText(filepath))
             {
                 JsonSerializer serializer = new JsonSerializer();

@@ -97,9 +97,9 @@ namespace CyroNor.ApiSAP.Requests
             if (parsedEstimateDetails.Where(x => x.EstimateStructureDetail.Cost != null && (x.EstimateStructureDetail.Cost.Code.Contains("PROD") || x.EstimateStructureDetail.Cost.Code.Contains("AVV"))).Any())
             {
                 var amountDetail = parsedEstimateDetails.Where(x => x.EstimateStructureDetail.Cost != null && (x.EstimateStructureDetail.Cost.Code.Contains("PROD") || x.EstimateStructureDetail.Cost.Code.Contains("AVV"))).FirstOrDefault();
-                // Uses the month before the estimate date's month with the same year. For a
-                // January estimate, month 0 is passed.
-                var totalMachineAmounts = await BaseHelper._getMachinesAmountFromFinals(dbContext, quantity, amountDetail.Estimate.BomId, amountDetail.Estimate.Date.Month - 1, amountDetail.Estimate.Date.Year);
+                // Uses the month before the estimate date's month (December of the year before for
+                // a January estimate).
+                var totalMachineAmounts = await BaseHelper._getMachinesAmountFromFinals(dbContext, quantity, amountDetail.Estimate.BomId, amountDetail.Estimate.Date.AddMonths(-1).Month, amountDetail.Estimate.Date.AddMonths(-1).Year);
                 var totalFixValue = totalMachineAmounts.totalFixValue;
                 var totalVariableValue = totalMachineAmounts.totalVariableValue;
                 var totalAmortizationValue = totalMachineAmounts.totalAmortizationValue;
@@ -141,7 +141,7 @@ namespace CyroNor.ApiSAP.Requests
             if (parsedEstimateDetails.Where(x => x.EstimateStructureDetail.Cost != null && x.EstimateStructureDetail.Cost.Code == "CARTA").Any())
             {
                 var paperDetail = parsedEstimateDetails.Where(x => x.EstimateStructureDetail.Cost != null && x.EstimateStructureDetail.Cost.Code == "CARTA").FirstOrDefault();
-                totalPaperValue = await BaseHelper._getPaperAmountFromMonthlyValues(dbContext, salesOrderRowId, quantity, paperDetail.Estimate.BomId, paperDetail.Estimate.Date.Month - 1, paperDetail.Estimate.Date.Year);
+                totalPaperValue = await BaseHelper._getPaperAmountFromMonthlyValues(dbContext, salesOrderRowId, quantity, paperDetail.Estimate.BomId, paperDetail.Estimate.Date.AddMonths(-1).Month, paperDetail.Estimate.Date.AddMonths(-1).Year);
                 // A null result means some paper type has no monthly price. In that case the
                 // estimate paper price stays as it is.
                 if (!totalPaperValue.IsNullOrZero())

@@ -95,8 +95,8 @@ namespace CyroNor.Arxivar.Requests
 
                 var document = _buildAddDocumentObject(productTrasaction, bufferIds);
                 var json = JsonConvert.SerializeObject(document);
-                // The body is pre-serialized JSON text, unlike the other sends which use
-                // AddJsonBody.
+                // The body is pre-serialized JSON text, as in the other sends: Newtonsoft writes
+                // the members of each field's own type (its value), not only those of Field.
                 request.AddBody(json);
 
                 try
@@ -132,7 +132,7 @@ namespace CyroNor.Arxivar.Requests
 
                 var documentObject = _buildAddDocumentObject(productTransaction, new List<string>());
 
-                request.AddJsonBody(documentObject);
+                request.AddBody(JsonConvert.SerializeObject(documentObject));
                 try
                 {
                     client.AddDefaultHeader("Authorization", $"Bearer {loginResponse.accessToken}");
@@ -172,7 +172,7 @@ namespace CyroNor.Arxivar.Requests
 
                     var documentObject = _buildAddDocumentObject(productTransaction, new List<string>());
 
-                    request.AddJsonBody(documentObject);
+                    request.AddBody(JsonConvert.SerializeObject(documentObject));
 
                     client.AddDefaultHeader("Authorization", $"Bearer {loginResponse.accessToken}");
                     var response = client.Execute(request);

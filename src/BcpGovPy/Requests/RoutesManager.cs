@@ -1,3 +1,5 @@
+using ERP.Domain.Components;
+
 namespace CyroNor.BcpGovPy.Requests
 {
     public class RoutesManager
@@ -5,7 +7,7 @@ namespace CyroNor.BcpGovPy.Requests
         /// <summary>
         /// Daily rate listing. The response is parsed as a JSON array.
         /// </summary>
-        public static string GetPyConversionsRequest { get { return "https://www.bcp.gov.py/webapps/web/cotizacion/diaria"; } }
+        public static string GetPyConversionsRequest { get { return AppSettings.GetValue("CyroNor.BcpGovPy.URL") ?? "https://www.bcp.gov.py/webapps/web/cotizacion/diaria"; } }
     }
 
 }

@@ -1,3 +1,5 @@
+using ERP.Domain.Components;
+
 namespace CyroNor.DolarApi.Requests
 {
     public class RoutesManager
@@ -5,7 +7,7 @@ namespace CyroNor.DolarApi.Requests
         /// <summary>
         /// Returns every dollar quote as one JSON array. Entries are picked by moneda and casa.
         /// </summary>
-        public static string GetUSDConversionsRequest { get { return "https://dolarapi.com/v1/dolares"; } }
+        public static string GetUSDConversionsRequest { get { return AppSettings.GetValue("CyroNor.DolarApi.URL") ?? "https://dolarapi.com/v1/dolares"; } }
     }
 
 }

@@ -46,7 +46,7 @@ namespace CyroNor.Drarotix.Articles
 		{
 			// The file name carries the time to the second, so two writes within one second use
 			// the same name.
-			var saveFileName = $@"{DrarotixManager.AttachmentPath}\{"Article"}\Article{DateTime.Now:ddMMyyyyHHmmss}.csv";
+			var saveFileName = Path.Combine(DrarotixManager.AttachmentPath, "Article", $"Article{DateTime.Now:ddMMyyyyHHmmss}.csv");
 			var logicScheduledTasks = await _getArticles(productIds);
 
 			using (var textWriter = new StreamWriter(saveFileName))

@@ -24,7 +24,7 @@ namespace CyroNor.Drarotix.SLO20OC
         {
             // The file is named after the trip document number, so writing the same trip again
             // overwrites the earlier file.
-            var filePath = DrarotixManager.AttachmentPath + "\\SLO20OC\\" + trip.DocumentNumber + ".csv";
+            var filePath = System.IO.Path.Combine(DrarotixManager.AttachmentPath, "SLO20OC", trip.DocumentNumber + ".csv");
             var depositCode = string.Empty;
 
             using (var writer = new System.IO.StreamWriter(filePath))

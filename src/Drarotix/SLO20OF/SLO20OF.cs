@@ -20,7 +20,7 @@ namespace CyroNor.Drarotix.SLO20OF
         /// </summary>
         private static async Task<(string FileName, List<int> ProductIds, string DepositCode)> _write(ERP.Database.ErpDatabaseContainer dbContext, ERP.Database.ProductTransaction productTransaction)
         {
-            var fileName = $"{DrarotixManager.AttachmentPath}\\SLO20OF\\{productTransaction.DocumentNumber}.csv";
+            var fileName = Path.Combine(DrarotixManager.AttachmentPath, "SLO20OF", $"{productTransaction.DocumentNumber}.csv");
 
             using (var streamWriter = new StreamWriter(fileName))
             using (var csvWriter = new CsvWriter(streamWriter, DrarotixUtils.CsvConfiguration))

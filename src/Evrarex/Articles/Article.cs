@@ -47,7 +47,7 @@ namespace CyroNor.Evrarex.Articles
         {
             // The timestamp has one-second resolution, so two calls in the same second target the
             // same file name and the second overwrites the first.
-            string filePath = $"{EvrarexManager.AttachmentPath}\\{"Article"}\\Article{DateTime.Now:ddMMyyyyHHmmss}.csv";
+            string filePath = System.IO.Path.Combine(EvrarexManager.AttachmentPath, "Article", $"Article{DateTime.Now:ddMMyyyyHHmmss}.csv");
 
             List<Article> articles = await _getArticles(productIds);
             using (StreamWriter writer = new StreamWriter(filePath))

@@ -26,7 +26,7 @@ namespace CyroNor.Evrarex.SLO20OC
     {
         private static async Task<(string filePath, string depositCode)> _write(ErpDatabaseContainer dbContext, Trip trip)
         {
-            var filePath = EvrarexManager.AttachmentPath + "\\SLO20OC\\" + trip.DocumentNumber + ".csv";
+            var filePath = Path.Combine(EvrarexManager.AttachmentPath, "SLO20OC", trip.DocumentNumber + ".csv");
             var depositCode = string.Empty;
             using(var writer = new StreamWriter(filePath))
             {

@@ -24,7 +24,7 @@ namespace CyroNor.Evrarex.SLO20OF
         {
             // The local file is named after the document number, so sending the same document
             // again overwrites the earlier file.
-            var fileName = EvrarexManager.AttachmentPath + @"\SLO20OF\" + productTransaction.DocumentNumber + ".csv";
+            var fileName = System.IO.Path.Combine(EvrarexManager.AttachmentPath, "SLO20OF", productTransaction.DocumentNumber + ".csv");
             using var sw = new StreamWriter(fileName);
             using var csvWriter = new CsvWriter(sw, EvrarexUtils.CsvConfiguration);
             // Registro la mappa per BGM

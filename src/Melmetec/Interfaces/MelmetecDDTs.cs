@@ -181,7 +181,7 @@ namespace CyroNor.Melmetec.Interfaces
       // Document number 123 gives "<yyyyMMdd>-123-01.csv". MakeValidFileName runs after the parts
       // are joined.
       string localFileName = $@"{productTransaction.DocumentDate.ToString( "yyyyMMdd" )}-{productTransaction.DocumentNumber}-01".MakeValidFileName();
-      string localAttachmentPath = $@"{MelmetecDDTs.AttachmentPath}\{localFileName}.csv";
+      string localAttachmentPath = Path.Combine(MelmetecDDTs.AttachmentPath, $"{localFileName}.csv");
       using (StreamWriter localStreamWriter = new StreamWriter(localAttachmentPath))
       {
         localStreamWriter.Write(localCsvStringBuilder.ToString());

@@ -150,7 +150,7 @@ namespace CyroNor.Melmetec.Interfaces
             var fileNameWithoutExtension = string.Format("{0:yyyyMMdd}-{1}-01", productTransactionRows.First().ProductTransaction.InvoiceDate, productTransactionRows.First().ProductTransaction.InvoiceNumber);
             fileNameWithoutExtension = fileNameWithoutExtension.MakeValidFileName();
             var fileNameWithExtension = fileNameWithoutExtension + ".csv";
-            var filePath = AttachmentPath + "\\" + fileNameWithExtension;
+            var filePath = Path.Combine(AttachmentPath, fileNameWithExtension);
             using (StreamWriter sw = new StreamWriter(filePath))
             {
                 sw.Write(builder.ToString());

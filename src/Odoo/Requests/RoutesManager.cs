@@ -9,7 +9,8 @@ namespace CyroNor.Odoo.Requests
         {
             get
             {
-                return "Server=sqlserver.example\\ERPSQL;Database=OrdersStaging;User Id=orders_user;Password=<password>;";
+                // The setting CyroNor.Odoo.Server, when set, names another server.
+                return $"Server={ERP.Domain.Components.AppSettings.GetValue("CyroNor.Odoo.Server") ?? "sqlserver.example\\ERPSQL"};Database=OrdersStaging;User Id=orders_user;Password=<password>;";
             }
         }
     }

@@ -13,8 +13,9 @@ namespace CyroNor.PMOne.Requests
         {
             get
             {
-                // The backslash is escaped so the server part reads as host\instance.
-                return "Server=10.31.0.251\\PLANTSQL;Database=Plant_Import;User Id=<db-user>;Password=<db-password>;";
+                // The backslash is escaped so the server part reads as host\instance. The setting
+                // CyroNor.PMOne.Server, when set, names another server.
+                return $"Server={ERP.Domain.Components.AppSettings.GetValue("CyroNor.PMOne.Server") ?? "10.31.0.251\\PLANTSQL"};Database=Plant_Import;User Id=<db-user>;Password=<db-password>;";
             }
         }
 
@@ -25,7 +26,8 @@ namespace CyroNor.PMOne.Requests
         {
             get
             {
-                return "Server=10.31.10.25;Database=Plant_Import;User Id=<db-user>;Password=<db-password>;";
+                // The setting CyroNor.PMOne.APIS_Server, when set, names another server.
+                return $"Server={ERP.Domain.Components.AppSettings.GetValue("CyroNor.PMOne.APIS_Server") ?? "10.31.10.25"};Database=Plant_Import;User Id=<db-user>;Password=<db-password>;";
             }
         }
     }

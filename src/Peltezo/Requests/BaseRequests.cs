@@ -1,4 +1,3 @@
-using CyroNor.Peltezo.Responses;
 using Microsoft.SqlServer.Server;
 using Newtonsoft.Json;
 using System;

@@ -252,6 +252,7 @@ namespace CyroNor.Peltezo.Requests
 
 		private static decimal _getSupplierWaste(ErpDatabaseContainer dbContext, Bom bom, decimal quantity)
 		{
+			var supplierWaste = decimal.Zero;
 			if (!bom.BomDetail.ProductionQualityProductId.IsNullOrZero())
 			{
 				var supplierId = dbContext.ProductSupplierReferences
@@ -260,8 +261,6 @@ namespace CyroNor.Peltezo.Requests
 				if (!MathExtensions.IsNullOrZero(supplierId))
 				{
 					var supplier = dbContext.Suppliers.Where(x => x.Id == supplierId).AsNoTracking().First();
-
-					var supplierWaste = decimal.Zero;
 
 					if (supplier.InboundSheetsTolerancePercent != null)
 					{
@@ -282,7 +281,7 @@ namespace CyroNor.Peltezo.Requests
 				}
 			}
 
-			return decimal.Zero;
+			return supplierWaste;
 		}
 		public static decimal GetMachineWastePercent(int machineId, decimal quantity)
 		{

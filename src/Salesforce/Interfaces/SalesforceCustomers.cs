@@ -167,7 +167,7 @@ namespace CyroNor.Salesforce.Interfaces
             // same customer twice in one day overwrites the file.
             var fileName = string.Format("{0:yyyyMMdd}-{1}", today, customer.Code);
             fileName = fileName.MakeValidFileName();
-            var outputPath = OutputAttachmentPath + "\\" + fileName + ".csv";
+            var outputPath = Path.Combine(OutputAttachmentPath, fileName + ".csv");
             using (StreamWriter sw = new StreamWriter(outputPath))
             {
                 sw.Write(builder.ToString());
@@ -187,12 +187,12 @@ namespace CyroNor.Salesforce.Interfaces
                 // overwritten.
                 if (_processFile(filePath, onRead))
                 {
-                    var processedFile = new ZlpFileInfo(InputAttachmentPath + "\\Parsed\\" + inputFile.Name);
+                    var processedFile = new ZlpFileInfo(Path.Combine(InputAttachmentPath, "Parsed", inputFile.Name));
                     inputFile.MoveTo(processedFile, true);
                 }
                 else
                 {
-                    var processedFile = new ZlpFileInfo(InputAttachmentPath + "\\Errors\\" + inputFile.Name);
+                    var processedFile = new ZlpFileInfo(Path.Combine(InputAttachmentPath, "Errors", inputFile.Name));
                     inputFile.MoveTo(processedFile, true);
                 }
             }

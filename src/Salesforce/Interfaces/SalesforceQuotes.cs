@@ -127,7 +127,7 @@ namespace CyroNor.Salesforce.Interfaces
             var fileName = $"{salesforceQuotes.First().Date:yyyyMMdd}-{salesforceQuotes.First().CustomerReference}";
             fileName = fileName.MakeValidFileName();
 
-            var outputPath = OutputAttachmentPath + @"\" + fileName + ".csv";
+            var outputPath = Path.Combine(OutputAttachmentPath, fileName + ".csv");
 
             using (var sw = new StreamWriter(outputPath))
             {
@@ -146,13 +146,13 @@ namespace CyroNor.Salesforce.Interfaces
                 var fileInfo = new ZlpFileInfo(file);
                 if (_processFile(file, onRead))
                 {
-                    var destFile = new ZlpFileInfo(InputAttachmentPath + @"\Parsed\" + fileInfo.Name);
+                    var destFile = new ZlpFileInfo(Path.Combine(InputAttachmentPath, "Parsed", fileInfo.Name));
                     // Overwrite lets an export with the same name replace a previously filed copy.
                     fileInfo.MoveTo(destFile, overwrite: true);
                 }
                 else
                 {
-                    var destFile = new ZlpFileInfo(InputAttachmentPath + @"\Errors\" + fileInfo.Name);
+                    var destFile = new ZlpFileInfo(Path.Combine(InputAttachmentPath, "Errors", fileInfo.Name));
                     fileInfo.MoveTo(destFile, overwrite: true);
                 }
             }

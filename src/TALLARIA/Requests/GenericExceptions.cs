@@ -40,15 +40,14 @@ namespace CyroNor.TALLARIA.Requests
     }
 
     /// <summary>
-    /// The text is kept in DynaMessage rather than passed to the base, so Message holds the default
-    /// text, not the service's message.
+    /// The text is kept in DynaMessage and is also the exception's Message.
     /// </summary>
     public class TALLARIAException : Exception
     {
         public string Title { get; set; }
         public string DynaMessage { get; set; }
 
-        public TALLARIAException(string title, string message)
+        public TALLARIAException(string title, string message) : base(message)
         {
             Title = title;
             DynaMessage = message;

@@ -48,7 +48,7 @@ namespace CyroNor.ApiSAP.Requests.CreditNote
         /// </summary>
         public static async Task<Objects.CreditNote.Response> CreateOrUpdate(int productTransactionId)
         {
-            var request = new RestRequest(RoutesManager.DispatchOrder, Method.Post);
+            var request = new RestRequest(RoutesManager.CreditNote, Method.Post);
             Body body;
 
             try
@@ -249,7 +249,7 @@ namespace CyroNor.ApiSAP.Requests.CreditNote
                     (int)NotificationTypesEnum.Internal,
                     (int)NotificationSubjectsEnum.Dispatch,
                     "ERROR(s) ApiSap",
-                    string.Join("; \n", e.Exceptions.Select(x => x.SolmelioMessage)),
+                    string.Join("; \n", e.Exceptions.Select(x => x.DynaMessage)),
                     false,
                     null,
                     false,
@@ -328,7 +328,7 @@ namespace CyroNor.ApiSAP.Requests.CreditNote
                                 }
                                 catch (SapException e)
                                 {
-                                    e.SolmelioMessage = $"ERROR IMPORT DOCUMENT {productTransaction.DocumentNumber}.{rownumber:00}: " + e.SolmelioMessage;
+                                    e.DynaMessage = $"ERROR IMPORT DOCUMENT {productTransaction.DocumentNumber}.{rownumber:00}: " + e.DynaMessage;
                                     errors.Add(e);
                                     // The number still advances after a failed row, so later rows
                                     // keep their positions and error labels like ".03" match the

@@ -60,7 +60,7 @@ namespace CyroNor.ApiSAP.Requests.Product
             // exception here.
             if (result.Data.error != null)
             {
-                throw new SapExceptions("Response Data Error", $"{result.Data.error.message}");
+                throw new SapExceptions("Response Data Error", $"{result.Data.error.message.value}");
             }
             return result.Data;
         }

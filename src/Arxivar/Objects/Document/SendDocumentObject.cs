@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace CyroNor.Arxivar.Objects.Document
 {
@@ -90,7 +91,7 @@ namespace CyroNor.Arxivar.Objects.Document
                 new TextField(transactionTypeDescription, 100, 0, "TESTO17_3", "Tipologia", 16),
                 new TextField(transactionTypeCode, 100, 0, "TESTO10_3", "Codice Tipologia", 17),
                 new DateTimeField(transportDateTime, 0, "DATA3_3", "Data inizio trasporto", 14),
-                new DecimalField(Convert.ToDecimal(transportDateTime.ToString("HH,mm")), 0, 2, "NUMERIC14_3", "Ora inizio trasporto", 15),
+                new DecimalField(Convert.ToDecimal(transportDateTime.ToString("HH.mm", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture), 0, 2, "NUMERIC14_3", "Ora inizio trasporto", 15),
                 new TextField(tripDocumentNumber, 100, 0, "TESTO13_3", "N° Viaggio", 17),
                 new TextField(carrierName, 100, 0, "TESTO18_3", "Trasportatore", 18),
                 new TextField(licensePlate, 50, 0, "TESTO16_3", "Targa", 19),

@@ -12,9 +12,8 @@ namespace CyroNor.GoogleMaps.Api.Geocode
 		{
 			using (var client = new RestClient())
 			{
-				// The address is put into the query string as it is, without explicit encoding
-				// here.
-				var request = new RestRequest($@"https://maps.googleapis.com/maps/api/geocode/json?address={address}&key={GoogleMapsWrapper.ApiKey}");
+				// The address is escaped, so '&' or '#' in it stays part of the address.
+				var request = new RestRequest($@"{GoogleMapsWrapper.GeocodeUrl}?address={Uri.EscapeDataString(address)}&key={GoogleMapsWrapper.ApiKey}");
 				var response = await client.ExecuteAsync<GeocodeResponse>(request);
 
 				// Only the HTTP status is checked; a 200 reply with a service error status still

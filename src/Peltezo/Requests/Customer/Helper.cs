@@ -7,7 +7,6 @@ using ERP.Database;
 using ERP.Domain.DatabaseContextManager;
 using RestSharp;
 using System.Net;
-using Utilities.StringHelpers;
 using System.Data.Entity;
 
 namespace CyroNor.Peltezo.Requests.Customer
@@ -208,7 +207,7 @@ namespace CyroNor.Peltezo.Requests.Customer
         {
             using var dbContext = new ErpDatabaseContainer(ConnectionStringsManager.SelectedConnectionString);
             var request = new RestRequest("/papelera/customer_due");
-            var response = await new RestClient("https://erp-reports.example").ExecuteAsync<CustomerBulkRiskInfo>(request);
+            var response = await new RestClient(ERP.Domain.Components.AppSettings.GetValue("CyroNor.Peltezo.CustomerDueURL") ?? "https://erp-reports.example").ExecuteAsync<CustomerBulkRiskInfo>(request);
 
             if (response.StatusCode != HttpStatusCode.OK
                 && response.StatusCode != HttpStatusCode.Created

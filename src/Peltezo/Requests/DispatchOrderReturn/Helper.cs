@@ -30,10 +30,9 @@ namespace CyroNor.Peltezo.Requests.DispatchOrderReturn
         }
 
         /// <summary>
-        /// Confirms the given returns in a single post, sending the guid stored for each product
-        /// transaction.
+        /// Confirms the given returns in a single post, by the returnGUID the service sent for each.
         /// </summary>
-        public static async Task<ConfirmResponse> Confirm(List<int> productTransactionIds)
+        public static async Task<ConfirmResponse> Confirm(List<string> returnGuids)
         {
             var request = new Request(RoutesManager.DispatchOrderReturn + "/" + BaseHelper.GetBusinessUnit() + "/confirmation/", RestSharp.Method.Post);
 
@@ -41,7 +40,7 @@ namespace CyroNor.Peltezo.Requests.DispatchOrderReturn
 
             try
             {
-                body = await _buildBody(productTransactionIds);
+                body = await _buildBody(returnGuids);
             }
             catch (Exception e)
             {
@@ -76,7 +75,7 @@ namespace CyroNor.Peltezo.Requests.DispatchOrderReturn
         /// Every id is tried and their errors are collected, so the thrown exception lists all ids
         /// that failed, not just the first. An empty list sends an empty returns array.
         /// </summary>
-        private static async Task<Body> _buildBody(List<int> ids)
+        private static async Task<Body> _buildBody(List<string> ids)
         {
             using (var dbContext = new ErpDatabaseContainer(DatabaseContextManager.ConnectionStringsManager.SelectedConnectionString))
             {
@@ -87,11 +86,11 @@ namespace CyroNor.Peltezo.Requests.DispatchOrderReturn
 
                 List<PeltezoException> rowsExceptions = new List<PeltezoException>();
 
-                foreach (int productTransactionId in ids)
+                foreach (string returnGuid in ids)
                 {
                     try
                     {
-                        Return dispatchOrderReturn = await _buildReturnBody(productTransactionId, dbContext);
+                        Return dispatchOrderReturn = await _buildReturnBody(returnGuid, dbContext);
                         dispatchOrderReturnBody.returns.Add(dispatchOrderReturn);
                     }
                     catch (PeltezoExceptions e)
@@ -110,13 +109,13 @@ namespace CyroNor.Peltezo.Requests.DispatchOrderReturn
         }
 
         /// <summary>
-        /// The context is passed in but not read; the guid comes from the stored mapping.
+        /// The context is passed in but not read.
         /// </summary>
-        private static async Task<Return> _buildReturnBody(int productTransactionId, ErpDatabaseContainer dbContext)
+        private static async Task<Return> _buildReturnBody(string returnGuid, ErpDatabaseContainer dbContext)
         {
             Return dispatchOrderReturn = new Return
             {
-                returnGUID = await Api.GetProductTransactionGuid(productTransactionId),
+                returnGUID = returnGuid,
             };
 
             return dispatchOrderReturn;

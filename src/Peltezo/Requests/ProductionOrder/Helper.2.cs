@@ -155,7 +155,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
             // A null or zero customer id falls back to the customer on the BOM.
             int actualCustomerId = customerId.IsNullOrZero() ? bom.CustomerId : customerId.Value;
 
-            Customer customer = await dbContext.Customers.Where(x => x.Id == actualCustomerId).AsNoTracking().FirstAsync();
+            ERP.Database.Customer customer = await dbContext.Customers.Where(x => x.Id == actualCustomerId).AsNoTracking().FirstAsync();
 
             decimal result = 0m;
             if (customer.MachineWasteTolerancePercent.HasValue)
@@ -194,7 +194,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
 
                 if (!((int?)supplierId).IsNullOrZero())
                 {
-                    Supplier customer = dbContext.Suppliers.Where(x => x.Id == supplierId).AsNoTracking().First();
+                    ERP.Database.Supplier customer = dbContext.Suppliers.Where(x => x.Id == supplierId).AsNoTracking().First();
 
                     decimal result = 0m;
                     if (customer.InboundSheetsTolerancePercent.HasValue)
@@ -250,8 +250,8 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
                     // Packaging expenses every requirement material except these product types.
                     List<int> excludedTypes = new List<int>() { corrugatedSheetProductTypeId, foldingCartonProductTypeId, colorProductTypeId, paintProductTypeId, printedSheetProductTypeId };
                     
-                    await _getRequirementExpenses(dbContext, productionOrderBody, ratio, inkGuid, productionOrderRow.Id,
-                        x => !excludedTypes.Contains(x.Product.ProductGroup.Material.ProductTypeId));
+                    await AddRequirement(null, inkGuid, ratio, dbContext, productionOrderRow.Id,
+                        x => !excludedTypes.Contains(x.Product.ProductGroup.Material.ProductTypeId), productionOrderBody);
                     break;
 
                 case "Bolsas y Sacos":
@@ -259,8 +259,8 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
                     List<int> includedTypes = new List<int>() { colorProductTypeId };
                     // Bolsas y Sacos expenses only the color-type requirements, under the
                     // BOSA-TINTA SKU.
-                    await _getRequirementExpenses(dbContext, productionOrderBody, ratio, inkGuid, productionOrderRow.Id, 
-                        x => includedTypes.Contains(x.Product.ProductGroup.Material.ProductTypeId), "BOSA-TINTA");
+                    await AddRequirement("BOSA-TINTA", inkGuid, ratio, dbContext, productionOrderRow.Id, 
+                        x => includedTypes.Contains(x.Product.ProductGroup.Material.ProductTypeId), productionOrderBody);
                     break;
 
                 case "Corrugado":

@@ -14,7 +14,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
         /// <summary>
         /// Restituisce il calcolo di quanti fogli sono stati fatti inOP, la % e i kg di carta effettivamente usati
         /// </summary>
-        public static async Task<decimal> PerformPaperCalculationsForRePalletize(ProductionOrderBody productionOrderBody, ProductionOrderRow productionOrderRow, ErpDatabaseContainer dbContext, decimal totalQuantity)
+        public static async Task<decimal> PerformPaperCalculationsForRePalletize(Body productionOrderBody, ProductionOrderRow productionOrderRow, ErpDatabaseContainer dbContext, decimal totalQuantity)
         {
             var errors = new List<PeltezoException>();
             decimal quantityRatio = 1;

@@ -8,9 +8,7 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using CyroNor.Peltezo.Objects;
 using CyroNor.Peltezo.Requests;
-using CyroNor.Peltezo.ReturnResults;
 using ERP.Database.Context;
-using YieldsValidation;
 
 namespace CyroNor.Peltezo.Requests.ProductionOrder
 {
@@ -18,14 +16,14 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
     {
         #region Private Methods
 
-        #region private static async Task<decimal> _addUsedRows(CyroNor.Peltezo.Objects.ProductionOrder.ProductionOrderBody productionOrderBody, ProductionOrderRow productionOrderRow, decimal totalQuantity, ErpDatabaseContainer dbContext)
+        #region private static async Task<decimal> _addUsedRows(CyroNor.Peltezo.Objects.ProductionOrder.Body productionOrderBody, ProductionOrderRow productionOrderRow, decimal totalQuantity, ErpDatabaseContainer dbContext)
 
         /// <summary>
         /// Adds one material expense line per paper type used by the row's quality and returns the
         /// share of sheets for totalQuantity against the row's full Quantity. Per-line failures are
         /// gathered and thrown together once all paper types have been tried.
         /// </summary>
-        private static async Task<decimal> _addUsedRows(CyroNor.Peltezo.Objects.ProductionOrder.ProductionOrderBody productionOrderBody, ProductionOrderRow productionOrderRow, decimal totalQuantity, ErpDatabaseContainer dbContext)
+        private static async Task<decimal> _addUsedRows(CyroNor.Peltezo.Objects.ProductionOrder.Body productionOrderBody, ProductionOrderRow productionOrderRow, decimal totalQuantity, ErpDatabaseContainer dbContext)
         {
             var exceptions = new List<PeltezoException>();
             var ratio = decimal.One;

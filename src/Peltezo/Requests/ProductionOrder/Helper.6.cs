@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using CyroNor.Peltezo.EntityHelpers;
 using CyroNor.Peltezo.Objects;
 using CyroNor.Peltezo.Objects.ProductionOrder;
 using ERP.Database;

@@ -19,7 +19,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
         /// Totals the caller's non-rejected, non-deleted requirements for one production order row
         /// into expense lines, one per product, or a single line under customSku when one is given.
         /// </summary>
-        private async Task AddRequirement(
+        private static async Task AddRequirement(
            string customSku,
            string bobGuid,
            decimal ratio,

@@ -59,6 +59,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
             {
                 // If the failure happens before a row exists, the id is still null and the delete
                 // returns at once.
+                System.Console.Error.WriteLine("DEBUGH4 " + e);
                 await _deleteUnusedRow(productTransactionRowId);
                 // Row-level errors gathered while building the body are rethrown as a list; any
                 // other failure becomes one "Error Building Body" entry.
@@ -333,7 +334,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
                 case "Packaging":
                     try
                     {
-                        ratio = await _buildPackagingUsedRowLines(productionOrderRow, productionOrderBody, totalQuantity, dbContext);
+                        ratio = await ConvertRequirementsToProductionOrderBody(productionOrderRow, dbContext, totalQuantity, productionOrderBody);
                     }
                     catch (PeltezoExceptions exception)
                     {
@@ -343,7 +344,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
                 case "Bolsas y Sacos":
                     try
                     {
-                        ratio = await _buildBagsUsedRowLines(productionOrderRow, productionOrderBody, totalQuantity, dbContext);
+                        ratio = await _addUsedRows(productionOrderBody, productionOrderRow, totalQuantity, dbContext);
                     }
                     catch (PeltezoExceptions exception)
                     {
@@ -353,7 +354,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
                 case "Corrugado":
                     try
                     {
-                        ratio = await _buildIntegratedUsedRowLines(productionOrderRow, productionOrderBody, totalQuantity, dbContext);
+                        ratio = await PerformPaperCalculationsForRePalletize(productionOrderBody, productionOrderRow, dbContext, totalQuantity);
                     }
                     catch (PeltezoExceptions exception)
                     {

@@ -31,7 +31,7 @@ namespace CyroNor.SAP.Requests.CarriageTypes
                 item.Code = code;
                 item.Description = description;
 
-                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Added)
+                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Detached)
                     dbContext.CarriageTypes.Add(item);
 
                 await BaseHelper.SaveChanges(dbContext);

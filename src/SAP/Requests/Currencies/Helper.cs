@@ -31,7 +31,7 @@ namespace CyroNor.SAP.Requests.Currencies
                 item.Code = code;
                 item.Description = code;
 
-                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Added)
+                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Detached)
                     dbContext.Currencies.Add(item);
 
                 await BaseHelper.SaveChanges(dbContext);

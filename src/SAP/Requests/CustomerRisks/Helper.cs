@@ -78,7 +78,7 @@ namespace CyroNor.SAP.Requests.CustomerRisks
                                 Read = true,
                                 Processed = false,
                                 ImportCode = specificCode,
-                                ErrorMessage = JsonSerializer.Serialize(sapException.Exceptions.Select(x => new { x.Title, x.DynaMessage }))
+                                ErrorMessage = JsonSerializer.Serialize(sapException.Exceptions.Select(x => new { x.Title, x.SolmelioMessage }))
                             }
                         );
 

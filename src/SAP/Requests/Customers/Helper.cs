@@ -150,7 +150,7 @@ namespace CyroNor.SAP.Requests.Customers
                         customer.GetType().GetProperty(item.Name).SetValue(customer, sapCustomer.GetType().GetProperty(item.Name).GetValue(sapCustomer));
                 }
 
-                if (dbContext.Entry(customer).State == System.Data.Entity.EntityState.Added)
+                if (dbContext.Entry(customer).State == System.Data.Entity.EntityState.Detached)
                     dbContext.Customers.Add(customer);
 
                 await BaseHelper.SaveChanges(dbContext);

@@ -31,7 +31,7 @@ namespace CyroNor.SAP.Requests.Deadlines
                 item.ExternalCode = code;
                 item.Description = description;
 
-                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Added)
+                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Detached)
                     dbContext.Deadlines.Add(item);
 
                 await BaseHelper.SaveChanges(dbContext);

@@ -33,7 +33,7 @@ namespace CyroNor.SAP.Requests.InboundProductTransactionRows
         /// Returns rows without saving them; the caller persists each row and then invokes its
         /// callback with document number, supplier code, row number and the new id.
         /// </summary>
-        public static async Task<List<(ProductTransactionRow, Func<string, string, int, int, Task>)>> GetInboundProductTransactionRows(SAPInboundProductTransaction sapInboundProductTransaction, ErpDatabaseContainer dbContext)
+        public static async Task<List<(ProductTransactionRow productTransactionRow, Func<string, string, int, int, Task> callback)>> GetInboundProductTransactionRows(SAPInboundProductTransaction sapInboundProductTransaction, ErpDatabaseContainer dbContext)
         {
             var updateFields = BaseHelper.GetConfiguration("InboundProductTransactionRows");
             List<SAPInboundProductTransactionRow> InboundProductTransactionRows = null;
@@ -63,7 +63,8 @@ namespace CyroNor.SAP.Requests.InboundProductTransactionRows
                 {
                     var inboundProductTransactionRow = await _createOrUpdate(
                         sapInboundProductTransactionRow,
-                        updateFields);
+                        updateFields,
+                        dbContext);
                     inboundProductTransactionRowsToReturn.Add((inboundProductTransactionRow, _callBackInboundProductTransactionRow));
                 }
                 catch (Exception e)
@@ -86,8 +87,7 @@ namespace CyroNor.SAP.Requests.InboundProductTransactionRows
 
         private static async Task<List<SAPInboundProductTransactionRow>> _getPendingInboundProductTransactionRows(SAPInboundProductTransaction sapInboundProductTransaction)
         {
-            // Uses its own short-lived context, separate from the dbContext passed in, which this
-            // method never touches.
+            // Reads the staging rows in its own short-lived context.
             using (var dbContext = new ErpDatabaseContainer(ConnectionStringsManager.SelectedConnectionString))
             {
                 return await dbContext.Database.SqlQuery<SAPInboundProductTransactionRow>(
@@ -101,58 +101,56 @@ namespace CyroNor.SAP.Requests.InboundProductTransactionRows
 
         private static async Task<ProductTransactionRow> _createOrUpdate(
             SAPInboundProductTransactionRow sapInboundProductTransactionRow,
-            List<string> updateFields)
+            List<string> updateFields,
+            ErpDatabaseContainer dbContext)
         {
-            using (var dbContext = new ErpDatabaseContainer(ConnectionStringsManager.SelectedConnectionString))
+            ProductTransactionRow InboundProductTransactionRow = null;
+            // A zero or null staging Id means a new row; a nonzero Id that matches nothing
+            // also falls through to a new row.
+            if (!((int?)sapInboundProductTransactionRow.Id).IsNullOrZero())
             {
-                ProductTransactionRow InboundProductTransactionRow = null;
-                // A zero or null staging Id means a new row; a nonzero Id that matches nothing
-                // also falls through to a new row.
-                if (!((int?)sapInboundProductTransactionRow.Id).IsNullOrZero())
-                {
-                    InboundProductTransactionRow = await dbContext.ProductTransactionRows.Where(
-                        x => x.Id == sapInboundProductTransactionRow.Id
-                    ).FirstOrDefaultAsync();
-                }
-
-                if (InboundProductTransactionRow == null)
-                {
-                    InboundProductTransactionRow = new ProductTransactionRow();
-                }
-
-                // Lookups are resolved before the ProductId check, so missing VAT or unit errors
-                // surface together with the missing product.
-                sapInboundProductTransactionRow = await _parseSapInboundProductTransactionRow(
-                    sapInboundProductTransactionRow
-                );
-
-                // The product is never created here; an unknown product code fails the row with
-                // the product code as the detail.
-                if (((int?)sapInboundProductTransactionRow.ProductId).IsNullOrZero())
-                    throw new SAPExceptions(Resources.Default_Messages_Missing_Label, sapInboundProductTransactionRow.SAP_ProductCode);
-
-                // Copies by property name, so every writable property on ProductTransactionRow
-                // must also exist on the staging type, or GetProperty returns null and the row
-                // fails.
-                foreach (var property in InboundProductTransactionRow.GetType().GetProperties().Where(x => x.CanWrite))
-                {
-                    var update = false;
-                    // New rows take every property; existing rows take only the names listed in
-                    // the "InboundProductTransactionRows" configuration.
-                    if (InboundProductTransactionRow.IsNew) update = true;
-                    if (!InboundProductTransactionRow.IsNew && updateFields.Contains(property.Name)) update = true;
-
-                    if (update)
-                        InboundProductTransactionRow.GetType().GetProperty(property.Name).SetValue(
-                            InboundProductTransactionRow,
-                            sapInboundProductTransactionRow.GetType().GetProperty(property.Name).GetValue(sapInboundProductTransactionRow)
-                        );
-                }
-
-                // The entity is returned from a disposed context and was never added or attached
-                // to it, so it is not tracked for saving.
-                return InboundProductTransactionRow;
+                InboundProductTransactionRow = await dbContext.ProductTransactionRows.Where(
+                    x => x.Id == sapInboundProductTransactionRow.Id
+                ).FirstOrDefaultAsync();
             }
+
+            if (InboundProductTransactionRow == null)
+            {
+                InboundProductTransactionRow = new ProductTransactionRow();
+            }
+
+            // Lookups are resolved before the ProductId check, so missing VAT or unit errors
+            // surface together with the missing product.
+            sapInboundProductTransactionRow = await _parseSapInboundProductTransactionRow(
+                sapInboundProductTransactionRow
+            );
+
+            // The product is never created here; an unknown product code fails the row with
+            // the product code as the detail.
+            if (((int?)sapInboundProductTransactionRow.ProductId).IsNullOrZero())
+                throw new SAPExceptions(Resources.Default_Messages_Missing_Label, sapInboundProductTransactionRow.SAP_ProductCode);
+
+            // Copies by property name, so every writable property on ProductTransactionRow
+            // must also exist on the staging type, or GetProperty returns null and the row
+            // fails.
+            foreach (var property in InboundProductTransactionRow.GetType().GetProperties().Where(x => x.CanWrite))
+            {
+                var update = false;
+                // New rows take every property; existing rows take only the names listed in
+                // the "InboundProductTransactionRows" configuration.
+                if (InboundProductTransactionRow.IsNew) update = true;
+                if (!InboundProductTransactionRow.IsNew && updateFields.Contains(property.Name)) update = true;
+
+                if (update)
+                    InboundProductTransactionRow.GetType().GetProperty(property.Name).SetValue(
+                        InboundProductTransactionRow,
+                        sapInboundProductTransactionRow.GetType().GetProperty(property.Name).GetValue(sapInboundProductTransactionRow)
+                    );
+            }
+
+            // A loaded row is tracked by the caller's context and saved with the transaction; a
+            // new one is added by the caller.
+            return InboundProductTransactionRow;
         }
 
         /// <summary>

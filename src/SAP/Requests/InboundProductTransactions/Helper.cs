@@ -128,7 +128,7 @@ namespace CyroNor.SAP.Requests.InboundProductTransactions
                                 Read = true,
                                 Processed = true,
                                 ImportCode = sapInboundProductTransaction.DocumentNumber,
-                                ErrorMessage = JsonSerializer.Serialize(rowsExceptions.Select(x => new { DocumentNumber = sapInboundProductTransaction.DocumentNumber, Title = x.Title, ErrorMessage = x.DynaMessage })),
+                                ErrorMessage = JsonSerializer.Serialize(rowsExceptions.Select(x => new { DocumentNumber = sapInboundProductTransaction.DocumentNumber, Title = x.Title, ErrorMessage = x.SolmelioMessage })),
                             });
 
                             await dbContext.SaveChangesAsync();

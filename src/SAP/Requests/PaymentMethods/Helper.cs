@@ -31,7 +31,7 @@ namespace CyroNor.SAP.Requests.PaymentMethods
                 item.ExternalCode = code;
                 item.Description = description;
 
-                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Added)
+                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Detached)
                     dbContext.PaymentMethods.Add(item);
 
                 await BaseHelper.SaveChanges(dbContext);

@@ -55,7 +55,7 @@ namespace CyroNor.SAP.Requests.PurchaseOrderRows
             {
                 try
                 {
-                    var purchaseOrderRow = await _createOrUpdate(sapPurchaseOrderRow, updateFields);
+                    var purchaseOrderRow = await _createOrUpdate(sapPurchaseOrderRow, updateFields, dbContext);
                     // The callback runs only after the caller saved, because the row Id is 0 until
                     // then.
                     purchaseOrderRows.Add((purchaseOrderRow, _callBackPurchaseOrderRow));
@@ -89,57 +89,54 @@ namespace CyroNor.SAP.Requests.PurchaseOrderRows
             }
         }
 
-        private static async Task<PurchaseOrderRow> _createOrUpdate(SAPPurchaseOrderRow sapPurchaseOrderRow, List<string> updateFields)
+        private static async Task<PurchaseOrderRow> _createOrUpdate(SAPPurchaseOrderRow sapPurchaseOrderRow, List<string> updateFields, ErpDatabaseContainer dbContext)
         {
-            // This context is disposed on return, so the returned row is untracked and must be
-            // attached to the caller's context.
-            using (var dbContext = new ErpDatabaseContainer(DatabaseContextManager.ConnectionStringsManager.SelectedConnectionString))
+            // An existing row is loaded in the caller's context, so its changes are saved with the
+            // order.
+            PurchaseOrderRow purchaseOrderRow = null;
+
+            if (!((int?)sapPurchaseOrderRow.Id).IsNullOrZero())
             {
-                PurchaseOrderRow purchaseOrderRow = null;
-
-                if (!((int?)sapPurchaseOrderRow.Id).IsNullOrZero())
-                {
-                    purchaseOrderRow = await dbContext.PurchaseOrderRows.Where(x => x.Id == sapPurchaseOrderRow.Id).FirstOrDefaultAsync();
-                }
-
-                if (purchaseOrderRow == null)
-                {
-                    purchaseOrderRow = new PurchaseOrderRow();
-                }
-
-                sapPurchaseOrderRow = await _parseSapPurchaseOrderRow(sapPurchaseOrderRow);
-
-                // A row without a resolved product is rejected, with the product code as detail;
-                // it is not a lookup created here.
-                if (((int?)sapPurchaseOrderRow.ProductId).IsNullOrZero())
-                {
-                    throw new SAPExceptions(Resources.Default_Messages_Missing_Label, sapPurchaseOrderRow.SAP_ProductCode);
-                }
-
-                // Same copy rule as for headers: all writable properties on new rows, only
-                // configured fields on existing ones.
-                foreach (var resultProperty in purchaseOrderRow.GetType().GetProperties().Where(x => x.CanWrite))
-                {
-                    var doUpdate = false;
-
-                    if (purchaseOrderRow.IsNew)
-                    {
-                        doUpdate = true;
-                    }
-
-                    if (!purchaseOrderRow.IsNew && updateFields.Contains(resultProperty.Name))
-                    {
-                        doUpdate = true;
-                    }
-
-                    if (doUpdate)
-                    {
-                        purchaseOrderRow.GetType().GetProperty(resultProperty.Name).SetValue(purchaseOrderRow, sapPurchaseOrderRow.GetType().GetProperty(resultProperty.Name).GetValue(sapPurchaseOrderRow));
-                    }
-                }
-
-                return purchaseOrderRow;
+                purchaseOrderRow = await dbContext.PurchaseOrderRows.Where(x => x.Id == sapPurchaseOrderRow.Id).FirstOrDefaultAsync();
             }
+
+            if (purchaseOrderRow == null)
+            {
+                purchaseOrderRow = new PurchaseOrderRow();
+            }
+
+            sapPurchaseOrderRow = await _parseSapPurchaseOrderRow(sapPurchaseOrderRow);
+
+            // A row without a resolved product is rejected, with the product code as detail;
+            // it is not a lookup created here.
+            if (((int?)sapPurchaseOrderRow.ProductId).IsNullOrZero())
+            {
+                throw new SAPExceptions(Resources.Default_Messages_Missing_Label, sapPurchaseOrderRow.SAP_ProductCode);
+            }
+
+            // Same copy rule as for headers: all writable properties on new rows, only
+            // configured fields on existing ones.
+            foreach (var resultProperty in purchaseOrderRow.GetType().GetProperties().Where(x => x.CanWrite))
+            {
+                var doUpdate = false;
+
+                if (purchaseOrderRow.IsNew)
+                {
+                    doUpdate = true;
+                }
+
+                if (!purchaseOrderRow.IsNew && updateFields.Contains(resultProperty.Name))
+                {
+                    doUpdate = true;
+                }
+
+                if (doUpdate)
+                {
+                    purchaseOrderRow.GetType().GetProperty(resultProperty.Name).SetValue(purchaseOrderRow, sapPurchaseOrderRow.GetType().GetProperty(resultProperty.Name).GetValue(sapPurchaseOrderRow));
+                }
+            }
+
+            return purchaseOrderRow;
         }
 
         private static async Task<SAPPurchaseOrderRow> _parseSapPurchaseOrderRow(SAPPurchaseOrderRow sapPurchaseOrderRow)

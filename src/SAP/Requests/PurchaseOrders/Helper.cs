@@ -114,7 +114,7 @@ namespace CyroNor.SAP.Requests.PurchaseOrders
                                 Read = true,
                                 Processed = true,
                                 ImportCode = sapPurchaseOrder.DocumentNumber,
-                                ErrorMessage = JsonSerializer.Serialize(rowsExceptions.Select(x => new { Code = sapPurchaseOrder.DocumentNumber, x.Title, Exception = x.DynaMessage }))
+                                ErrorMessage = JsonSerializer.Serialize(rowsExceptions.Select(x => new { Code = sapPurchaseOrder.DocumentNumber, x.Title, Exception = x.SolmelioMessage }))
                             });
                             await dbContext.SaveChangesAsync();
                             #endregion
@@ -231,7 +231,7 @@ namespace CyroNor.SAP.Requests.PurchaseOrders
                 // saved with the order.
                 var purchaseOrderRows = await PurchaseOrderRows.Helper.GetPurchaseOrderRows(sapPurchaseOrder, dbContext);
 
-                foreach (var row in purchaseOrderRows.Select(x => x.PurchaseOrderRow))
+                foreach (var row in purchaseOrderRows.Select(x => x.purchaseOrderRow))
                 {
                     // Only new rows are attached; existing ones are already tracked through the
                     // shared context.

@@ -33,7 +33,7 @@ namespace CyroNor.SAP.Requests.SalesAgents
                 item.Code = code;
                 item.Description = description;
 
-                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Added)
+                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Detached)
                     dbContext.SalesAgents.Add(item);
 
                 await BaseHelper.SaveChanges(dbContext);

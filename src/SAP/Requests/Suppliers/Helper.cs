@@ -121,7 +121,7 @@ namespace CyroNor.SAP.Requests.Suppliers
                                 Read = true,
                                 Processed = true,
                                 ImportCode = sapSupplier.Code,
-                                ErrorMessage = JsonSerializer.Serialize(rowsExceptions.Select(x => new { Code = sapSupplier.Code, x.Title, Exception = x.DynaMessage }))
+                                ErrorMessage = JsonSerializer.Serialize(rowsExceptions.Select(x => new { Code = sapSupplier.Code, x.Title, Exception = x.SolmelioMessage }))
                             });
                             await dbContext.SaveChangesAsync();
                             #endregion

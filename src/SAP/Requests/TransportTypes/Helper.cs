@@ -33,7 +33,7 @@ namespace CyroNor.SAP.Requests.TransportTypes
                 item.CopiesDescriptions = string.Empty;
                 item.CopiesNumber = 0;
 
-                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Added)
+                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Detached)
                     dbContext.TransportTypes.Add(item);
 
                 await BaseHelper.SaveChanges(dbContext);

@@ -39,7 +39,7 @@ namespace CyroNor.SAP.Requests.Vats
 
                 // A new entity is Detached until added; only a tracked query result is skipped
                 // here.
-                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Added)
+                if (dbContext.Entry(item).State == System.Data.Entity.EntityState.Detached)
                     dbContext.Vats.Add(item);
 
                 await BaseHelper.SaveChanges(dbContext);

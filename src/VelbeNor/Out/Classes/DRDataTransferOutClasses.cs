@@ -603,6 +603,23 @@ namespace CyroNor.VelbeNor.Out.Classes
                 this.productionDataField = value;
             }
         }
+
+        /// <summary>
+        /// Not part of the message: the lowest routing status id a repeated file or event is looked for from. 0, as
+        /// every message reads, looks among all of them.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public int Id { get; set; }
+
+        /// <summary>
+        /// Not part of the message: the date the status is booked on, its TimeStamp.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public System.DateTime TransactionDate {
+            get {
+                return this.timeStampField;
+            }
+        }
     }
 
     /// <summary>

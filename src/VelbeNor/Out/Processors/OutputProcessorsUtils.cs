@@ -78,6 +78,22 @@ namespace CyroNor.VelbeNor.Out.Processors
                 return false;
         }
 
+        public static bool IsSELSAVIA()
+        {
+            if (CompanyCode == "SELSAVIA")
+                return true;
+            else
+                return false;
+        }
+
+        public static bool IsGalbetix()
+        {
+            if (CompanyCode == "GALBETIX")
+                return true;
+            else
+                return false;
+        }
+
         /// <summary>
         /// True when the order row has at least one routing step that is not deleted and runs on a
         /// machine in the corrugator machine group set in the app settings.

@@ -197,7 +197,7 @@ namespace CyroNor.WebOrd.Requests.Orders
 				}
 
 
-				string fluteCode = row["FluteDefinitionCode"];
+				string fluteCode = row["FluteDefinitionCode"].Trim();
 				string outerlinerCode = (row["OuterlinerCode1"] + row["OuterlinerCode2"]).Replace(" ", "");
 				string flute1Code = (row["Flute1Code1"] + row["Flute1Code2"]).Replace(" ", "");
 				string innerliner1Code = (row["Innerliner1Code1"] + row["Innerliner1Code2"]).Replace(" ", "");
@@ -307,7 +307,7 @@ namespace CyroNor.WebOrd.Requests.Orders
 
 
 
-				string measureUnitCode = row["PriceMeasureUnit"];
+				string measureUnitCode = row["PriceMeasureUnit"].Trim();
 
 				result.Notes = (row["Note1"] + row["Note2"] + row["Note3"] + row["Note4"] + row["Note5"]).Trim();
 				if (string.IsNullOrWhiteSpace(result.Notes))

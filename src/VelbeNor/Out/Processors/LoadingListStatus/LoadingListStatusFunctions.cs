@@ -141,8 +141,9 @@ namespace CyroNor.VelbeNor.Out.Processors.LoadingListStatus
                 // Substring throws if partNumber has fewer than 2 characters.
                 partNumber = partNumber.Substring(0, 2);
             }
-            // Convert.ToInt32 throws FormatException on non-numeric text.
-            int rowNumber = Convert.ToInt32(partNumber);
+            // Convert.ToInt32 throws FormatException on non-numeric text. Part numbers count from 1,
+            // row numbers from 0.
+            int rowNumber = Convert.ToInt32(partNumber) - 1;
 
             Delivery delivery = await dbContext.Deliveries.Where(x => x.ProductionOrderRow.Order.DocumentNumber == documentNumber && x.ProductionOrderRow.RowNumber == rowNumber && !x.IsDeleted
                 && !dbContext.TripRows.Any(y => y.DeliveryId == x.Id && !y.IsDeleted))
@@ -216,7 +217,7 @@ namespace CyroNor.VelbeNor.Out.Processors.LoadingListStatus
                     tripRowPallet.IsDeleted = true;
                 }
             }
-            return await dbContext.SaveChangesAsync() == 1;
+            return await dbContext.SaveChangesAsync() > 0;
         }
 
         public static async Task<int> GetDefaultDeliveryModeId(ErpDatabaseContainer dbContext)

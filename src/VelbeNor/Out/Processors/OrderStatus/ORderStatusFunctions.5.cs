@@ -16,6 +16,7 @@ using ERP.Domain.Utilities.DataTransfers;
 using ERP.Domain.Utilities.MathExtensions;
 using MongoDB.Bson;
 using MongoDB.Driver;
+using ProductionOrderRowRoutingStatus = ERP.Database.ProductionOrderRowRoutingStatus;
 
 #pragma warning disable CS0472
 
@@ -78,6 +79,10 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
         public Product Product { get; set; }
         public int? ProductionOrderRowId { get; set; }
         public int? ReservationRowId { get; set; }
+
+        public ValidProduct()
+        {
+        }
 
         public ValidProduct(int depositId, Product product, int? productionOrderRowId = null)
         {

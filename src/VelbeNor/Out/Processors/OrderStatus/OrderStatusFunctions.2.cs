@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
+using ProductionOrderRowRoutingStatus = ERP.Database.ProductionOrderRowRoutingStatus;
 
 namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
 {
@@ -237,6 +238,33 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
             }
 
             return await dbContext.SaveChangesAsync() == -1 ? false : true;
+        }
+
+        #endregion
+
+        #region _createOrderStatusProductTransaction (closure)
+
+        /// <summary>
+        /// The closure booking of a product: a row of quantity 0 marked as closure in the step's output (or input)
+        /// transaction. Null when the product or the machine's deposit is missing.
+        /// </summary>
+        private static async Task<ProductTransaction> _createOrderStatusProductTransaction(ErpDatabaseContainer dbContext, DRDataTransferOutOrderStatus orderStatus, ProductionOrderRowRoutingStatus productionOrderRowRoutingStatus, int productId, bool isProductMachineOutput)
+        {
+            Product product = await dbContext.Products.Include("ProductGroup.Material").Where(x => x.Id == productId).FirstOrDefaultAsync();
+            if (product == null)
+            {
+                return null;
+            }
+
+            ProductTransaction productTransaction = await _getProductTransaction(productionOrderRowRoutingStatus, product, isProductMachineOutput, dbContext);
+            if (productTransaction == null)
+            {
+                return null;
+            }
+
+            ProductTransactionRow productTransactionRow = await _getProductTransactionRow(productTransaction, product, productionOrderRowRoutingStatus, decimal.Zero, orderStatus, dbContext);
+            productTransactionRow.IsClosure = true;
+            return productTransaction;
         }
 
         #endregion

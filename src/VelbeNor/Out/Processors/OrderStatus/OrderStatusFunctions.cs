@@ -9,10 +9,12 @@ using ERP.Database;
 using ERP.Domain.Components;
 using ERP.Domain.Components.Notification;
 using ERP.Domain.DatabaseContextManager;
+using ERP.Domain.Helpers;
 using ERP.Domain.Properties;
 using ERP.Domain.Utilities.MathExtensions;
 using ERP.Domain.Utilities.String;
 using CyroNor.VelbeNor.Out.Classes;
+using ProductionOrderRowRoutingStatus = ERP.Database.ProductionOrderRowRoutingStatus;
 
 namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
 {
@@ -146,8 +148,8 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
                 }
             }
 
-            // Only an affected count of exactly one is treated as success.
-            return await dbContext.SaveChangesAsync() == 1;
+            // Closing no reservation saves nothing, which is success too.
+            return await dbContext.SaveChangesAsync() != -1;
         }
         
         public static async Task<bool> CreateOrderStatusProductTransactions(ErpDatabaseContainer dbContext, DRDataTransferOutOrderStatus orderStatus, int productionOrderRowRoutingStatusId)
@@ -228,7 +230,7 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
             var newProductionOrderRowRoutingStatus = new ProductionOrderRowRoutingStatus
             {
                 FileName1 = fileName,
-                ExternalEvent1 = Convert.ToInt32(orderStatus.ProductionData.EventID),
+                ExternalEvent1 = Convert.ToInt32(orderStatus.ProductionData?.EventID),
                 IsClosure = false,
                 WorkingshiftId = null,
                 ProductionOrderRowId = productionOrderRowId,
@@ -265,8 +267,8 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
                 }
 
                 // The same goes for an event id already stored in either event slot.
-                if (currentProductionOrderRowRoutingStatus.ExternalEvent1 == Convert.ToInt32(orderStatus.ProductionData.EventID) ||
-                    currentProductionOrderRowRoutingStatus.ExternalEvent2 == Convert.ToInt32(orderStatus.ProductionData.EventID))
+                if (currentProductionOrderRowRoutingStatus.ExternalEvent1 == Convert.ToInt32(orderStatus.ProductionData?.EventID) ||
+                    currentProductionOrderRowRoutingStatus.ExternalEvent2 == Convert.ToInt32(orderStatus.ProductionData?.EventID))
                 {
                     orderStatus.AddError($"OrderStatusController: Status {orderStatus.Status} contains same event and must be deleted on CyroNor.");
                     return null;
@@ -297,7 +299,7 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
             // duplicate checks above compare against both slots.
             newProductionOrderRowRoutingStatus.FileName2 = fileName;
             newProductionOrderRowRoutingStatus.ExternalEvent1 = currentProductionOrderRowRoutingStatus?.ExternalEvent1 ?? newProductionOrderRowRoutingStatus.ExternalEvent1;
-            newProductionOrderRowRoutingStatus.ExternalEvent2 = Convert.ToInt32(orderStatus.ProductionData.EventID);
+            newProductionOrderRowRoutingStatus.ExternalEvent2 = Convert.ToInt32(orderStatus.ProductionData?.EventID);
             newProductionOrderRowRoutingStatus.ProductionOrderRowId = productionOrderRowId;
             // Production figures already gathered on the existing row are carried over, so a new
             // status row does not reset them to null.
@@ -340,6 +342,39 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
             // An existing tracked row is returned as it is. Only a fresh row comes back detached,
             // with the values set above.
             return nextProductionOrderRowRoutingStatus ?? newProductionOrderRowRoutingStatus;
+        }
+
+        /// <summary>
+        /// The stock the step takes from before the machine: its input product (the BOM component one step back) on
+        /// the machine's pre-machine deposit, booked to the order row. Null when either is unknown.
+        /// </summary>
+        private static async Task<decimal?> _getFromStockCurrentValue(DRDataTransferOutOrderStatus orderStatus, ErpDatabaseContainer dbContext, ProductionOrderRowRoutingStatus productionOrderRowRoutingStatus)
+        {
+            var sequence = await _parseSequence(orderStatus, productionOrderRowRoutingStatus.ProductionOrderRowId, dbContext);
+            return await _getStepStockCurrentValue(dbContext, productionOrderRowRoutingStatus, sequence - 1, "Advanced.ComboBoxItemsIds.DepositLocationTypes:PreMachine");
+        }
+
+        /// <summary>
+        /// The stock the step puts aside after the machine: its output product on the machine's post-machine deposit,
+        /// booked to the order row. Null when either is unknown.
+        /// </summary>
+        private static async Task<decimal?> _getToStockCurrentValue(DRDataTransferOutOrderStatus orderStatus, ErpDatabaseContainer dbContext, ProductionOrderRowRoutingStatus productionOrderRowRoutingStatus)
+        {
+            var sequence = await _parseSequence(orderStatus, productionOrderRowRoutingStatus.ProductionOrderRowId, dbContext);
+            return await _getStepStockCurrentValue(dbContext, productionOrderRowRoutingStatus, sequence, "Advanced.ComboBoxItemsIds.DepositLocationTypes:PostMachine");
+        }
+
+        private static async Task<decimal?> _getStepStockCurrentValue(ErpDatabaseContainer dbContext, ProductionOrderRowRoutingStatus productionOrderRowRoutingStatus, int sequence, string locationTypeKey)
+        {
+            var locationTypeId = AppSettings.GetValue<int>(locationTypeKey);
+            var depositId = await dbContext.DepositLocations.Where(x => x.MachineId == productionOrderRowRoutingStatus.MachineId && x.LocationTypeId == locationTypeId && !x.IsDeleted).Select(x => x.DepositId).FirstOrDefaultAsync();
+            var productId = await _getBomProductBySequence(productionOrderRowRoutingStatus.Id, sequence, dbContext);
+            if (depositId == 0 || productId == 0)
+            {
+                return null;
+            }
+
+            return await StocksHelpers.GetProductCurrentStockAsync(false, dbContext, productId, null, null, depositId, productionOrderRowId: productionOrderRowRoutingStatus.ProductionOrderRowId);
         }
 
         /// <summary>
@@ -522,6 +557,47 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
                 bandaContext.CyroNorions.Add(cyroNorion);
                 bandaContext.SaveChanges();
             }
+        }
+
+        /// <summary>
+        /// Adds the quantity of an output row to the total of its BOM routing (of its machine when the BOM has no
+        /// routing there) and returns that total.
+        /// </summary>
+        private static int InitializeDictionary(Dictionary<string, int> quantityPerBom, ProductTransactionRow productTransactionRow, BomRouting bomRouting)
+        {
+            var key = bomRouting != null ? "BomRouting:" + bomRouting.Id : "Machine:" + productTransactionRow.MachineId;
+            quantityPerBom.TryGetValue(key, out var quantity);
+            quantityPerBom[key] = quantity + Convert.ToInt32(productTransactionRow.MainQuantity);
+            return quantityPerBom[key];
+        }
+
+        /// <summary>
+        /// Links the production data logs of the row's routing statuses to the row itself, so they count as managed.
+        /// </summary>
+        private static void ManageProductionDataLogs(List<ProductionOrderRowRoutingProdData> productionDataLogs)
+        {
+            foreach (var productionDataLog in productionDataLogs)
+            {
+                productionDataLog.ProductionOrderRowId = productionDataLog.CyroNorion_ProductionOrderRowRoutingStatusId.ProductionOrderRowId;
+            }
+        }
+
+        /// <summary>
+        /// Queues the request that sends the closed row's data to the cubicle, saved at once.
+        /// </summary>
+        private static void GenerateCyroNorionToSendCubicleData(ProductionOrderRow productionOrderRow, ErpDatabaseContainer dbContext)
+        {
+            dbContext.CyroNorions.Add(new CyroNorion()
+            {
+                ApplicantUserId = 1,
+                CyroNorClass = "DYNA#ProductionOrderRowCubicleData",
+                TableRecordId = productionOrderRow.Id,
+                Read = true,
+                Processed = false,
+                ErrorMessage = string.Empty,
+                IsDeleted = false
+            });
+            dbContext.SaveChanges();
         }
 
         private static async Task _setProductTransactionRowIsClosed(ProductionOrderRow productionOrderRow, ErpDatabaseContainer dbContext)

@@ -113,7 +113,7 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
             if (inboundProductTransactionRow != null)
             {
                 pallet.AddToTransformation(inboundProductTransactionRow, dbContext);
-                return await dbContext.SaveChangesAsync() == 1;
+                return await dbContext.SaveChangesAsync() > 0;
             }
 
             return false;
@@ -955,9 +955,8 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
         private static async Task<bool> _addToProductTransactionRow(ProductTransactionRow productTransactionRow, Pallet pallet, ErpDatabaseContainer dbContext, bool isLoad = true)
         {
             pallet.AddToTransformation(productTransactionRow, dbContext, isLoad);
-            // Success means SaveChanges reported exactly one affected entry. A save that touches
-            // more or fewer entries returns false, even though the data is written.
-            return await dbContext.SaveChangesAsync() == 1;
+            // Success means SaveChanges wrote the pallet and its movement.
+            return await dbContext.SaveChangesAsync() > 0;
         }
 
         /// <summary>
@@ -972,7 +971,7 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
         private static async Task<bool> _removeFromProductTransactionRow(ProductTransactionRow productTransactionRow, Pallet pallet, ErpDatabaseContainer dbContext, bool isLoad = true, bool managePallet = true)
         {
             pallet.RemoveFromTransformation(productTransactionRow, dbContext, isLoad, managePallet);
-            return await dbContext.SaveChangesAsync() == 1;
+            return await dbContext.SaveChangesAsync() > 0;
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace CyroNor.WebOrd.Requests.Orders
     /// One incoming purchase order held for review; it is stored in MongoDB, and members marked
     /// BsonIgnore are computed or UI-only and are not persisted.
     /// </summary>
-    public class SolmelioOrdOrder : BaseViewItem
+    public class DynaOrdOrder : BaseViewItem
     {
         private int _orderId;
         [BsonIgnore]
@@ -54,7 +54,7 @@ namespace CyroNor.WebOrd.Requests.Orders
         /// and no customer has been resolved yet.
         /// </summary>
         [BsonIgnore]
-        public bool ShowChangeCustomerButton => WebordManager.IsSolmelio_AI_OrdEnabled && _id != ObjectId.Empty && ((int?)CustomerId).IsNullOrZero();
+        public bool ShowChangeCustomerButton => WebordManager.IsDyna_AI_OrdEnabled && _id != ObjectId.Empty && ((int?)CustomerId).IsNullOrZero();
         [BsonIgnore]
         public string AttachmentPath => System.IO.Path.Combine(@"\\192.168.100.231\validation_orders", MessageId + ".pdf");
         [BsonIgnore]
@@ -76,9 +76,9 @@ namespace CyroNor.WebOrd.Requests.Orders
                 return result;
             }
         }
-        public List<SolmelioOrdOrderRow> Rows { get; set; }
+        public List<DynaOrdOrderRow> Rows { get; set; }
 
-        public SolmelioOrdOrder() { Rows = new List<SolmelioOrdOrderRow>(); }
+        public DynaOrdOrder() { Rows = new List<DynaOrdOrderRow>(); }
 
         /// <summary>
         /// An order is valid only once a nonzero customer is assigned; a CustomerId of zero counts

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace ERP.Database
 {
-    public partial class CustomersDestination
+    public partial class CustomerDestination
     {
         public int Id { get; set; }
         public int? CustomerId { get; set; }

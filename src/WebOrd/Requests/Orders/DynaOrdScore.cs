@@ -9,7 +9,7 @@ namespace CyroNor.WebOrd.Requests.Orders
     /// A single crease on a row: a value and a type. The type can be given as a code or an id, and
     /// each one is derived from the other when first read.
     /// </summary>
-    public class SolmelioOrdScore
+    public class DynaOrdScore
     {
         private int? _typeId;
         private string _scoreType;

@@ -15,7 +15,7 @@ namespace CyroNor.WebOrd.Requests.Orders
     /// One sheet line of an order. Most ids are resolved lazily from ERP codes on first read, each
     /// read opening its own database context, and the result is cached in a non-persisted field.
     /// </summary>
-    public class SolmelioOrdOrderRow : BaseViewItem
+    public class DynaOrdOrderRow : BaseViewItem
     {
         private int _sheetWidth;
         private int _sheetLength;
@@ -86,7 +86,7 @@ namespace CyroNor.WebOrd.Requests.Orders
         public DateTime DeliveryDate { get; set; }
         public decimal Price { get; set; }
         public string PurchaseOrderRequestReference { get; set; }
-        public List<SolmelioOrdScore> Scores { get; set; }
+        public List<DynaOrdScore> Scores { get; set; }
         public string Notes { get; set; }
         /// <summary>
         /// Reads the first score's type, or 0 when there are no scores. Setting it retypes every
@@ -129,14 +129,14 @@ namespace CyroNor.WebOrd.Requests.Orders
         /// </summary>
         private void _parseScoresString(string input)
         {
-            Scores = new List<SolmelioOrdScore>();
+            Scores = new List<DynaOrdScore>();
             var scores = input.Split('-');
             foreach (var score in scores)
             {
                 var match = Regex.Match(score, @"(\d+)([A-Za-z]*)");
                 if (match.Success)
                 {
-                    Scores.Add(new SolmelioOrdScore() { Value = int.Parse(match.Groups[1].Value), ScoreType = match.Groups[2].Value });
+                    Scores.Add(new DynaOrdScore() { Value = int.Parse(match.Groups[1].Value), ScoreType = match.Groups[2].Value });
                 }
             }
         }
@@ -337,9 +337,9 @@ namespace CyroNor.WebOrd.Requests.Orders
             }
         }
 
-        public SolmelioOrdOrderRow()
+        public DynaOrdOrderRow()
         {
-            Scores = new List<SolmelioOrdScore>();
+            Scores = new List<DynaOrdScore>();
         }
 
         /// <summary>

@@ -1,0 +1,3 @@
+// Namespaces the module's files import that hold no types.
+namespace CyroNor.ApiSAP.Objects.ProductTransaction { }
+namespace CyroNor.ApiSAP.Objects.SalesOrder { }

@@ -1,0 +1,2 @@
+// Namespace the Salesforce manager imports; it holds no types.
+namespace CyroNor.Salesforce.Models { }
