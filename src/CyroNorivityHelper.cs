@@ -62,6 +62,7 @@ namespace CyroNor
                 case "ZENRORIX": return ZENRORIX.CyroNorivityHelper.CheckRequest(requestName);
                 case "TALLARIA": return TALLARIA.CyroNorivityHelper.CheckRequest(requestName);
                 case "Esolver": return Esolver.CyroNorivityHelper.CheckRequest(requestName);
+                case "Ellarix": return Ellarix.CyroNorivityHelper.CheckRequest(requestName);
                 default: return false;
             }
         }

@@ -43,6 +43,7 @@ namespace CyroNor
 
         /// <summary>The jobs the start runs, by name.</summary>
         static readonly string[] JobNames = {
+            "Request",
             "PMOne.ImportRolls",
             "Odoo.GetOrders", "XPORT.TripWeight", "ZENRORIX.SendInks", "ZENRORIX.InkStatus", "IF_PRESSA.Write", "IF_PRESSA.GetWritings",
             "IF_PRESSA.GetReadings", "IxdeRa.Write", "IxdeRa.Exists", "IxdeRa.WriteOut", "Rolls.Parse",
@@ -86,12 +87,26 @@ namespace CyroNor
             "SOLNONEX.Customers", "SOLNONEX.Suppliers", "SOLNONEX.ProductTransactions", "Esolver.ProductTransaction",
             "Salesforce.WriteCustomer", "Salesforce.ReadCustomers", "Salesforce.WriteQuote", "Salesforce.WriteOrder", "Salesforce.ReadQuotes",
             "Kodak.ExportCustomers", "Kodak.ExportCustomer", "RalviVex.SendOutbounds", "Lordarix.SendOutbounds", "Melmetec.SendOutbounds", "Melmetec.SendInvoices",
-            "VelbeNor.Process", "PcTopp.Process",
+            "VelbeNor.Process", "PcTopp.Process", "VelbeNor.Input", "VelbeNor.InputText", "PcTopp.CreateFile",
         };
 
         /// <summary>Runs one job: 0 when it succeeded, 1 when it failed, 2 for an unknown job.</summary>
         static int RunJob(string job, string[] args) {
             switch (job) {
+                case "Request": {
+                    // Request <userId> <class> <request> <recordId> [note]
+                    using ErpDatabaseContainer dbContext = new ErpDatabaseContainer(DatabaseContextManager.ConnectionStringsManager.SelectedConnectionString);
+                    int before = dbContext.CyroNorions.Count();
+                    if (args.Length > 4) {
+                        CyroNorivityHelper.Request(dbContext, int.Parse(args[0]), args[1] + "#" + args[2], int.Parse(args[3]), args[4]);
+                    }
+                    else {
+                        CyroNorivityHelper.Request(dbContext, int.Parse(args[0]), args[1], args[2], int.Parse(args[3]));
+                    }
+                    bool queued = dbContext.CyroNorions.Count() > before;
+                    Console.WriteLine(queued ? $"Request queued: {dbContext.CyroNorions.Max(x => x.Id)}" : "Request refused");
+                    return queued ? 0 : 1;
+                }
                 case "PMOne.ImportRolls":
                     if (args[0] == "0") {
                         TestPMOne();
@@ -309,7 +324,7 @@ namespace CyroNor
                     foreach (var order in orders) {
                         Console.WriteLine($"{order.Interface} order {order.CustomerReference} of customer {order.CustomerId} {order.CustomerName}");
                         foreach (var row in order.Rows)
-                            Console.WriteLine(FormattableString.Invariant($"  row {row.CustomerReferenceRow} {row.SheetWidth}x{row.SheetLength} quantity {row.Quantity} price {row.Price} delivery {row.DeliveryDate:yyyy-MM-dd} quality {row.ProductionQualityId} scores {row.ScoresString} notes '{row.Notes}'"));
+                            Console.WriteLine(FormattableString.Invariant($"  row {row.CustomerReferenceRow} {row.SheetWidth}x{row.SheetLength} quantity {row.Quantity} price {row.Price} per unit {row.MeasureUnitId} delivery {row.DeliveryDate:yyyy-MM-dd} quality {row.ProductionQualityId} scores {row.ScoresString} notes '{row.Notes}'"));
                     }
                     return 0;
                 }
@@ -504,6 +519,17 @@ namespace CyroNor
                     return RunStaging(() => SOLNONEX.Requests.ProductTransactions.Helper.SyncPendingTransactions(args.Length > 0 ? int.Parse(args[0]) : null));
                 case "Esolver.ProductTransaction":
                     return RunStaging(() => Esolver.Requests.ProductTransactions.Helper.SyncPendingTransaction(int.Parse(args[0])));
+                case "VelbeNor.Input":
+                    Console.WriteLine(VelbeNorInput(args[0], int.Parse(args[1])));
+                    return 0;
+                case "VelbeNor.InputText":
+                    Console.WriteLine(VelbeNorInputText(args[0], args[1], args.Skip(2).ToArray()));
+                    return 0;
+                case "PcTopp.CreateFile": {
+                    bool created = PcTopp.PcToppManager.CreateFile(args[1].Split(',').Select(int.Parse).ToList(), Enum.Parse<PcTopp.Transfers.OTDATA.OTDATA.OTDATA_Actions>(args[0]));
+                    Console.WriteLine(created ? $"Written: {System.IO.Path.Combine(PcTopp.PcToppManager.OutPath, "Otdata")}" : "Not written");
+                    return created ? 0 : 1;
+                }
                 case "VelbeNor.Process": {
                     var (isDbError, reportPath) = AsyncHelpers.RunSync(() => VelbeNor.Out.Processors.ProcessorsManager.Process(args[0]));
                     Console.WriteLine(reportPath == null ? "Every record applied" : $"Errors report{(isDbError ? " (database errors)" : "")}: {reportPath}");
@@ -688,6 +714,56 @@ namespace CyroNor
                 Console.Error.WriteLine(e.Message);
             }
             return 1;
+        }
+
+        /// <summary>The ERP record each message to the scheduling system is made from.</summary>
+        static readonly System.Collections.Generic.Dictionary<string, Type> VelbeNorInputRecords = new System.Collections.Generic.Dictionary<string, Type> {
+            ["Customer"] = typeof(Customer), ["Article"] = typeof(Product), ["Order"] = typeof(ProductionOrderRow), ["RollStock"] = typeof(Pallet),
+            ["LoadingListShipment"] = typeof(Trip), ["MaterialAvailability"] = typeof(Product), ["LabelPrintRequest"] = typeof(Pallet),
+            ["OrderSheets"] = typeof(ProductionOrderRow), ["RecordProduction"] = typeof(ProductionOrderRowRoutingStatus), ["RecordPallet"] = typeof(Pallet),
+            ["PalletStatusRequest"] = typeof(Pallet), ["MaterialStock"] = typeof(Product), ["PaperDefinition"] = typeof(PaperType),
+            ["ScheduleMachine"] = typeof(ProductionOrderRowRouting)
+        };
+
+        /// <summary>Writes the scheduling system's input file of a message (entity) made, as the input map says, from the
+        /// ERP record of that id; the path written.</summary>
+        static string VelbeNorInput(string entity, int id) {
+            var map = VelbeNor.In.Processors.DRInput.LoadInputMap();
+            object node = typeof(VelbeNor.In.Classes.XML.InputMaps.DRDataTransfer).GetProperty(entity).GetValue(map);
+            // The map holds the one PalletStatusRequest of its list.
+            if (node is Array nodes) node = nodes.GetValue(0);
+            using (var dbContext = new ErpDatabaseContainer(DatabaseContextManager.ConnectionStringsManager.SelectedConnectionString)) {
+                object message = VelbeNor.In.Processors.DRInput.GenerateInputXML(node, dbContext.Set(VelbeNorInputRecords[entity]).Find(id), entity);
+                if (message is VelbeNor.In.Classes.XML.DRDataTransferArticle article) VelbeNor.In.Processors.DRInput.SanitizePersFiledsToArticleXML(article);
+                if (message is VelbeNor.In.Classes.XML.DRDataTransferOrder order) VelbeNor.In.Processors.DRInput.SanitizePersFiledsToOrderXML(order);
+                var data = new VelbeNor.In.Classes.XML.DRDataTransfer();
+                var property = typeof(VelbeNor.In.Classes.XML.DRDataTransfer).GetProperty(entity);
+                if (property.PropertyType.IsArray) {
+                    var messages = Array.CreateInstance(property.PropertyType.GetElementType(), 1);
+                    messages.SetValue(message, 0);
+                    message = messages;
+                }
+
+                property.SetValue(data, message);
+                return VelbeNor.In.Processors.DRInput.WriteXMLInputFile(data, $"{entity}-{id}");
+            }
+        }
+
+        /// <summary>Writes fixed-width records of a kind, one argument each, its values separated by commas (Reservation:
+        /// order,part,arrival date,quantity; Shipping: order,row,transport date and time,quantity,closed); the path written.</summary>
+        static string VelbeNorInputText(string kind, string fileId, string[] records) {
+            var files = records.Select(x => x.Split(',')).Select(f => {
+                if (kind == "Reservation") {
+                    var reservation = new VelbeNor.In.Classes.PlainText.ReservationPlainTextFile();
+                    reservation.SetValues(f[0], f[1], DateTime.Parse(f[2], System.Globalization.CultureInfo.InvariantCulture), int.Parse(f[3]));
+                    return (VelbeNor.In.Classes.PlainText.PlainTextFile)reservation;
+                }
+                if (kind != "Shipping") throw new ArgumentException($"Unknown kind '{kind}': Reservation or Shipping");
+                var shipping = new VelbeNor.In.Classes.PlainText.ShippingPlainTextFile();
+                shipping.SetValues(f[0], int.Parse(f[1]), DateTime.Parse(f[2], System.Globalization.CultureInfo.InvariantCulture), int.Parse(f[3]), bool.Parse(f[4]));
+                return shipping;
+            }).ToList();
+            return files.Count == 1 ? VelbeNor.In.Processors.DRInput.GenerateInputText(fileId, files[0]) : VelbeNor.In.Processors.DRInput.GenerateInputText(fileId, files);
         }
 
         static void TestPMOne() {

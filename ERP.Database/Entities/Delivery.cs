@@ -24,6 +24,7 @@ namespace ERP.Database
         public DateTime ShippingDate { get; set; }
         public decimal? ShippingQuantity { get; set; }
         public virtual DeliveryMode DeliveryMode { get; set; }
+        public virtual Destination Destination { get; set; }
         public virtual ProductionOrderRow ProductionOrderRow { get; set; }
         public virtual SalesOrderRow SalesOrderRow { get; set; }
     }

@@ -3,6 +3,8 @@ using System.Xml;
 
 namespace ERP.Domain.Helpers
 {
+    /// <summary>An XmlWriter over another that writes every element with an end tag: an empty element comes out as
+    /// &lt;X&gt;&lt;/X&gt;, never &lt;X /&gt;.</summary>
     public class XmlWriterEE : XmlWriter
     {
         private readonly XmlWriter _writer;
@@ -22,7 +24,7 @@ namespace ERP.Domain.Helpers
         public override void WriteDocType(string name, string pubid, string sysid, string subset) => _writer.WriteDocType(name, pubid, sysid, subset);
         public override void WriteEndAttribute() => _writer.WriteEndAttribute();
         public override void WriteEndDocument() => _writer.WriteEndDocument();
-        public override void WriteEndElement() => _writer.WriteEndElement();
+        public override void WriteEndElement() => _writer.WriteFullEndElement();
         public override void WriteEntityRef(string name) => _writer.WriteEntityRef(name);
         public override void WriteFullEndElement() => _writer.WriteFullEndElement();
         public override void WriteProcessingInstruction(string name, string text) => _writer.WriteProcessingInstruction(name, text);

@@ -254,9 +254,8 @@ namespace CyroNor.ApiSAP
             {
                 await Requests.BaseHelper.SetStandardSalesCostPerUnit(dbContext, id, isInvoice);
 
-                // True only when exactly one row was written; zero or several changed rows give
-                // false even though they are saved.
-                return (await dbContext.SaveChangesAsync()) == 1;
+                // True when at least one row was written; false when no row got a new cost.
+                return (await dbContext.SaveChangesAsync()) > 0;
             }
         }
 

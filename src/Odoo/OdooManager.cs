@@ -65,7 +65,7 @@ namespace CyroNor.Odoo
                 }
                 catch (Exception ex)
                 {
-                    string message = string.Empty; Console.WriteLine("DEBUG " + ex);
+                    string message = string.Empty;
                     if (ex is OdooExceptions)
                     {
                         // An OdooExceptions carries its messages in Exceptions and not in Message,
@@ -282,9 +282,8 @@ namespace CyroNor.Odoo
             salesOrderRow.ExchangeRateValue = dbContext.ExchangeRates
                 .Where(x => !x.IsDeleted && x.CurrencyId == salesOrderRow.CurrencyId)
                 .OrderByDescending(x => x.Date)
-                .Select(x => x.ExchangeRateValue)
-                .DefaultIfEmpty(1)
-                .FirstOrDefault();
+                .Select(x => (decimal?)x.ExchangeRateValue)
+                .FirstOrDefault() ?? 1;
 
             salesOrderRow.VatId = data.bom.Product.VatId;
             salesOrderRow.MeasureUnitId = data.bom.Product.MainMeasureUnitId;

@@ -2,7 +2,6 @@
 // one file per service. Each service answers under its own path prefix, keeps what it is sent, and answers from it;
 // data that the real service would originate is put in through the service's own input routes.
 using System;
-using System.Threading;
 
 namespace RestStandIn
 {
@@ -17,10 +16,7 @@ namespace RestStandIn
             using (var host = StandIn.Start(port)) {
                 Console.WriteLine($"RestStandIn listening on {host.BaseUrl}");
                 foreach (var service in host.Services) Console.WriteLine($"  {host.BaseUrl}/{service.Prefix}");
-                var stop = new ManualResetEventSlim();
-                Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-                AppDomain.CurrentDomain.ProcessExit += (s, e) => stop.Set();
-                stop.Wait();
+                host.WaitForShutdown();
             }
         }
     }

@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 namespace RestStandIn
@@ -53,6 +54,9 @@ namespace RestStandIn
 
         /// <summary>The running instance of a service, to put data in or read what it received (tests).</summary>
         public T Service<T>() where T : IService => Services.OfType<T>().Single();
+
+        /// <summary>Blocks until the process is told to stop (Ctrl+C, SIGTERM).</summary>
+        public void WaitForShutdown() => _app.WaitForShutdownAsync().GetAwaiter().GetResult();
 
         public void Dispose() {
             _app.StopAsync().GetAwaiter().GetResult();

@@ -34,14 +34,14 @@ namespace CyroNor.Tests
 
             var found = Start.Run("DM7.GetInvoiceId", "01234567890", "0815");
             var sent = Start.Run("DM7.SendInbound", "2", Write("dm7-ent-7.pdf", "receipt"), invoiceId);
-            var updated = Start.Run("DM7.UpdateDocument", sent.Output.Trim(), Write("dm7-ent-7-signed.pdf", "signed receipt"));
+            var updated = Start.Run("DM7.UpdateDocument", sent.Output.Trim(), Write("dm7-ent-7-signed.pdf", "signed receipt"), invoiceId);
 
             Assert.Equal(invoiceId, found.Output.Trim());
             Assert.Equal(sent.Output, updated.Output);
             var inbound = dm7.Documents.Single(x => x.Id == sent.Output.Trim());
             Assert.Equal(("6239e7b9dc4a1a53820f009b", "ENT-7", "2026-12-11", "IT01234567890", "Cartiere Verdi"), (inbound.DocumentTypeId, inbound.Number, inbound.Date, inbound.Vat, inbound.Name));
             Assert.Equal(("dm7-ent-7-signed.pdf", "signed receipt"), (inbound.FileName, System.Text.Encoding.ASCII.GetString(inbound.File)));
-            Assert.Empty(inbound.Relateds);
+            Assert.Equal(new[] { invoiceId }, inbound.Relateds);
             Assert.Equal(1, Start.Run("DM7.GetInvoiceId", "01234567890", "9999").ExitCode);
         }
 

@@ -59,7 +59,7 @@ INSERT INTO Products (Id, Code, Description1, ProductGroupId, MainMeasureUnitId,
     VALUES (1, 'BOX1', 'Scatola', 1, 1, 3, 400, 300, 500);
 INSERT INTO Customers (Id, Code, Name1, CurrencyId, PaymentMethodId) VALUES (1, 'C1', 'Cliente Uno', 1, 7);
 INSERT INTO Destinations (Id, Code, Name1, Address) VALUES (1, 'DST1', 'Cliente Uno Sede', 'Via Roma 1');
-INSERT INTO CustomersDestinations (CustomerId, DestinationId) VALUES (1, 1);
+INSERT INTO CustomerDestinations (CustomerId, DestinationId) VALUES (1, 1);
 INSERT INTO Orders (Id, DocumentNumber, CustomerId, CreatedAt, Date) VALUES (1, 'SO100', 1, '2026-03-01', '2026-03-01'), (2, 'PO200', 1, '2026-03-01', '2026-03-01');
 INSERT INTO SalesOrderRows (Id, OrderId, ProductId, RowNumber, Price, MeasureUnitId, ShippingDate) VALUES (1, 1, 1, 0, 0.5, 3, '2026-03-02');
 INSERT INTO ProductionOrderRows (Id, OrderId, ProductId, RowNumber, ProductionOrderId, ProductionDate) VALUES (1, 2, 1, 0, 2, '2026-03-01');

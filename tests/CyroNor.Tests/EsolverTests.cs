@@ -45,6 +45,8 @@ namespace CyroNor.Tests
             Assert.Equal(new[] { "TES;12", $"RIG;P1;{2.5m}", $"RIG;;{1m}" }, File.ReadAllLines(file));
             Assert.Equal(bytes, File.ReadAllBytes(Path.Combine(backup, Path.GetFileName(file))));
             Assert.False(File.Exists(Path.Combine(Path.GetTempPath(), Path.GetFileName(file))));
+            Directory.Delete(export, true);
+            Directory.Delete(backup, true);
         }
     }
 }

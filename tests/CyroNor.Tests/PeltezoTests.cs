@@ -52,7 +52,7 @@ INSERT INTO ProductTransactionRowPallets (ProductTransactionRowId, PalletId, Qua
         /// a transfer of 200 boxes of production-order row 1 from deposit 1 to 2 (TR-1); a special order of 100 boxes (SP-1).</summary>
         private const string Movements = @"
 INSERT INTO ProductTransactions (Id, TransactionTypeId, DocumentNumber, DocumentDate, DepositId, HolderDepositId) VALUES (5, 3, 'TR-1', '2024-05-27', 1, 2),
-  (6, 1, 'IN-1', '2024-05-27', 2, NULL), (7, 2, 'OUT-1', '2024-05-27', 2, NULL), (8, 2, 'CON-1', '2024-05-27', 2, NULL), (9, 1, 'SCR-1', '2024-05-28', 2, NULL), (10, 2, 'SP-1', '2024-05-27', 1, NULL);
+  (6, 1, 'IN-1', '2024-05-27', 2, NULL), (7, 2, 'OUT-1', '2024-05-27', 2, NULL), (8, 2, 'CON-1', '2024-05-27', 2, NULL), (9, 1, 'SCR-1', '2024-05-28 00:00:00', 2, NULL), (10, 2, 'SP-1', '2024-05-27', 1, NULL);
 INSERT INTO ProductTransactionRows (Id, ProductTransactionId, RowNumber, ProductId, ProductionOrderRowId, DeliveryId, MainMeasureUnitId, MainQuantity, AlternativeQuantity, InvoiceQuantity, InvoiceValuePerUnit, ValuePerUnit) VALUES
   (5, 5, 0, 1, 1, NULL, 2, 200, 200, 200, NULL, NULL), (6, 6, 0, 2, NULL, NULL, 1, 120, 120, 120, 0.8, NULL), (7, 7, 0, 2, NULL, NULL, 1, 30, 30, 30, 0.8, NULL),
   (8, 8, 0, 2, NULL, NULL, 1, 40, -40, 40, NULL, NULL), (9, 8, 1, 2, NULL, NULL, 1, 10, -10, 10, NULL, NULL), (10, 9, 0, 2, NULL, NULL, 1, 15, 15, 15, NULL, 0.5),
@@ -77,7 +77,7 @@ INSERT INTO ProductTransactionRows (Id, ProductTransactionId, RowNumber, Product
 
             var result = Start.Run("Peltezo.CustomerStatus", "1");
 
-            Assert.Equal("blocked", result.Output.Trim());
+            Assert.Equal("blocked", LastLine(result));
             Assert.Equal("100|200|10|0|2", env.Query("SELECT ExpiredAccountingRisk || '|' || AccountingRisk || '|' || ShippedRisk || '|' || AdvanceAccountingRisk || '|' || PaymentMethodId FROM Customers"));
         }
 
@@ -120,7 +120,7 @@ INSERT INTO ProductTransactionRows (Id, ProductTransactionId, RowNumber, Product
 
             var result = Start.Run("Peltezo.ProductValue", "2");
 
-            Assert.Equal("5.75", result.Output.Trim());
+            Assert.Equal("5.75", LastLine(result));
             Assert.Equal((string)env.Received("product")["guid"], env.Guid("Products", 2));
         }
 
@@ -282,7 +282,7 @@ INSERT INTO ProductGroups (Id, Code, Description, MaterialId) VALUES (3, 'TI', '
 INSERT INTO Products (Id, Code, Description1, ProductGroupId, MainMeasureUnitId, AlternativeMeasureUnitId, Dimension1, Dimension2, StandardPriceD) VALUES
   (3, 'SET-1', 'Set', 1, 2, 2, 0, 0, NULL), (4, 'CAJA-A', 'Caja A', 1, 2, 2, 0, 0, NULL), (5, 'CAJA-B', 'Caja B', 1, 2, 2, 0, 0, NULL),
   (6, 'PLI-A', 'Pliego A', 4, 2, 3, 1000, 800, NULL), (7, 'TINTA', 'Tinta azul', 3, 1, 1, 0, 0, 2.5), (8, 'COLA', 'Cola', 5, 1, 1, 0, 0, 3);
-INSERT INTO Machines (Id, Code, MachineGroupId, Speed, SetUpTime) VALUES (1, 'IMP', 20, 3000, 30), (2, 'TRQ', 20, 1500, 0), (3, 'PEGA', 20, 6000, 0), (4, 'PEGB', 20, 3000, 15);
+INSERT INTO Machines (Id, Code, MachineGroupId, Speed, SetUpTime) VALUES (1, 'IMP', 20, 2500, 30), (2, 'TRQ', 20, 1250, 0), (3, 'PEGA', 20, 5000, 0), (4, 'PEGB', 20, 2500, 15);
 INSERT INTO Boms (Id, CreatedAt, CustomerId, ProductId) VALUES (4, '2024-01-01', 1, 4), (5, '2024-01-01', 1, 5);
 INSERT INTO BomDetails (Id, ProductId, ProductionQualityId, ProductionQualityProductId) VALUES (4, 4, 1, 6), (5, 5, 1, 6);
 INSERT INTO BomRoutings (Id, BomId, MachineId, Sequence, NumberIn, NumberOut) VALUES (1, 4, 1, 1, 1, 1), (2, 4, 2, 2, 1, 2), (3, 4, 3, 3, 1, 1), (4, 5, 1, 1, 1, 1), (5, 5, 2, 2, 1, 2), (6, 5, 4, 3, 1, 1);
@@ -307,7 +307,7 @@ INSERT INTO Pallets (Id, ProductId, ProductionOrderRowId, Quantity, InboundProdu
             var order = env.Received("production-order");
             // 500 sets take 250 two-up sheets of the 500 planned: ratio 0.5. Ink 4 kg x 0.5 x 2.5 x 6.96; glue 10 (CAJA-A) and
             // 6 (CAJA-B) kg x 0.5 x 3 x 6.96; minutes: the run at speed plus the setup, the shared machines on the first row only.
-            Assert.Equal(new[] { "PLI-A 200", "PKG-TINTA 34.8", "PKG-ADH 104.4", "PKG-IMP-MOD 35", "PKG-TRQ-MOD 10", "PKG-PEGA-MOD 5", "PKG-ADH 62.64", "PKG-PEGB-MOD 25" },
+            Assert.Equal(new[] { "PLI-A 200", "PKG-TINTA 34.8", "PKG-ADH 104.4", "PKG-IMP-MOD 36", "PKG-TRQ-MOD 12", "PKG-PEGA-MOD 6", "PKG-ADH 62.64", "PKG-PEGB-MOD 27" },
                 order["expenseLines"].AsArray().Where(x => !((string)x["sku"]).EndsWith("-CVI") && !((string)x["sku"]).EndsWith("-DEP")).Select(x => $"{x["sku"]} {Text(x["quantity"])}"));
             Assert.Equal("SET-1 7002.01 500", $"{Sku(env, order["producedLines"][0])} {order["producedLines"][0]["lotName"]} {Text(order["producedLines"][0]["quantity"])}");
             int row = int.Parse(env.Query("SELECT InboundProductTransactionRowId FROM Pallets WHERE Id = 11"));
@@ -326,6 +326,9 @@ INSERT INTO Pallets (Id, ProductId, ProductionOrderRowId, Quantity, InboundProdu
 
         /// <summary>A number without its trailing zeros, or the text.</summary>
         private static string Text(JsonNode node) => node is JsonValue value && value.TryGetValue(out decimal number) ? number.ToString("0.#####", CultureInfo.InvariantCulture) : (string)node;
+
+        /// <summary>What the job printed last (the stand-in prints what it keeps on the same output).</summary>
+        private static string LastLine(Start.Result result) => result.Output.Trim().Split('\n').Last().Trim();
 
         private static string Sku(Env env, JsonNode line) => (string)env.Peltezo.Records("product").FirstOrDefault(x => (string)x["guid"] == (string)line["productGuid"])?["sku"];
 
@@ -359,7 +362,7 @@ INSERT INTO Pallets (Id, ProductId, ProductionOrderRowId, Quantity, InboundProdu
             /// <summary>Selects the copy of the database named as the company.</summary>
             public void Select() {
                 SQLiteConnection.ClearAllPools();
-                string path = Path.Combine(Path.GetDirectoryName(Db.Path), $"{_company}-{Guid.NewGuid():N}.db");
+                string path = Path.Combine(Path.GetDirectoryName(Db.Path), $"{_company}-{System.Guid.NewGuid():N}.db");
                 File.Copy(Db.Path, path);
                 DatabaseContextManager.ConnectionStringsManager.SelectedConnectionString = _connectionString = $"Data Source={path}";
             }

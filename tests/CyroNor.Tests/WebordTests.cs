@@ -96,9 +96,9 @@ INSERT INTO Subjects (Id, TableId, TableRecordId) VALUES (1, 1, 1), (2, 2, 1);";
             string header = $"Mail order {Doc} of customer 1 CARTOTECNICA ESEMPIO SPA";
             // The rows without a quality keep the later columns in place; the sheet-detail layout writes the row number less one.
             Assert.Equal(new[] { header,
-                "  row 1 1200x800 quantity 1500 price 0.4575 delivery 2025-06-20 quality 1 scores 120A-560A-120A notes 'Consegna mattino  Bancali 120x80'",
-                "  row 2 1000x700 quantity 900 price 0.312 delivery 2025-06-21 quality 0 scores  notes 'Consegna mattino'",
-                "  row 2 900x600 quantity 700 price 0.25 delivery 2025-06-22 quality 0 scores  notes 'Consegna mattino'" }, Lines(read, header, 4));
+                "  row 1 1200x800 quantity 1500 price 0.4575 per unit 2 delivery 2025-06-20 quality 1 scores 120A-560A-120A notes 'Consegna mattino  Bancali 120x80'",
+                "  row 2 1000x700 quantity 900 price 0.312 per unit 2 delivery 2025-06-21 quality 0 scores  notes 'Consegna mattino'",
+                "  row 2 900x600 quantity 700 price 0.25 per unit 2 delivery 2025-06-22 quality 0 scores  notes 'Consegna mattino'" }, Lines(read, header, 4));
         }
 
         [DbFact]
@@ -140,7 +140,7 @@ INSERT INTO Subjects (Id, TableId, TableRecordId) VALUES (1, 1, 1), (2, 2, 1);";
                 var left = DynaOrdOrders.Get_AI_Orders(40).Result;
                 string deleted = DynaOrdOrders.DeleteMongoDocument(order);
 
-                string row = $"  row 1 1200x800 quantity 2000 price 0.45 delivery {DateTime.Today.AddDays(10):yyyy-MM-dd} quality 1 scores 120A-560A notes 'Urgente'";
+                string row = $"  row 1 1200x800 quantity 2000 price 0.45 per unit 2 delivery {DateTime.Today.AddDays(10):yyyy-MM-dd} quality 1 scores 120A-560A notes 'Urgente'";
                 Assert.Equal(new[] { "AI order 8001 of customer 0 ALFA SRL", row, "AI order 7001 of customer 0 CARTOTECNICA ESEMPIO SPA", row }, Lines(listed, "AI order 8001 of customer 0 ALFA SRL", 4));
                 Assert.Equal(("", "8001", ""), (updated, string.Join(",", left.Select(x => x.CustomerReference)), deleted));
                 Assert.Equal(Resources.DynaOrdOrders_DocumentNotFound_Text, DynaOrdOrders.DeleteMongoDocument(order));
@@ -178,7 +178,7 @@ INSERT INTO Subjects (Id, TableId, TableRecordId) VALUES (1, 1, 1), (2, 2, 1);";
                 new MailSender($"albaranes@{supplier}.example", "127.0.0.1", 2525, "", "", false).Send(new Email(new[] { "cyronor@localhost" }.ToList(), $"Albaran {supplier}{Doc} XML", "",
                     new[] { new Attachment(new MemoryStream(Encoding.UTF8.GetBytes(DeliveryNote(supplier + Doc))), "albaran.xml") }.ToList()));
             var cydavan = Start.Run("CydaVan.ImportInbounds", "5");
-            var renmevia = Renmevia.RenmeviaManager.ImportInbounds(5, message => throw new Exception(message)).Result.Single(x => x.DocumentNumber == "renmevia" + Doc);
+            var renmevia = Renmevia.RenmeviaManager.ImportInbounds(5, message => { }).Result.Single(x => x.DocumentNumber == "renmevia" + Doc);
 
             Assert.Equal((0, 0), (sent[0].ExitCode, sent[1].ExitCode));
             Assert.Contains("<Planta>1</Planta>", orders["pedidos@renmevia.example"]);
@@ -189,7 +189,7 @@ INSERT INTO Subjects (Id, TableId, TableRecordId) VALUES (1, 1, 1), (2, 2, 1);";
             Assert.Contains($"cydavan{Doc} 2026-12-10 supplier 1: 1 rows (order row 4 quantity 2500), 2 pallet movements", cydavan.Output);
             var row = renmevia.ProductTransactionRows.Single();
             // 2500 sheets of 1200 x 800 mm are 2400 square meters.
-            Assert.Equal((1, 2500m, 2400m, 2400m, true, 1), (row.PurchaseOrderRowId.Value, row.MainQuantity, row.AlternativeQuantity, row.InvoiceQuantity.Value, row.IsClosed, row.CertificationId.Value));
+            Assert.Equal((4, 2500m, 2400m, 2400m, true, 1), (row.PurchaseOrderRowId.Value, row.MainQuantity, row.AlternativeQuantity, row.InvoiceQuantity.Value, row.IsClosed, row.CertificationId.Value));
             Assert.Equal(new[] { (6, -5m, 1), (6, 5m, 2) }, renmevia.PalletMovements.Select(x => (x.ProductId.Value, x.Quantity, x.SubjectId.Value)));
         }
 

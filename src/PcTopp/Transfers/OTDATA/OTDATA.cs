@@ -989,7 +989,7 @@ namespace CyroNor.PcTopp.Transfers.OTDATA
 
             fileName = fileName.MakeValidFileName();
 
-            var filePath = PcToppManager.OutPath + "\\" + fileName;
+            var filePath = Path.Combine(PcToppManager.OutPath, fileName);
 
             // An existing file is appended to. Otherwise a new file is created.
             if (File.Exists(filePath))

@@ -59,7 +59,6 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
             {
                 // If the failure happens before a row exists, the id is still null and the delete
                 // returns at once.
-                System.Console.Error.WriteLine("DEBUGH4 " + e);
                 await _deleteUnusedRow(productTransactionRowId);
                 // Row-level errors gathered while building the body are rethrown as a list; any
                 // other failure becomes one "Error Building Body" entry.
@@ -276,7 +275,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
                             // Expense lines are sized from the quantity of the first produced
                             // line, not from totalQuantity. If building the produced line failed,
                             // producedLines is empty and First() throws.
-                            await _buildExpensedRowLines(productionOrderRow, productionOrderBody.producedLines.First().quantity, productionOrderBody, dbContext, usedRatio, isFirstRow ? null : machineId);
+                            await _buildExpensedRowLines(currentProductionOrderRow, productionOrderBody.producedLines.First().quantity, productionOrderBody, dbContext, usedRatio, isFirstRow ? null : machineId);
                         }
                         catch (PeltezoExceptions exception)
                         {

@@ -35,7 +35,7 @@ namespace CyroNor.VelbeNor.In.Processors
         /// temp path.
         /// </summary>
         private static string WindowsUserTempFolder;
-        private static string VelbeNorInputMapsFolder = AppContext.BaseDirectory + "VelbeNor\\XML\\InputMaps";
+        private static string VelbeNorInputMapsFolder = Path.Combine(AppContext.BaseDirectory, "VelbeNor", "XML", "InputMaps");
 
         #endregion Fields
 
@@ -64,7 +64,7 @@ namespace CyroNor.VelbeNor.In.Processors
         /// </summary>
         public static Classes.XML.InputMaps.DRDataTransfer LoadInputMap()
         {
-            var path = $"{VelbeNorInputMapsFolder}\\DRDataInputMap.xml";
+            var path = Path.Combine(VelbeNorInputMapsFolder, "DRDataInputMap.xml");
 
             //It is loaded from an xml exemple.
             var inputMap = new Classes.XML.InputMaps.DRDataTransfer();
@@ -79,10 +79,11 @@ namespace CyroNor.VelbeNor.In.Processors
         /// <summary>
         /// Adds an allow-Read rule for Everyone (the World SID) so other processes and users can
         /// pick the file up. Inheritance flags only take effect on directories; on a file path they
-        /// have no effect.
+        /// have no effect. Windows ACLs have no meaning elsewhere, where nothing is done.
         /// </summary>
         private static void GrantReadAccess(string fullPath)
         {
+            if (!OperatingSystem.IsWindows()) return;
             log.Info("Grant read access to file '{0}'", fullPath);
             DirectoryInfo dInfo = new DirectoryInfo(fullPath);
             DirectorySecurity dSecurity = dInfo.GetAccessControl();
@@ -110,7 +111,7 @@ namespace CyroNor.VelbeNor.In.Processors
             // repeated writes for the same id get distinct names.
             var fileName = $"{fileId}-{DateTime.Now.ToString("yyyyMMdd_HHmmssffff")}.xml";
             fileName = fileName.MakeValidFileName();
-            var fileFullPath = $"{WindowsUserTempFolder}\\{fileName}";
+            var fileFullPath = Path.Combine(WindowsUserTempFolder, fileName);
 
             log.Info("Generate XML file '{0}'", fileFullPath);
             #region Serialize and Write XML to file
@@ -914,8 +915,8 @@ namespace CyroNor.VelbeNor.In.Processors
         }
         /// <summary>
         /// Writes a single plain-text file. When PcTopp is ready, the file goes to its output
-        /// folder named just by the cleaned fileId. The returned name is always the temp-folder
-        /// timestamped name, even when the file was written elsewhere.
+        /// folder named just by the cleaned fileId, otherwise to the temp folder with a timestamped
+        /// name. Returns the path written.
         /// </summary>
         public static string GenerateInputText(string fileId, PlainTextFile plainTextFile)
         {
@@ -931,20 +932,20 @@ namespace CyroNor.VelbeNor.In.Processors
 
 
             var fileName = $"{fileId}-{DateTime.Now.ToString("yyyyMMdd_HHmmssffff")}.txt";
-            var fileFullPath = $"{WindowsUserTempFolder}\\{fileName}";
+            var fileFullPath = Path.Combine(WindowsUserTempFolder, fileName);
 
             log.Info("Generate text file '{0}'", fileFullPath);
 
             if (PcToppManager.IsReady())
             {
                 fileFullPath = fileId.MakeValidFileName();
-                fileFullPath = PcToppManager.OutPath + "\\" + fileFullPath;
+                fileFullPath = Path.Combine(PcToppManager.OutPath, fileFullPath);
             }
 
             plainTextFile.Write(fileFullPath);
             GrantReadAccess(fileFullPath);
 
-            return fileName;
+            return fileFullPath;
         }
 
         /// <summary>
@@ -964,7 +965,7 @@ namespace CyroNor.VelbeNor.In.Processors
 
 
             var fileName = $"{fileId}-{DateTime.Now.ToString("yyyyMMdd_HHmmssffff")}.txt";
-            var fileFullPath = $"{WindowsUserTempFolder}\\{fileName}";
+            var fileFullPath = Path.Combine(WindowsUserTempFolder, fileName);
 
             log.Info("Generate text file '{0}'", fileFullPath);
 
@@ -972,13 +973,13 @@ namespace CyroNor.VelbeNor.In.Processors
             if (PcToppManager.IsReady())
             {
                 fileFullPath = fileId.MakeValidFileName();
-                fileFullPath = PcToppManager.OutPath + "\\" + fileFullPath;
+                fileFullPath = Path.Combine(PcToppManager.OutPath, fileFullPath);
             }
 
             PlainTextFile.WriteAll(fileFullPath, plainTextFiles);
 
             GrantReadAccess(fileFullPath);
-            return fileName;
+            return fileFullPath;
         }
 
         #endregion Methods
