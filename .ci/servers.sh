@@ -3,7 +3,7 @@
 #   SFTP  OpenSSH           port 22    user cyronor / password cyronor, files under /home/cyronor
 #   FTP   pyftpdlib         port 2121  user cyronor / password cyronor, root /home/cyronor/ftp
 #   SMTP  aiosmtpd          port 2525  no login; every mail lands in the Maildir /home/cyronor/Maildir
-#   IMAP  Dovecot           port 993 (TLS, certificate for localhost added to the system's trust store)
+#   IMAP  Dovecot           port 993 (TLS) and 143 (STARTTLS), certificate for localhost added to the system's trust store
 #                           user cyronor / password cyronor, mailbox = that Maildir
 # Safe to run again: servers already listening are left alone.
 set -e
@@ -47,7 +47,8 @@ if ! listening 2525; then
 fi
 
 # IMAP over TLS with a self-signed certificate for localhost, trusted by the system
-if ! listening 993; then
+if ! listening 993 || ! listening 143; then
+    [ -f $STATE/dovecot.conf ] && doveadm -c $STATE/dovecot.conf stop >/dev/null 2>&1 || true
     if [ ! -f $STATE/imap.crt ]; then
         openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=localhost" \
             -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" -keyout $STATE/imap.key -out $STATE/imap.crt 2>/dev/null
@@ -77,7 +78,7 @@ userdb {
 }
 service imap-login {
   inet_listener imap {
-    port = 0
+    port = 143
   }
   inet_listener imaps {
     port = 993
@@ -89,8 +90,8 @@ CONF
     dovecot -c $STATE/dovecot.conf
 fi
 
-for port in 22 2121 2525 993; do
+for port in 22 2121 2525 993 143; do
     for i in $(seq 1 50); do listening $port && break; sleep 0.1; done
     listening $port || { echo "server on port $port did not start" >&2; exit 1; }
 done
-echo "servers: SFTP 22, FTP 2121, SMTP 2525, IMAP 993 on 127.0.0.1 (user cyronor)"
+echo "servers: SFTP 22, FTP 2121, SMTP 2525, IMAP 993/143 on 127.0.0.1 (user cyronor)"

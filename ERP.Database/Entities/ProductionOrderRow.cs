@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace ERP.Database
 {
@@ -19,7 +20,6 @@ namespace ERP.Database
         public int JobNumber { get; set; }
         public int JobRowNumber { get; set; }
         public int NumberOut { get; set; }
-        public int? OrderId { get; set; }
         public int ProductId { get; set; }
         public DateTime ProductionDate { get; set; }
         public int ProductionOrderId { get; set; }
@@ -34,8 +34,10 @@ namespace ERP.Database
         public bool ShouldSync { get; set; }
         public decimal? StandardCostPerUnit { get; set; }
         public int? SuccessorProductionOrderRowId { get; set; }
+        [ForeignKey("ProductionOrderId")]
         public virtual Order Order { get; set; }
         public virtual Product Product { get; set; }
+        [ForeignKey("ProductionOrderId")]
         public virtual Order ProductionOrder { get; set; }
         public virtual ICollection<ProductionOrderRowRoutingStatus> ProductionOrderRowRoutingStatus { get; set; } = new HashSet<ProductionOrderRowRoutingStatus>();
         public virtual ICollection<ProductionOrderRowRouting> ProductionOrderRowRoutings { get; set; } = new HashSet<ProductionOrderRowRouting>();

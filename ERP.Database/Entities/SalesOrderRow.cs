@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace ERP.Database
 {
@@ -19,7 +20,6 @@ namespace ERP.Database
         public bool IsClosed { get; set; }
         public bool IsDeleted { get; set; }
         public int? MeasureUnitId { get; set; }
-        public int? OrderId { get; set; }
         public DateTime? OriginalDate { get; set; }
         public decimal? OverTolerancePercent { get; set; }
         public int? PaymentMethodId { get; set; }
@@ -39,6 +39,7 @@ namespace ERP.Database
         public decimal? UnderTolerancePercent { get; set; }
         public int? VatId { get; set; }
         public virtual MeasureUnit MeasureUnit { get; set; }
+        [ForeignKey("SalesOrderId")]
         public virtual Order Order { get; set; }
         public virtual PaymentMethod PaymentMethod { get; set; }
         public virtual Product Product { get; set; }

@@ -18,4 +18,4 @@ FROM [InvoiceRows]
 LEFT JOIN [ProductTransactionRows] ON [ProductTransactionRows].[Id] = [InvoiceRows].[ProductTransactionRowId]
 LEFT JOIN [Deliveries] ON [Deliveries].[Id] = [ProductTransactionRows].[DeliveryId]
 LEFT JOIN [SalesOrderRows] ON [SalesOrderRows].[Id] = [Deliveries].[SalesOrderRowId]
-LEFT JOIN [Orders] ON [Orders].[Id] = [SalesOrderRows].[OrderId];
+LEFT JOIN [Orders] ON [Orders].[Id] = [SalesOrderRows].[SalesOrderId];

@@ -42,7 +42,7 @@ namespace CyroNor.Tests
                 "INSERT INTO TransactionTypes (Id, IsFiscalId, IsCreditNote, TreatmentId) VALUES (1, 1, 0, NULL), (2, NULL, 1, 41);" +
                 "INSERT INTO NoteUsages (Id, EntityName, Name) VALUES (1, 'ProductTransaction', 'General'); INSERT INTO Drivers (Id, Name1, DrivingLicense) VALUES (1, 'Juan Pérez', 'LIC-77');" +
                 "INSERT INTO Orders (Id, CustomerId, CustomerReference, Date, CreatedAt) VALUES (1, 1, 'OC-5521', '2024-02-01', '2024-02-01');" +
-                "INSERT INTO SalesOrderRows (Id, OrderId, ProductId, EstimateId, ShippingDate) VALUES (1, 1, 1, 1, '2024-03-01'); INSERT INTO Deliveries (Id, SalesOrderRowId, ShippingDate) VALUES (1, 1, '2024-03-01');" +
+                "INSERT INTO SalesOrderRows (Id, SalesOrderId, ProductId, EstimateId, ShippingDate) VALUES (1, 1, 1, 1, '2024-03-01'); INSERT INTO Deliveries (Id, SalesOrderRowId, ShippingDate) VALUES (1, 1, '2024-03-01');" +
                 "INSERT INTO ProductTransactions (Id, CustomerId, DepositId, TransactionTypeId, DocumentDate, DocumentNumber, LinkedProductTransactionId, DriverId, LicensePlate) VALUES " +
                 "(1, 1, 1, 1, '2024-03-05 00:00:00', 'DDT-1', 2, 1, 'HAB-1234'), (2, 1, 1, 1, '2024-03-04 00:00:00', 'DDT-0', NULL, NULL, NULL);" +
                 "INSERT INTO ProductTransactionRows (Id, ProductTransactionId, RowNumber, ProductId, MainQuantity, ValuePerUnit, VatId, DeliveryId) VALUES " +

@@ -61,8 +61,8 @@ INSERT INTO Customers (Id, Code, Name1, CurrencyId, PaymentMethodId) VALUES (1, 
 INSERT INTO Destinations (Id, Code, Name1, Address) VALUES (1, 'DST1', 'Cliente Uno Sede', 'Via Roma 1');
 INSERT INTO CustomerDestinations (CustomerId, DestinationId) VALUES (1, 1);
 INSERT INTO Orders (Id, DocumentNumber, CustomerId, CreatedAt, Date) VALUES (1, 'SO100', 1, '2026-03-01', '2026-03-01'), (2, 'PO200', 1, '2026-03-01', '2026-03-01');
-INSERT INTO SalesOrderRows (Id, OrderId, ProductId, RowNumber, Price, MeasureUnitId, ShippingDate) VALUES (1, 1, 1, 0, 0.5, 3, '2026-03-02');
-INSERT INTO ProductionOrderRows (Id, OrderId, ProductId, RowNumber, ProductionOrderId, ProductionDate) VALUES (1, 2, 1, 0, 2, '2026-03-01');
+INSERT INTO SalesOrderRows (Id, SalesOrderId, ProductId, RowNumber, Price, MeasureUnitId, ShippingDate) VALUES (1, 1, 1, 0, 0.5, 3, '2026-03-02');
+INSERT INTO ProductionOrderRows (Id, ProductId, RowNumber, ProductionOrderId, ProductionDate) VALUES (1, 1, 0, 2, '2026-03-01');
 INSERT INTO Deliveries (Id, SalesOrderRowId, ShippingDate) VALUES (1, 1, '2026-03-02');
 INSERT INTO Deposits (Id, Code, Description) VALUES (1, 'MAG1', 'Magazzino esterno'), (2, 'SEDE', 'Sede');
 INSERT INTO Tables (Id, Name) VALUES (1, 'Deposits');

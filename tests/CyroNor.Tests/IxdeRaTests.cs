@@ -17,7 +17,7 @@ namespace CyroNor.Tests
             db.Setting("CyroNor.IxdeRa.DBConnectionString", "Provider=SQLOLEDB;Data Source=ixdera");
             db.Sql(@"INSERT INTO Customers (Id, Code) VALUES (1, 'C001'); INSERT INTO Products (Id, Code, Description1) VALUES (201, 'BOX-A', 'Box A'), (501, 'INK-RED', 'Red ink');
 INSERT INTO Orders (Id, DocumentNumber, Date, CreatedAt, CustomerId) VALUES (1, 'OV42', '2025-04-01 09:30:00', '2025-04-01', 1);
-INSERT INTO SalesOrderRows (Id, OrderId, RowNumber, ProductId, Quantity, ShippingDate) VALUES (1, 1, 4, 201, 2000, '2025-04-20');
+INSERT INTO SalesOrderRows (Id, SalesOrderId, RowNumber, ProductId, Quantity, ShippingDate) VALUES (1, 1, 4, 201, 2000, '2025-04-20');
 INSERT INTO PurchaseOrders (Id, DocumentNumber, DocumentDate) VALUES (7, 'PO7', '2025-03-01'); INSERT INTO PurchaseOrderRows (Id, PurchaseOrderId, RowNumber, DeliveryDate) VALUES (3, 7, 3, '2025-03-20');
 INSERT INTO ProductTransactions (Id, DocumentDate) VALUES (9, '2025-03-21 10:30:00');
 INSERT INTO ProductTransactionRows (Id, ProductTransactionId, ProductId, MainQuantity, SupplierLot, ValuePerUnit, PurchaseOrderRowId, ExpirationDate) VALUES

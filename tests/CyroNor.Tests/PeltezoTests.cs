@@ -27,9 +27,9 @@ INSERT INTO Products (Id, Code, Description1, ProductGroupId, MainMeasureUnitId,
 INSERT INTO Deposits (Id, Description, ExternalCode) VALUES (1, 'La Paz', 'LPZ'), (2, 'El Alto', 'EA');
 INSERT INTO TransactionTypes (Id, Code, InventoryEffectType) VALUES (1, 'ENT', 1), (2, 'SAL', 2), (3, 'TRF', 0);
 INSERT INTO Orders (Id, CreatedAt, Date, CustomerId, DocumentNumber, IsLocked) VALUES (1, '2024-05-01', '2024-05-01', 1, '5001', 1), (2, '2024-05-02', '2024-05-02', 1, '7001', 0);
-INSERT INTO SalesOrderRows (Id, OrderId, RowNumber, ProductId, ShippingDate) VALUES (1, 1, 0, 1, '2024-05-25');
+INSERT INTO SalesOrderRows (Id, SalesOrderId, RowNumber, ProductId, ShippingDate) VALUES (1, 1, 0, 1, '2024-05-25');
 INSERT INTO Deliveries (Id, SalesOrderRowId, ShippingDate) VALUES (1, 1, '2024-05-25');
-INSERT INTO ProductionOrderRows (Id, OrderId, ProductionOrderId, RowNumber, ProductId, ProductionDate, Quantity) VALUES (1, 2, 2, 0, 1, '2024-05-10', 1000), (2, 2, 2, 1, 1, '2024-05-10', 1000);";
+INSERT INTO ProductionOrderRows (Id, ProductionOrderId, RowNumber, ProductId, ProductionDate, Quantity) VALUES (1, 2, 0, 1, '2024-05-10', 1000), (2, 2, 1, 1, '2024-05-10', 1000);";
 
         /// <summary>A purchase order of 5000 kg of KRAFT from the supplier.</summary>
         private const string PurchaseOrder = @"
@@ -290,8 +290,8 @@ INSERT INTO BomComponents (BomId, BomRoutingId, ProductId) VALUES (4, 1, 4), (4,
 INSERT INTO MultiBoms (Id, ProductId) VALUES (1, 3);
 INSERT INTO MultiBomComponents (MultiBomId, BomId, Ratio) VALUES (1, 4, 1), (1, 5, 1);
 INSERT INTO Orders (Id, CreatedAt, Date, CustomerId, DocumentNumber, MultiBomId) VALUES (3, '2024-05-02', '2024-05-02', 1, '7002', 1);
-INSERT INTO ProductionOrderRows (Id, OrderId, ProductionOrderId, RowNumber, ProductId, ProductionDate, Quantity, JobNumber) VALUES
-  (3, 3, 3, 0, 3, '2024-05-10', 1000, 0), (4, 3, 3, 1, 4, '2024-05-10', 1000, 1), (5, 3, 3, 2, 5, '2024-05-10', 1000, 1);
+INSERT INTO ProductionOrderRows (Id, ProductionOrderId, RowNumber, ProductId, ProductionDate, Quantity, JobNumber) VALUES
+  (3, 3, 0, 3, '2024-05-10', 1000, 0), (4, 3, 1, 4, '2024-05-10', 1000, 1), (5, 3, 2, 5, '2024-05-10', 1000, 1);
 INSERT INTO Requirements (ProductionOrderRowId, ProductId, MainQuantity) VALUES (4, 7, 4), (4, 8, 10), (5, 8, 6);
 INSERT INTO ProductTransactions (Id, TransactionTypeId, DocumentNumber, DocumentDate, DepositId, MachineId) VALUES (20, 4, '1', '2024-05-10', 1, 4);
 INSERT INTO ProductTransactionRows (Id, ProductTransactionId, ProductId, ProductionOrderRowId, MainMeasureUnitId, MainQuantity, IsSuspended) VALUES (20, 20, 3, 3, 2, 500, 1);

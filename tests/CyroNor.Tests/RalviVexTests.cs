@@ -25,7 +25,7 @@ INSERT INTO Products (Code, Description1, ProductGroupId, MainMeasureUnitId) VAL
 INSERT INTO Customers (Code, Name1, ConaiCeiling) VALUES ('C01', 'Acme', 50), ('C02', 'Other', NULL);
 INSERT INTO ProductCustomerReferences (ProductId, CustomerId, Reference) VALUES (1, 1, 'ACME-BOX');
 INSERT INTO Orders (CreatedAt, CustomerId, DocumentNumber, Date) VALUES ('2026-03-01 00:00:00', 1, 'OV12', '2026-03-01 00:00:00');
-INSERT INTO SalesOrderRows (OrderId, ProductId, RowNumber, ShippingDate, CustomerReference, CustomerReferenceDate, CustomerReferenceRow)
+INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, CustomerReference, CustomerReferenceDate, CustomerReferenceRow)
     VALUES (1, 1, 4, '2026-03-05 00:00:00', 'PO-77', '2026-02-20 00:00:00', 7);
 INSERT INTO Deliveries (SalesOrderRowId, ShippingDate) VALUES (1, '2026-03-06 00:00:00');
 INSERT INTO ProductTransactions (TransactionTypeId, CustomerId, StateId, DocumentNumber, DocumentDate, InvoiceNumber, InvoiceDate) VALUES

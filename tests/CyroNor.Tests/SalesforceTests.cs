@@ -31,7 +31,7 @@ INSERT INTO Products (Code, Description1, ProductCategoryId, MainMeasureUnitId) 
 INSERT INTO Quotes (CustomerId, CustomerReference, Date, Discount1, DocumentNumber, PaymentMethodId) VALUES (1, 'REF-A', '2026-03-02 00:00:00', 10, 'Q26/5', 1);
 INSERT INTO QuoteRows (QuoteId, ProductId, Price, Quantity, Discount1) VALUES (1, 1, 0.5, 1000, 5), (1, 1, 0.4, 2000, 0);
 INSERT INTO Orders (CreatedAt, CustomerId, DocumentNumber, Date) VALUES ('2026-03-03 00:00:00', 1, 'OV9', '2026-03-03 00:00:00');
-INSERT INTO SalesOrderRows (OrderId, ProductId, RowNumber, ShippingDate, Price, Quantity, QuoteRowId, PaymentMethodId, RowDiscount1)
+INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Price, Quantity, QuoteRowId, PaymentMethodId, RowDiscount1)
     VALUES (1, 1, 0, '2026-03-10 00:00:00', 0.5, 1000, 1, 1, 0), (1, 1, 1, '2026-03-10 00:00:00', 0.4, 500, NULL, 1, 10);";
 
         private const string Header = "SALESFORCEID,NOMBRE,TELEFONO,CODIGO,NIT,TIPO,BILLING,SHIPPING,DIAS,INDUSTRY,COMERCIAL,COBRADOR,PORTE,MEDIO,TERMINO,MONEDA,OWNER,CIUDAD,DESTINO";

@@ -29,7 +29,7 @@ INSERT INTO Materials (Id, ProductTypeId) VALUES (1, 10), (2, 11);
 INSERT INTO ProductGroups (Id, Code, MaterialId, DecimalsNumber, IsUdcHandled) VALUES (1, 'BOX', 1, 0, 0), (2, 'ROLL', 2, 1, 1);
 INSERT INTO Products (Id, Code, ProductGroupId, MainMeasureUnitId, Dimension1, Grammage) VALUES (1, 'BOX-1', 1, 1, NULL, NULL), (2, 'ROLL-1', 2, 2, 1000, 150);
 INSERT INTO Orders (Id, DocumentNumber, CustomerId, CreatedAt, Date) VALUES (1, '1001', 1, '2024-03-01', '2024-03-01');
-INSERT INTO ProductionOrderRows (Id, OrderId, ProductionOrderId, RowNumber, ProductId, Quantity, JobNumber, ProductionDate) VALUES (1, 1, 1, 0, 1, 1000, 1, '2024-03-01');
+INSERT INTO ProductionOrderRows (Id, ProductionOrderId, RowNumber, ProductId, Quantity, JobNumber, ProductionDate) VALUES (1, 1, 0, 1, 1000, 1, '2024-03-01');
 INSERT INTO Machines (Id, Code, MachineGroupId) VALUES (1, 'MC1', 52), (2, 'COR', 50);
 INSERT INTO ProductionOrderRowRoutings (Id, ProductionOrderRowId, MachineId, Sequence, RoutingSequence, NumberIn, NumberOut) VALUES (1, 1, 1, 1, 1, 1, 1);
 INSERT INTO Boms (Id, ProductId, Code, CreatedAt) VALUES (1, 1, 'BOX-1', '2024-01-01');

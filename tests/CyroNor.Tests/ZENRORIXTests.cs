@@ -20,7 +20,7 @@ INSERT INTO BomRoutings (Id, BomId, MachineId, Sequence) VALUES (1, 1, 1, 1), (2
 INSERT INTO BomComponents (BomId, BomRoutingId) VALUES (1, 1), (1, 2), (2, 3);
 INSERT INTO BomRoutingMaterials (BomRoutingId, ProductId) VALUES (1, 501), (2, 502), (3, 502);
 INSERT INTO Orders (Id, DocumentNumber, Date, CreatedAt) VALUES (1, 'OV42', '2025-04-01', '2025-04-01'), (2, 'OV43', '2025-04-01', '2025-04-01');
-INSERT INTO ProductionOrderRows (Id, OrderId, ProductionOrderId, ProductId, ProductionDate) VALUES (1, 1, 1, 201, '2025-04-10'), (2, 2, 2, 202, '2025-04-10');
+INSERT INTO ProductionOrderRows (Id, ProductionOrderId, ProductId, ProductionDate) VALUES (1, 1, 201, '2025-04-10'), (2, 2, 202, '2025-04-10');
 INSERT INTO ReservationRows (ProductionOrderRowId, ProductId, MainQuantity) VALUES (1, 501, 2.5), (1, 501, 1.25), (1, 502, 4), (2, 502, 1);
 INSERT INTO ProductionOrderRowRoutingStatus (Id, ProductionOrderRowId, MachineId, FatherProductionOrderRowRoutingStatusId, StartTime, EndTime, TimeStamp) VALUES
     (1, 1, 1, NULL, '2025-04-10', '2025-04-10', '2025-04-10'), (2, 1, 1, 1, '2025-04-10', '2025-04-10', '2025-04-10');");
