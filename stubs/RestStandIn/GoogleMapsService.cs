@@ -4,7 +4,6 @@
 // receives is kept (Queries).
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -15,7 +14,7 @@ namespace RestStandIn
 {
     public sealed class GoogleMapsService : IService
     {
-        private readonly List<JsonObject> _places = new List<JsonObject>();
+        private readonly JsonEntries _places = new JsonEntries();
 
         /// <summary>The (address, key) of every geocoding request received.</summary>
         public List<(string Address, string Key)> Queries { get; } = new List<(string Address, string Key)>();
@@ -24,9 +23,9 @@ namespace RestStandIn
 
         public void Map(IEndpointRouteBuilder routes) {
             routes.MapGet("/maps/api/geocode/json", (string address, string key) => {
-                lock (_places) {
+                lock (Queries) {
                     Queries.Add((address, key));
-                    var results = _places
+                    var results = _places.ToList()
                         .Where(x => string.Equals(((string)x["address"])?.Trim(), address?.Trim(), StringComparison.OrdinalIgnoreCase))
                         .Select(x => new JsonObject {
                             ["formatted_address"] = (string)x["formatted_address"] ?? (string)x["address"],
@@ -37,17 +36,10 @@ namespace RestStandIn
                     return Results.Text(answer.ToJsonString(), "application/json");
                 }
             });
-            routes.MapPost("/_input/places", async (HttpRequest request) => {
-                Put(await new StreamReader(request.Body).ReadToEndAsync());
-                return Results.NoContent();
-            });
+            _places.MapInput(routes, "/_input/places");
         }
 
         /// <summary>Keeps a place ({"address", "lat", "lng"}) or an array of them.</summary>
-        public void Put(string json) {
-            var node = JsonNode.Parse(json);
-            var places = node is JsonArray array ? array.Select(x => x.AsObject()).ToList() : new List<JsonObject> { node.AsObject() };
-            lock (_places) _places.AddRange(places.Select(x => x.DeepClone().AsObject()));
-        }
+        public void Put(string json) => _places.Put(json);
     }
 }
