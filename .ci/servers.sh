@@ -9,7 +9,7 @@
 set -e
 export DEBIAN_FRONTEND=noninteractive
 need=""
-for p in openssh-server python3-pyftpdlib python3-aiosmtpd dovecot-imapd openssl ca-certificates xdg-utils procps; do
+for p in openssh-server python3-pyftpdlib python3-aiosmtpd dovecot-imapd openssl ca-certificates xdg-utils iproute2; do
     dpkg -s "$p" >/dev/null 2>&1 || need="$need $p"
 done
 if [ -n "$need" ]; then
