@@ -39,6 +39,12 @@ namespace CyroNor
                 Console.Error.WriteLine(e.Message);
                 Environment.ExitCode = 1;
             }
+            catch (Exception e) {
+                // What a job throws and nothing in it catches: its message with its causes, and exit code 1.
+                for (var cause = e; cause != null; cause = cause.InnerException)
+                    Console.Error.WriteLine(cause.Message);
+                Environment.ExitCode = 1;
+            }
         }
 
         /// <summary>The jobs the start runs, by name.</summary>
@@ -112,7 +118,7 @@ namespace CyroNor
                         TestPMOne();
                     }
                     else {
-                        AsyncHelpers.RunSync(() => PMOneManager.ImportRolls(int.Parse(args[0])));
+                        return AsyncHelpers.RunSync(() => PMOneManager.ImportRolls(int.Parse(args[0]))) ? 0 : 1;
                     }
                     return 0;
                 case "Odoo.GetOrders":
@@ -306,8 +312,7 @@ namespace CyroNor
                         return 1;
                     }
                 case "Webord.SendPurchaseOrder":
-                    WebOrd.WebordManager.SendPurchaseOrder(int.Parse(args[0]), args[1]);
-                    return 0;
+                    return WebOrd.WebordManager.SendPurchaseOrder(int.Parse(args[0]), args[1]) ? 0 : 1;
                 case "Webord.SendDdt": {
                     bool sent = OutboundProductTransaction.DynaDdtOutput.SendEmail(int.Parse(args[0]), new[] { args[1] }.ToList());
                     Console.WriteLine(sent ? "Delivery note sent" : "Delivery note not sent");

@@ -69,7 +69,7 @@ namespace CyroNor.WebOrd
 
         //  METHODS..........................................................
 
-        public static void SendPurchaseOrder(int purchaseOrderId, string recipient)
+        public static bool SendPurchaseOrder(int purchaseOrderId, string recipient)
         {
             // An id of 0 sends nothing.
             if (!((int?)purchaseOrderId).IsNullOrZero())
@@ -77,8 +77,11 @@ namespace CyroNor.WebOrd
                 List<string> recipients = new List<string>();
                 recipients.Add(recipient);
                 Console.WriteLine(recipient);
-                Console.WriteLine(DynaOrdOutput.SendEmail(purchaseOrderId, recipients, null));
+                bool sent = DynaOrdOutput.SendEmail(purchaseOrderId, recipients, null);
+                Console.WriteLine(sent);
+                return sent;
             }
+            return false;
         }
 
         public static async Task ImportInbound()

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using CyroNor.Peltezo.Requests;
 using Xunit;
 
@@ -69,8 +68,8 @@ INSERT INTO EstimateStructureDetails (Id, TypeId, CostId) VALUES (1, 186, NULL),
         [DbFact]
         public void MissingMultiBomStopsTheStartWithEntityFrameworksError() {
             using var db = new TestDatabase();
-            var error = Assert.Throws<TargetInvocationException>(() => Start.Run());
-            Assert.Equal("Sequence contains no elements", error.InnerException.Message);
+            var result = Start.Run();
+            Assert.Equal((1, "Sequence contains no elements"), (result.ExitCode, result.Error.Trim()));
         }
 
         [DbFact]

@@ -12,5 +12,14 @@ namespace CyroNor.Tests
             Assert.Contains("Unknown job 'NoSuchJob'", result.Error);
             Assert.Contains("PMOne.ImportRolls", result.Error);
         }
+
+        [Fact]
+        public void JobThatThrowsEndsWithItsMessageAndExitCodeOne() {
+            // SAP.WriteProduct without its product id: nothing in the job catches the error.
+            var result = Start.Run("SAP.WriteProduct");
+
+            Assert.Equal(1, result.ExitCode);
+            Assert.Equal("Index was outside the bounds of the array.", result.Error.Trim());
+        }
     }
 }
