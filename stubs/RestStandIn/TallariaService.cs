@@ -1,16 +1,22 @@
 // Stand-in for TALLARIA's document signing and mailing service, which the TALLARIA connector calls: POST /login keeps
 // the login it is sent and answers an access token; with a live token, POST /documentos/firmar keeps the document
-// (the PDF decoded from pdfBase64, the recipient, the subject, the message and the tax ids) and answers its outcome.
-// A request without a live token gets 401. Tokens end as the real service's do when ExpireTokens is called (tests)
-// or POST /_input/expire-tokens.
+// (the PDF decoded from pdfBase64, the recipient, the subject, the message and the tax ids), mails the PDF as an
+// attachment named nombreArchivo to correoDestinatario (subject asuntoCorreo, HTML body mensajeHtml) and answers
+// correoEnviado from that send (false, with its message, when it fails). The digital signature is not rebuilt: the
+// PDF goes out as received. The SMTP server is the configuration's Tallaria:Smtp (host:port, e.g. the environment
+// variable Tallaria__Smtp), by default 127.0.0.1:2525. A request without a live token gets 401. Tokens end as the
+// real service's do when ExpireTokens is called (tests) or POST /_input/expire-tokens.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net.Mail;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace RestStandIn
 {
@@ -33,6 +39,7 @@ namespace RestStandIn
         public string Prefix => "tallaria";
 
         public void Map(IEndpointRouteBuilder routes) {
+            string smtp = routes.ServiceProvider.GetRequiredService<IConfiguration>()["Tallaria:Smtp"] ?? "127.0.0.1:2525";
             routes.MapPost("/login", async (HttpRequest request) => {
                 var body = await ReadJson(request);
                 string token = Guid.NewGuid().ToString("N");
@@ -56,8 +63,9 @@ namespace RestStandIn
                 }
                 body.Remove("pdfBase64");
                 lock (this) Documents.Add(new Document { Request = body, Pdf = pdf });
+                string mailError = await Mail(smtp, body, pdf);
                 return Results.Json(new {
-                    exito = true, mensaje = "", codigo = "", correoEnviado = !string.IsNullOrWhiteSpace((string)body["correoDestinatario"]),
+                    exito = true, mensaje = mailError ?? "", codigo = "", correoEnviado = mailError == null,
                     fechaFirma = DateTime.Now.ToString("s"), nombreArchivo = (string)body["nombreArchivo"]
                 });
             });
@@ -70,6 +78,25 @@ namespace RestStandIn
         /// <summary>Ends every token given out so far.</summary>
         public void ExpireTokens() {
             lock (this) _tokens.Clear();
+        }
+
+        /// <summary>Mails the PDF through the SMTP server (host:port); null when it was sent, else the error.</summary>
+        private static async Task<string> Mail(string smtp, JsonObject body, byte[] pdf) {
+            try {
+                string[] address = smtp.Split(':');
+                using (var client = new SmtpClient(address[0], address.Length > 1 ? int.Parse(address[1]) : 25))
+                using (var message = new MailMessage("firma@tallaria.test", (string)body["correoDestinatario"])) {
+                    message.Subject = (string)body["asuntoCorreo"];
+                    message.Body = (string)body["mensajeHtml"];
+                    message.IsBodyHtml = true;
+                    message.Attachments.Add(new Attachment(new MemoryStream(pdf), (string)body["nombreArchivo"], "application/pdf"));
+                    await client.SendMailAsync(message);
+                }
+                return null;
+            }
+            catch (Exception e) {
+                return e.InnerException == null ? e.Message : $"{e.Message} {e.InnerException.Message}";
+            }
         }
 
         private static async Task<JsonObject> ReadJson(HttpRequest request) =>

@@ -1,5 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
+using MailKit;
+using MailKit.Net.Imap;
+using MailKit.Search;
 using RestStandIn;
 using Xunit;
 
@@ -7,11 +11,11 @@ namespace CyroNor.Tests
 {
     public class TallariaTests
     {
-        private static TestDatabase Database(StandIn standIn, string pdf) {
+        private static TestDatabase Database(StandIn standIn, string pdf, string subject = "Certificado") {
             var db = new TestDatabase();
             foreach (var (name, value) in new[] {
                 ("IsConnected", "1"), ("BaseURL", standIn.BaseUrl + "/tallaria"), ("Username", "firma"), ("Password", "clave"),
-                ("DocumentType", "CERTIFICADO"), ("MailSubject", "Certificado"), ("MailMessage", "<p>Adjunto</p>"), ("CompanyFiscalCode", "80099999-1") })
+                ("DocumentType", "CERTIFICADO"), ("MailSubject", subject), ("MailMessage", "<p>Adjunto</p>"), ("CompanyFiscalCode", "80099999-1") })
                 db.Setting("CyroNor.TALLARIA." + name, value);
             db.Setting("Advanced.ComboBoxItemsIds.AddressBookCustomerAddressTypes:Other", "31");
             db.Setting("Advanced.ComboBoxItemsIds.AddressBookDocumentTypes:Email", "41");
@@ -24,8 +28,9 @@ namespace CyroNor.Tests
 
         [DbFact]
         public void SendQualityDocumentMailsTheSignedPdfToTheAddressBookEmail() {
+            string subject = $"Certificado {Guid.NewGuid():N}";
             using var standIn = StandIn.Start(0);
-            using var db = Database(standIn, Path.Combine(Path.GetTempPath(), "tallaria-cert-1.pdf"));
+            using var db = Database(standIn, Path.Combine(Path.GetTempPath(), "tallaria-cert-1.pdf"), subject);
             db.Sql("INSERT INTO AddressBooks (Id, CustomerId) VALUES (1, 1);" +
                 "INSERT INTO AddressBookDetails (AddressBookId, AddressTypeId, DocumentTypeId, Value) VALUES (1, 31, 41, 'qualita@rossi.example'), (1, 32, 41, 'altro@rossi.example')");
 
@@ -33,8 +38,19 @@ namespace CyroNor.Tests
 
             var document = Assert.Single(standIn.Service<TallariaService>().Documents);
             Assert.Equal("%PDF-1.4 certificate", System.Text.Encoding.ASCII.GetString(document.Pdf));
-            Assert.Equal(new[] { "tallaria-cert-1.pdf", "qualita@rossi.example", "80012345-6", "80099999-1", "Certificado", "CERTIFICADO" },
+            Assert.Equal(new[] { "tallaria-cert-1.pdf", "qualita@rossi.example", "80012345-6", "80099999-1", subject, "CERTIFICADO" },
                 new[] { "nombreArchivo", "correoDestinatario", "rucCliente", "rucEmpresa", "asuntoCorreo", "tipoDocumento" }.Select(x => (string)document.Request[x]));
+            // The service mails the PDF it was sent, through the SMTP server, into the mailbox.
+            using var imap = new ImapClient();
+            imap.Connect("localhost", 993, true);
+            imap.Authenticate("cyronor", "cyronor");
+            imap.Inbox.Open(FolderAccess.ReadOnly);
+            var mail = imap.Inbox.GetMessage(Assert.Single(imap.Inbox.Search(SearchQuery.SubjectContains(subject))));
+            Assert.Equal("qualita@rossi.example", Assert.Single(mail.To.Mailboxes).Address);
+            var attachment = (MimeKit.MimePart)Assert.Single(mail.Attachments);
+            var content = new MemoryStream();
+            attachment.Content.DecodeTo(content);
+            Assert.Equal(("tallaria-cert-1.pdf", "%PDF-1.4 certificate"), (attachment.FileName, System.Text.Encoding.ASCII.GetString(content.ToArray())));
         }
 
         [DbFact]
