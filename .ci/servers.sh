@@ -1,7 +1,7 @@
 #!/bin/bash
 # Installs (Debian packages) and starts on 127.0.0.1 the real servers that runs and tests use:
 #   SFTP  OpenSSH           port 22    user cyronor / password cyronor, files under /home/cyronor
-#   FTP   pyftpdlib         port 2121  user cyronor / password cyronor, root /home/cyronor/ftp
+#   FTP   pyftpdlib         port 21    user cyronor / password cyronor, root /home/cyronor/ftp
 #   SMTP  aiosmtpd          port 2525  no login; every mail lands in the Maildir /home/cyronor/Maildir
 #   IMAP  Dovecot           port 993 (TLS) and 143 (STARTTLS), certificate for localhost added to the system's trust store
 #                           user cyronor / password cyronor, mailbox = that Maildir
@@ -37,8 +37,8 @@ if ! listening 22; then
 fi
 
 # FTP
-if ! listening 2121; then
-    nohup /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 2121 -u $USER_NAME -P $USER_PASSWORD -d $HOME_DIR/ftp -w >$STATE/ftp.log 2>&1 &
+if ! listening 21; then
+    nohup /usr/bin/python3 -m pyftpdlib -i 127.0.0.1 -p 21 -u $USER_NAME -P $USER_PASSWORD -d $HOME_DIR/ftp -w >$STATE/ftp.log 2>&1 &
 fi
 
 # SMTP, delivering into the Maildir (owned by the mail user so that Dovecot serves it)
@@ -90,8 +90,8 @@ CONF
     dovecot -c $STATE/dovecot.conf
 fi
 
-for port in 22 2121 2525 993 143; do
+for port in 22 21 2525 993 143; do
     for i in $(seq 1 50); do listening $port && break; sleep 0.1; done
     listening $port || { echo "server on port $port did not start" >&2; exit 1; }
 done
-echo "servers: SFTP 22, FTP 2121, SMTP 2525, IMAP 993/143 on 127.0.0.1 (user cyronor)"
+echo "servers: SFTP 22, FTP 21, SMTP 2525, IMAP 993/143 on 127.0.0.1 (user cyronor)"

@@ -8,10 +8,10 @@ using Xunit;
 
 namespace CyroNor.Tests
 {
-    /// <summary>A folder of the FTP server of the test runs (127.0.0.1:2121, user cyronor), emptied and removed afterwards.</summary>
+    /// <summary>A folder of the FTP server of the test runs (127.0.0.1, port 21, user cyronor), emptied and removed afterwards.</summary>
     internal sealed class FtpFolder : IDisposable
     {
-        public const string Server = "127.0.0.1:2121";
+        public const string Server = "127.0.0.1";
         public readonly string Name;
 
         public FtpFolder(string name) {

@@ -60,7 +60,7 @@ INSERT INTO ConaiCodificationPrices (ConaiCodificationId, Date, Price) VALUES (2
 
         /// <summary>A new folder on the FTP server; the value is what the Server setting takes.</summary>
         public static string FtpFolder() {
-            string server = $"127.0.0.1:2121/{Guid.NewGuid():N}";
+            string server = $"127.0.0.1/{Guid.NewGuid():N}";
 #pragma warning disable SYSLIB0014
             var request = (FtpWebRequest)WebRequest.Create($"ftp://{server}");
 #pragma warning restore SYSLIB0014
