@@ -279,7 +279,6 @@ CREATE TABLE [Customers] (
     [CreditLimit] decimal(28,10) NOT NULL DEFAULT 0,
     [CurrencyId] int,
     [CustomerTypeId] int,
-    [CustomersStatisticalGroupId] int,
     [DeadlineId] int,
     [DefaultOrderTemplateId] int,
     [Discount1] decimal(28,10),

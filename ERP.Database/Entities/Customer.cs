@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations.Schema;
 
 namespace ERP.Database
 {
@@ -20,7 +21,6 @@ namespace ERP.Database
         public decimal CreditLimit { get; set; }
         public int? CurrencyId { get; set; }
         public int? CustomerTypeId { get; set; }
-        public int? CustomersStatisticalGroupId { get; set; }
         public int? DeadlineId { get; set; }
         public int? DefaultOrderTemplateId { get; set; }
         public decimal? Discount1 { get; set; }
@@ -63,6 +63,7 @@ namespace ERP.Database
         public virtual City City { get; set; }
         public virtual Commercial Commercial { get; set; }
         public virtual Currency Currency { get; set; }
+        [ForeignKey("StatisticalGroupId")]
         public virtual CustomersStatisticalGroup CustomersStatisticalGroup { get; set; }
         public virtual Deadline Deadline { get; set; }
         public virtual PaymentMethod PaymentMethod { get; set; }

@@ -20,7 +20,7 @@ INSERT INTO ComboBoxes (Description) VALUES ('CustomerTypes');
 INSERT INTO ComboBoxItems (ComboBoxId, Name) VALUES (1, 'Cliente Effettivo');
 INSERT INTO Counters (TableId, ConditionTableFieldId, TableFieldValueConditions, NextAvailableNumber, Padding, Prefix) VALUES (1, 1, '1', 42, 6, 'C');
 INSERT INTO AdditionalFieldDefinitions (Name, TableId) VALUES ('SalesforceId', 1), ('SalesforceId', 2), ('SalesforceId', 3);
-INSERT INTO Commercials (Code) VALUES ('COM1');
+INSERT INTO Commercials (Code) VALUES ('COM1'); INSERT INTO CustomersStatisticalGroups (Description) VALUES ('Retail');
 INSERT INTO Customers (Code, Name1, PaymentMethodId, CarriageTypeId, TransportTypeId, DeadlineId, CurrencyId, CityId, VatNumber, CommercialId)
     VALUES ('C000007', 'Old name', 1, 1, 1, 1, 1, 1, '111', 1), ('C000008', 'Eight', 1, 1, 1, 1, 1, 1, '888', NULL);
 INSERT INTO Destinations (Code, Name1, Address) VALUES ('C000007', 'Old name', 'Old address');
@@ -58,7 +58,7 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
             var (db, folder) = Setup();
             using (db) {
                 File.WriteAllLines(Path.Combine(folder, "in", "good.csv"), new[] { Header,
-                    "\"SF-1\",\"Cajas SA\",\"5555\",\"C000007\",\"123\",\"\",\"Av 1\",\"Bodega 2\",\"1\",\"\",\"Cajas\",\"\",\"1\",\"1\",\"1\",\"USD\",\"\",\"Guatemala\",\"Mixco\"",
+                    "\"SF-1\",\"Cajas SA\",\"5555\",\"C000007\",\"123\",\"\",\"Av 1\",\"Bodega 2\",\"1\",\"Retail\",\"Cajas\",\"\",\"1\",\"1\",\"1\",\"USD\",\"\",\"Guatemala\",\"Mixco\"",
                     "\"SF-2\",\"Nuevo SA\",\"6666\",\"\",\"999\",\"\",\"Calle 5\",\"Calle 6\",\"1\",\"\",\"Nuevo\",\"\",\"1\",\"1\",\"1\",\"GTQ\",\"\",\"Mixco\",\"Mixco\"" });
                 // No payment method: the customer is saved, but it can't be written back.
                 File.WriteAllLines(Path.Combine(folder, "in", "bad.csv"), new[] { Header,
@@ -70,8 +70,9 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
                 Assert.True(File.Exists(Path.Combine(folder, "in", "Errors", "bad.csv")));
                 string today = DateTime.Today.ToString("yyyyMMdd");
                 // The known code is updated and keeps its Salesforce id; the new one is numbered by the counter and
-                // gets a destination of its own. The old destination's link is deleted, so C000007 gets a new one too.
-                Assert.Equal("SF-OLD,Cajas SA,5555,C000007,123,,Av 1,Bodega 2,1,,Cajas,,1,1,1,USD,,Guatemala,Mixco", Lines(folder, $"out/{today}-C000007.csv")[1]);
+                // gets a destination of its own. The old destination's link is deleted, so C000007 gets a new one too. Its INDUSTRY
+                // is its statistical group, read in and written back out.
+                Assert.Equal("SF-OLD,Cajas SA,5555,C000007,123,,Av 1,Bodega 2,1,Retail,Cajas,,1,1,1,USD,,Guatemala,Mixco", Lines(folder, $"out/{today}-C000007.csv")[1]);
                 Assert.Equal("SF-2,Nuevo SA,6666,C000042,999,,Calle 5,Calle 6,1,,Nuevo,,1,1,1,GTQ,,Mixco,Mixco", Lines(folder, $"out/{today}-C000042.csv")[1]);
                 using var context = db.Context();
                 Assert.Equal(43, context.Counters.Single().NextAvailableNumber);

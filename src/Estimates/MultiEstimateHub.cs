@@ -1,10 +1,9 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
+using CyroNor.Peltezo.Requests;
 using ERP.Database;
 
 namespace ERP.Domain.Estimates
@@ -16,8 +15,8 @@ namespace ERP.Domain.Estimates
     /// cost code: CARTA is the paper of the BOM's production quality, codes with PROD are machine run hours and codes
     /// with AVV machine setup hours, each priced with the FIX, VAR or AMM part of the machines' final hourly costs of the
     /// month before the estimate. Any other row (dividers, other costs) is stored with price 0. The quantities, waste,
-    /// paper weights and machine times are those of the integration layer's cost rules (CostsHelper in the CyroNor
-    /// assembly), the same ones its standard-cost job reprices the estimate with.
+    /// paper weights and machine times are those of the integration layer's cost rules (CostsHelper), the same ones its
+    /// standard-cost job reprices the estimate with.
     /// </remarks>
     public class MultiEstimateHub
     {
@@ -36,7 +35,7 @@ namespace ERP.Domain.Estimates
             _dbContext = new ErpDatabaseContainer(DatabaseContextManager.ConnectionStringsManager.SelectedConnectionString);
             _components = new List<(MultiBomComponent Component, Bom Bom)>();
             foreach (var component in _multiBom.MultiBomComponents.Where(x => !x.IsDeleted).OrderBy(x => x.Id)) {
-                var bom = (Bom)CostRules.Call("GetBomById", component.BomId.GetValueOrDefault(), _dbContext)
+                var bom = CostsHelper.GetBomById(component.BomId.GetValueOrDefault(), _dbContext)
                     ?? throw new InvalidOperationException($"Multi-BOM {_multiBom.Id}: component {component.Id} has no Bom {component.BomId}");
                 _components.Add((component, bom));
             }
@@ -94,7 +93,7 @@ namespace ERP.Domain.Estimates
         /// <summary>The sheets the first step needs for the quantity (waste included) in kg of each paper of the
         /// production quality, at the standard price of the paper's products.</summary>
         private decimal _getPaperValue(Bom bom, decimal quantity) {
-            var sheets = (decimal)CostRules.Call("IterateBomComponentsAndGetQuantities", _dbContext, bom, quantity, null, null);
+            var sheets = CostsHelper.IterateBomComponentsAndGetQuantities(_dbContext, bom, quantity, null, null);
             decimal value = 0;
             Action<PaperType, FluteDefinition, decimal, decimal> addPaper = (paperType, fluteDefinition, grammage, rct) => {
                 var kgs = bom.BomDetail.M2Sheet * grammage * sheets / 1000;
@@ -104,36 +103,16 @@ namespace ERP.Domain.Estimates
                     .Average() ?? 0;
                 value += kgs * pricePerKg;
             };
-            CostRules.Call("IterateQualityPapers", bom.BomDetail.ProductionQuality, addPaper, null);
+            CostsHelper.IterateQualityPapers(bom.BomDetail.ProductionQuality, addPaper, null);
             return value;
         }
 
         /// <summary>Setup and run hours of each machine of the BOM for the quantity.</summary>
         private List<(int MachineId, decimal SetupHours, decimal RunHours)> _getMachineHours(Bom bom, decimal quantity) {
             var hours = new List<(int MachineId, decimal SetupHours, decimal RunHours)>();
-            foreach (dynamic machineSpeed in (IEnumerable)CostRules.Call("BuildMachineSpeeds", bom, quantity, _dbContext)) {
-                decimal? startupTime = machineSpeed.StartupTime;
-                decimal time = machineSpeed.Time;
-                Machine machine = machineSpeed.Machine;
-                hours.Add((machine.Id, startupTime ?? 0, time / 60));
-            }
+            foreach (var machineSpeed in CostsHelper.BuildMachineSpeeds(bom, quantity, _dbContext))
+                hours.Add((machineSpeed.Machine.Id, machineSpeed.StartupTime ?? 0, machineSpeed.Time / 60));
             return hours;
-        }
-
-        /// <summary>The integration layer's cost rules, reached by name: that assembly builds on this one.</summary>
-        private static class CostRules
-        {
-            private static readonly Type _type = Type.GetType("CyroNor.Peltezo.Requests.CostsHelper, CyroNor", true);
-
-            public static object Call(string name, params object[] arguments) {
-                try {
-                    return _type.GetMethod(name, BindingFlags.Public | BindingFlags.Static).Invoke(null, arguments);
-                }
-                catch (TargetInvocationException e) when (e.InnerException != null) {
-                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                    throw;
-                }
-            }
         }
     }
 }
