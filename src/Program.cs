@@ -41,8 +41,7 @@ namespace CyroNor
             }
             catch (Exception e) {
                 // What a job throws and nothing in it catches: its message with its causes, and exit code 1.
-                for (var cause = e; cause != null; cause = cause.InnerException)
-                    Console.Error.WriteLine(cause.Message);
+                PrintCauses(e);
                 Environment.ExitCode = 1;
             }
         }
@@ -669,10 +668,15 @@ namespace CyroNor
                 return 0;
             }
             catch (Exception e) {
-                for (var cause = e; cause != null; cause = cause.InnerException)
-                    Console.Error.WriteLine(cause.Message);
+                PrintCauses(e);
                 return 1;
             }
+        }
+
+        /// <summary>Prints an error's message and those of its inner causes on standard error, one a line.</summary>
+        static void PrintCauses(Exception e) {
+            for (var cause = e; cause != null; cause = cause.InnerException)
+                Console.Error.WriteLine(cause.Message);
         }
 
         /// <summary>Runs an exchange through the ERP database's staging objects (SAP, SOLNONEX, Esolver); the errors it
