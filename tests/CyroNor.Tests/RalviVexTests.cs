@@ -4,9 +4,6 @@ using System.Linq;
 using System.Net;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using MailKit;
-using MailKit.Net.Imap;
-using MailKit.Search;
 using Xunit;
 
 namespace CyroNor.Tests
@@ -112,11 +109,7 @@ INSERT INTO ConaiCodificationPrices (ConaiCodificationId, Date, Price) VALUES (2
             Assert.Equal(0, Start.Run("RalviVex.SendOutbounds").ExitCode);
             Assert.Equal(0, Start.Run("RalviVex.SendOutbounds").ExitCode);
 
-            using var imap = new ImapClient();
-            imap.Connect("localhost", 993, true);
-            imap.Authenticate("cyronor", "cyronor");
-            imap.Inbox.Open(FolderAccess.ReadOnly);
-            var mail = imap.Inbox.GetMessage(Assert.Single(imap.Inbox.Search(SearchQuery.SubjectContains(subject))));
+            var mail = Mailbox.Single(subject);
             Assert.Equal(new[] { "a@ralvivex.test", "b@ralvivex.test" }, mail.To.Mailboxes.Select(x => x.Address));
             var attachment = (MimeKit.MimePart)Assert.Single(mail.Attachments);
             Assert.Equal("D1_26-20260306.xlsx", attachment.FileName);

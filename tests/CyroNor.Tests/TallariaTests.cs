@@ -1,9 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using MailKit;
-using MailKit.Net.Imap;
-using MailKit.Search;
 using RestStandIn;
 using Xunit;
 
@@ -41,11 +38,7 @@ namespace CyroNor.Tests
             Assert.Equal(new[] { "tallaria-cert-1.pdf", "qualita@rossi.example", "80012345-6", "80099999-1", subject, "CERTIFICADO" },
                 new[] { "nombreArchivo", "correoDestinatario", "rucCliente", "rucEmpresa", "asuntoCorreo", "tipoDocumento" }.Select(x => (string)document.Request[x]));
             // The service mails the PDF it was sent, through the SMTP server, into the mailbox.
-            using var imap = new ImapClient();
-            imap.Connect("localhost", 993, true);
-            imap.Authenticate("cyronor", "cyronor");
-            imap.Inbox.Open(FolderAccess.ReadOnly);
-            var mail = imap.Inbox.GetMessage(Assert.Single(imap.Inbox.Search(SearchQuery.SubjectContains(subject))));
+            var mail = Mailbox.Single(subject);
             Assert.Equal("qualita@rossi.example", Assert.Single(mail.To.Mailboxes).Address);
             var attachment = (MimeKit.MimePart)Assert.Single(mail.Attachments);
             var content = new MemoryStream();

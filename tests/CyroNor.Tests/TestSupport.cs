@@ -5,6 +5,9 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using ERP.Database;
 using ERP.Domain;
+using MailKit;
+using MailKit.Net.Imap;
+using MailKit.Search;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -70,6 +73,19 @@ namespace CyroNor.Tests
         public void Dispose() {
             SQLiteConnection.ClearAllPools();
             try { File.Delete(Path); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>The mailbox of the mail servers of the test runs: Dovecot over the SMTP server's Maildir.</summary>
+    public static class Mailbox
+    {
+        /// <summary>The one mail whose subject contains this text.</summary>
+        public static MimeKit.MimeMessage Single(string subject) {
+            using var imap = new ImapClient();
+            imap.Connect("localhost", 993, true);
+            imap.Authenticate("cyronor", "cyronor");
+            imap.Inbox.Open(FolderAccess.ReadOnly);
+            return imap.Inbox.GetMessage(Assert.Single(imap.Inbox.Search(SearchQuery.SubjectContains(subject))));
         }
     }
 
