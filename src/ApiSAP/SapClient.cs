@@ -26,7 +26,7 @@ namespace CyroNor.ApiSAP
                      new RestClientOptions(Requests.RoutesManager.Domain)
                      { Expect100Continue = false }, null,
                      s => s.UseSystemTextJson(new JsonSerializerOptions(JsonSerializerDefaults.General)),
-                     false);
+                     true);
 
             if (IsAuthenticated)
             {
