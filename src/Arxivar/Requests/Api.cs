@@ -55,12 +55,12 @@ namespace CyroNor.Arxivar.Requests
         {
             var client = new RestClient();
             var request = new RestRequest(RoutesManager.BufferInsert, Method.Post);
-            var ddtInfo = new FileInfo(filePath);
-            // The multipart part is named after the file name without its directory.
-            request.AddFile(ddtInfo.Name, filePath);
-
             try
             {
+                var ddtInfo = new FileInfo(filePath);
+                // The multipart part is named after the file name without its directory.
+                request.AddFile(ddtInfo.Name, filePath);
+
                 client.AddDefaultHeader("Authorization", $"Bearer {accessToken}");
                 var response = client.Execute(request);
 
@@ -202,8 +202,8 @@ namespace CyroNor.Arxivar.Requests
             var ddtName = productTrasaction.CustomerId.IsNullOrZero() ? !productTrasaction.SupplierId.IsNullOrZero() ? productTrasaction.Supplier.Name1 : productTrasaction.HolderDeposit.Description : productTrasaction.Customer.Name1;
             var ddtAddress = productTrasaction.CustomerId.IsNullOrZero() ? !productTrasaction.SupplierId.IsNullOrZero() ? productTrasaction.Supplier.Address : productTrasaction.HolderDeposit.Address : productTrasaction.Customer.Address;
             var ddtCap = productTrasaction.CustomerId.IsNullOrZero() ? !productTrasaction.SupplierId.IsNullOrZero() ? productTrasaction.Supplier.Cap : productTrasaction.HolderDeposit.Cap : productTrasaction.Customer.Cap;
-            var ddtCity = productTrasaction.CustomerId.IsNullOrZero() ? !productTrasaction.SupplierId.IsNullOrZero() ? productTrasaction.Supplier.City?.Name : productTrasaction.HolderDeposit.City?.Name : productTrasaction.Customer.City.Name;
-            var ddtCityProvince = productTrasaction.CustomerId.IsNullOrZero() ? !productTrasaction.SupplierId.IsNullOrZero() ? productTrasaction.Supplier.City?.Province?.Name : productTrasaction.HolderDeposit.City?.Province?.Name : productTrasaction.Customer.City.Province?.Name ?? string.Empty;
+            var ddtCity = productTrasaction.CustomerId.IsNullOrZero() ? !productTrasaction.SupplierId.IsNullOrZero() ? productTrasaction.Supplier.City?.Name : productTrasaction.HolderDeposit.City?.Name : productTrasaction.Customer.City?.Name;
+            var ddtCityProvince = productTrasaction.CustomerId.IsNullOrZero() ? !productTrasaction.SupplierId.IsNullOrZero() ? productTrasaction.Supplier.City?.Province?.Name : productTrasaction.HolderDeposit.City?.Province?.Name : productTrasaction.Customer.City?.Province?.Name ?? string.Empty;
 
             // Destination falls back to the plant, then to an empty string when neither is set.
             var destinationCode = !productTrasaction.DestinationId.IsNullOrZero() ? productTrasaction.Destination.Code : productTrasaction.Plant?.Code ?? string.Empty;
