@@ -305,7 +305,7 @@ namespace CyroNor.Components
             var folder = Environment.SpecialFolder.Desktop;
             using (var client = new ImapClient())
             {
-                client.Connect("imap.gmail.com", 993, SecureSocketOptions.SslOnConnect);
+                client.Connect(pop, port, SecureSocketOptions.SslOnConnect);
 
                 client.Authenticate(username, password);
 
@@ -325,8 +325,11 @@ namespace CyroNor.Components
 
                     Directory.CreateDirectory(directory);
 
-                    var text = (TextPart)client.Inbox.GetBodyPart(summary.UniqueId, summary.TextBody);
-                    File.WriteAllText(Path.Combine(directory, "body.txt"), text.Text);
+                    if (summary.TextBody != null)
+                    {
+                        var text = (TextPart)client.Inbox.GetBodyPart(summary.UniqueId, summary.TextBody);
+                        File.WriteAllText(Path.Combine(directory, "body.txt"), text.Text);
+                    }
 
                     foreach (var attachment in summary.Attachments)
                     {
