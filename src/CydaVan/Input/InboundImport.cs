@@ -41,7 +41,7 @@ namespace CyroNor.CydaVan.Input
             {
                 foreach (var attachment in item.Attachments)
                 {
-                    var fileName = attachment.ContentDisposition?.FileName ?? attachment.ContentType.Name;
+                    var fileName = attachment.ContentDisposition?.FileName ?? attachment.ContentType.Name ?? string.Empty;
                     var filePath = Path.GetFullPath(Path.Combine(dir.FullName, Path.GetFileName(fileName)));
                     var basePath = dir.FullName.EndsWith(Path.DirectorySeparatorChar.ToString()) ? dir.FullName : dir.FullName + Path.DirectorySeparatorChar;
                     if (!filePath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase) || filePath.Length == basePath.Length)
@@ -248,7 +248,7 @@ namespace CyroNor.CydaVan.Input
                         transaction.ProductTransactionRows.Add(newRow);
                     }
 
-                    if(albaranCompra.PieAlbaran.Palets.Any())
+                    if(albaranCompra.PieAlbaran?.Palets?.Any() == true)
                     {
                         var allPallets = new List<Palets>(albaranCompra.PieAlbaran.Palets);
 
