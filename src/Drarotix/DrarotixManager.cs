@@ -304,7 +304,7 @@ namespace CyroNor.Drarotix
 		}
 
 		/// <summary>
-		/// Every error is caught and ignored here, so a failed send leaves no trace.
+		/// Errors are reported as a management notification instead of being thrown to the caller.
 		/// </summary>
 		public static async Task SendTripPlanningToDrarotix(int tripId)
 		{
@@ -344,9 +344,12 @@ namespace CyroNor.Drarotix
 					UploadFile(slo20Oc.Item2, "SLO20OC", slo20Oc.Item1);
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-
+				NotificationManager.SendNotification(NotificationArea.Management, 
+													 NotificationType.Error, 
+													 $"Drarotix Interface: {tripId}", 
+													 $"User: {SessionHandler.CurrentSession.UserId} - Exception: {ex.Message}");
 			}
 		}
 
