@@ -61,7 +61,7 @@ namespace CyroNor.Drarotix.SLO20OC
                             depositCode = OCT.DepositCode;
                         }
 
-                        csv.Context.RegisterClassMap<OCDMap>();
+                        csv.Context.RegisterClassMap<OCDMMap>();
 
                         var OCDM = _getOCDM(dbContext, group.First());
                         csv.WriteRecord(OCDM);
