@@ -398,7 +398,7 @@ namespace CyroNor
                         foreach (var shipment in AsyncHelpers.RunSync(() => Drarotix.DrarotixManager.GetDelmasProductTransactions(int.Parse(args[0]), System.Threading.CancellationToken.None))) {
                             using (shipment.dbContext) {
                                 if (shipment.pt == null) {
-                                    Console.Error.WriteLine($"{shipment.drarotixOutbound.FptFileName}: no customer or supplier for destination {shipment.drarotixOutbound.DestinationCode}");
+                                    Console.Error.WriteLine($"{shipment.drarotixOutbound.FptFileName}: no customer or supplier for destination {shipment.drarotixOutbound.DestinationCode}, or no trip row for its lots");
                                     continue;
                                 }
                                 shipment.dbContext.ProductTransactions.Add(shipment.pt);

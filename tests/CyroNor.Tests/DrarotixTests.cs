@@ -157,16 +157,17 @@ END
         }
 
         [DbFact]
-        public void ShipmentOfAnUnknownTripRowFailsAndStaysOnTheServer() {
+        public void ShipmentLotOfAnUnknownTripRowIsSkippedAndTheOtherLotsAreImported() {
             using var db = new TestDatabase();
             using var drop = Setup(db);
-            drop.Client.WriteAllText(Deposit + "/IN/DDT/DDT2.csv", Shipment("SO999.01"));
+            drop.Client.WriteAllText(Deposit + "/IN/DDT/DDT2.csv", Shipment("SO100.01").Replace("END", "COCD;4;SCBOX1;;380000000000000044;;;SO999.01;;PZ;100.000;;;PZ;100.000;PZ;0;PZ;0;PZ;0;PZ;0;;;;;;S;;;;;\nEND"));
 
-            Assert.Equal(1, Start.Run("Drarotix.GetShipments", "10").ExitCode);
+            Assert.Equal(0, Start.Run("Drarotix.GetShipments", "10").ExitCode);
 
-            Assert.Equal(new[] { "DDT2.csv" }, drop.Files(Deposit + "/IN/DDT"));
+            Assert.Equal(new[] { "DDT2.csv" }, drop.Files(Deposit + "/IN/DDT/PARSED"));
             using var context = db.Context();
-            Assert.False(context.ProductTransactions.Any(x => x.TransactionTypeId == 10));
+            var row = context.ProductTransactions.Single(x => x.TransactionTypeId == 10).ProductTransactionRows.Single();
+            Assert.Equal(new[] { 1, 2 }, row.ProductTransactionRowPallets.Select(x => x.PalletId.Value).OrderBy(x => x));
         }
     }
 }

@@ -239,6 +239,11 @@ namespace CyroNor.Drarotix.SLO20OCC
                         drarotixOutboundRow.OrderNumber && x.Delivery.SalesOrderRow.RowNumber ==
                         drarotixOutboundRow.RowNumber).Include("Trip")
                     .Include("Delivery.SalesOrderRow.Product").Include("Delivery.SalesOrderRow.Order").FirstOrDefault();
+
+                if (tripRow == null)
+                {
+                    continue;
+                }
                 
                 // The transaction header is built once, from the first row's trip row, and every
                 // later row is added to it.
@@ -326,6 +331,11 @@ namespace CyroNor.Drarotix.SLO20OCC
                     .Include("Trip")
                     .Include("Delivery.ProductionOrderRow.Product").FirstOrDefault();
 
+                if (tripRow == null)
+                {
+                    continue;
+                }
+
                 if (productTransaction == null)
                 {
                     productTransaction = await OutboundHelpers.GetProductTransaction(transactionTypeId, supplier,
@@ -371,18 +381,18 @@ namespace CyroNor.Drarotix.SLO20OCC
                             productTransactionRow.MainMeasureUnitId)
                         {
                             productTransactionRow.InvoiceValuePerUnit =
-                                productTransactionRow.AlternativeQuantity == 0
-                                    ? 0
-                                    : (productTransactionRow.ValuePerUnit ?? 0) *
-                                      productTransactionRow.MainQuantity /
-                                      productTransactionRow.AlternativeQuantity;
+                                productTransactionRow.ValuePerUnit;
                         }
 
                         if (productTransactionRow.InvoiceMeasureUnitId ==
                             productTransactionRow.AlternativeMeasureUnitId)
                         {
                             productTransactionRow.InvoiceValuePerUnit =
-                                productTransactionRow.InvoiceValuePerUnit;
+                                productTransactionRow.AlternativeQuantity == 0
+                                    ? 0
+                                    : (productTransactionRow.ValuePerUnit ?? 0) *
+                                      productTransactionRow.MainQuantity /
+                                      productTransactionRow.AlternativeQuantity;
                         }
                     }
                 }
