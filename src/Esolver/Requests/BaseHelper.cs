@@ -42,7 +42,7 @@ namespace CyroNor.Esolver.Requests
                     if (ex is System.Data.Entity.Infrastructure.DbUpdateException)
                     {
                         if (ex.InnerException != null)
-                            throw new EsolverExceptions("Error on Saving", ex.InnerException.InnerException.Message);
+                            throw new EsolverExceptions("Error on Saving", (ex.InnerException.InnerException ?? ex.InnerException).Message);
                     }
                     throw new EsolverExceptions("Error on Saving", ex.Message);
                 }
