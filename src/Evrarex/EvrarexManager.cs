@@ -126,7 +126,7 @@ namespace CyroNor.Evrarex
             UploadFile(result.depositCode, nameof(SLO20OF.SLO20OF), result.fileName);
         }
         /// <summary>
-        /// Any failure here is dropped with no notification, unlike the transfer path.
+        /// Any failure here is reported as a notification, like the transfer path.
         /// </summary>
         public static async Task SendTripPlanningToEvrarex(int tripId)
         {
@@ -144,8 +144,9 @@ namespace CyroNor.Evrarex
                 var result = await SLO20OC.SLO20OC.Write(dbContext, trip);
                 UploadFile(result.depositCode, nameof(SLO20OC.SLO20OC), result.filePath);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NotificationManager.SendNotification(1, 1, $"Evrarex Interface: {tripId}", $"User: {SessionHandler.CurrentSession.UserId} - Exception: {ex.Message}");
             }
         }
     }
