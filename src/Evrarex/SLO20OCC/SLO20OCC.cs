@@ -115,7 +115,12 @@ namespace CyroNor.Evrarex.SLO20OCC
                     ).FirstOrDefaultAsync();
 
                 // FirstOrDefaultAsync yields null when no trip row matches the order number and
-                // row number, and this assignment then throws.
+                // row number; such a row is skipped.
+                if (tripRow == null)
+                {
+                    continue;
+                }
+
                 tripRow.IsThirdParty = true;
 
                 foreach (var sscc in EvrarexOutboundRow.PalletSsccs)
@@ -168,6 +173,11 @@ namespace CyroNor.Evrarex.SLO20OCC
                         .Include(x => x.Delivery.SalesOrderRow.Product)
                         .FirstOrDefault();
 
+                    if (tripRow == null)
+                    {
+                        continue;
+                    }
+
                     // The header is built once from the first matched trip row, so its deposit and
                     // destination apply to every following row.
                     if (productTransaction == null)
@@ -215,7 +225,7 @@ namespace CyroNor.Evrarex.SLO20OCC
 
                         if (!productTransactionRow.InvoiceMeasureUnitId.IsNullOrZero() && productTransactionRow.InvoiceMeasureUnitId == productTransactionRow.MainMeasureUnitId)
                         {
-                            productTransactionRow.InvoiceValuePerUnit = productTransactionRow.AlternativeQuantity == decimal.Zero ? decimal.Zero : productTransactionRow.ValuePerUnit.GetValueOrDefault() * productTransactionRow.MainQuantity / productTransactionRow.AlternativeQuantity;
+                            productTransactionRow.InvoiceValuePerUnit = productTransactionRow.ValuePerUnit;
                         }
 
                         if (!productTransactionRow.InvoiceMeasureUnitId.IsNullOrZero() && productTransactionRow.InvoiceMeasureUnitId == productTransactionRow.AlternativeMeasureUnitId)
