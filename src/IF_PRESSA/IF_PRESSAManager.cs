@@ -106,13 +106,13 @@ namespace CyroNor.IF_PRESSA
 								// OLE DB binds the ? placeholders by position, not by parameter
 								// name. These Add calls must stay in the same order as the column
 								// list in the INSERT.
-								command.Parameters.Add(new OleDbParameter("AbilitazioneMarciaDaEsterno", scrittura.AbilitazioneMarciaDaEsterno));
-								command.Parameters.Add(new OleDbParameter("AbilitazioneStopDaEsterno", scrittura.AbilitazioneStopDaEsterno));
-								command.Parameters.Add(new OleDbParameter("WatchdogReceive", scrittura.WatchdogReceive));
-								command.Parameters.Add(new OleDbParameter("P3_PS_STRETTOIO1", scrittura.P3_PS_STRETTOIO1));
-								command.Parameters.Add(new OleDbParameter("P3_PS_STRETTOIO2", scrittura.P3_PS_STRETTOIO2));
-								command.Parameters.Add(new OleDbParameter("P3_LUNGH_BALLA", scrittura.P3_LUNGH_BALLA));
-								command.Parameters.Add(new OleDbParameter("P3_GIRI_ANNOD", scrittura.P3_GIRI_ANNOD));
+								command.Parameters.Add(new OleDbParameter("AbilitazioneMarciaDaEsterno", (object)scrittura.AbilitazioneMarciaDaEsterno ?? DBNull.Value));
+								command.Parameters.Add(new OleDbParameter("AbilitazioneStopDaEsterno", (object)scrittura.AbilitazioneStopDaEsterno ?? DBNull.Value));
+								command.Parameters.Add(new OleDbParameter("WatchdogReceive", (object)scrittura.WatchdogReceive ?? DBNull.Value));
+								command.Parameters.Add(new OleDbParameter("P3_PS_STRETTOIO1", (object)scrittura.P3_PS_STRETTOIO1 ?? DBNull.Value));
+								command.Parameters.Add(new OleDbParameter("P3_PS_STRETTOIO2", (object)scrittura.P3_PS_STRETTOIO2 ?? DBNull.Value));
+								command.Parameters.Add(new OleDbParameter("P3_LUNGH_BALLA", (object)scrittura.P3_LUNGH_BALLA ?? DBNull.Value));
+								command.Parameters.Add(new OleDbParameter("P3_GIRI_ANNOD", (object)scrittura.P3_GIRI_ANNOD ?? DBNull.Value));
 
 								command.CommandText = updateQuery;
 								command.ExecuteNonQuery();
@@ -330,7 +330,7 @@ namespace CyroNor.IF_PRESSA
 		}
 
 		/// <summary>
-		/// Mirrors one SCRITTURA row. A null property is sent as a null parameter value for that
+		/// Mirrors one SCRITTURA row. A null property is sent as a database null for that
 		/// column.
 		/// </summary>
 		public class IF_PRESSA_SCRITTURA
