@@ -35,8 +35,10 @@ namespace CyroNor.Input
                     if (isHeader)
                     {
                         isHeader = false;
-                        // A null header is not checked here, so the first row access throws.
+                        // A null header means the supplier could not be found, so nothing is imported.
                         productTransaction = _parseHeader(fields);
+                        if (productTransaction == null)
+                            return false;
                     }
 
                     var row = _parseRow(fields, productTransaction);
@@ -202,15 +204,16 @@ namespace CyroNor.Input
                 // Every matched row overwrites the header deposit, so the last matched row decides
                 // it.
                 productTransaction.DepositId = purchaseOrderRow.PurchaseOrder.DepositId;
-                var goodsQuantityRaw = row[InputFieldNames.QUANTITA_SPEDITA.ToString()].Trim().TrimStart('0');
+                var goodsQuantityRaw = row[InputFieldNames.QUANTITA_SPEDITA.ToString()].Trim().TrimStart('0').PadLeft(5, '0');
                 // The raw value has four implied decimals: "00012500" trims to "12500" and becomes
-                // "1.2500". Fewer than four remaining digits, including an all-zero field, make
-                // Insert throw.
+                // "1.2500". Shorter values, including an all-zero field, are padded back to five
+                // digits first.
                 var mainQuantity = decimal.Parse(goodsQuantityRaw.Insert(goodsQuantityRaw.Length - 4, "."), CultureInfo.InvariantCulture);
                 var invoicedQuantityRaw = row[InputFieldNames.QUANTITA_FATTURATA.ToString()].Trim().TrimStart('0');
                 var invoicedQuantity = default(decimal);
                 if (!string.IsNullOrEmpty(invoicedQuantityRaw))
                 {
+                    invoicedQuantityRaw = invoicedQuantityRaw.PadLeft(5, '0');
                     invoicedQuantityRaw = invoicedQuantityRaw.Insert(invoicedQuantityRaw.Length - 4, ".");
                     invoicedQuantity = decimal.Parse(invoicedQuantityRaw, CultureInfo.InvariantCulture);
                 }
