@@ -232,7 +232,7 @@ namespace CyroNor.IxdeRa
                     // The parameter order must match the column list: three fixed values, then one
                     // empty string per name in textFields.
                     string query = "INSERT INTO tblOutRecord (Status, WritingDateTime, ProcessingDate, RecordType, EventDateTime, OperBatchNumber, WorkOrder, DesignCode, FormulaCode, ComponentCode, ComponentLot, Quantity, Price, ReturnCode, Location, NReturnTank, ReturnTankDescr, Percentage, AdditionaleDate, AdditionalInfo, NTank, QuantDecimal, AdditionalInfo1, AdditionalInfo2, AdditionalInfo3, AdditionalReal, QuantityReq, QuantReqDecimal, AdditionalIntInfo1, AdditionalIntInfo2, AdditionalIntInfo3, AdditionalIntInfo4, AdditionalIntInfo5, ErrorLog , AdditionalField1, AdditionalField2, AdditionalField3, AdditionalField4, AdditionalField5, AdditionalField6) VALUES(?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?,?)";
-                    cmd.Parameters.Add(new OleDbParameter("Status", OleDbType.Empty));
+                    cmd.Parameters.Add(new OleDbParameter("Status", DBNull.Value));
                     cmd.Parameters.Add(new OleDbParameter("WritingDateTime", DateTime.Now));
                     cmd.Parameters.Add(new OleDbParameter("ProcessingDate", DateTime.Now));
 
@@ -252,6 +252,7 @@ namespace CyroNor.IxdeRa
                     cmd.CommandText = query;
                     cmd.ExecuteNonQuery();
                     cmd.Dispose();
+                    con.Close();
                     return true;
                 }
                 else
