@@ -71,7 +71,7 @@ namespace CyroNor.IxdeRa.Records
 						Field3 = x.MainQuantity,
 						Field4 = x.ProductionOrderRow.ProductionOrderRowRoutingStatus
 							.Where(y => !y.IsDeleted && y.FatherProductionOrderRowRoutingStatusId == null)
-							.Select(y => y.StartTime)
+							.Select(y => (DateTime?)y.StartTime)
 							.FirstOrDefault(),
 						Field5 = x.ProductionOrderRow.Order.Customer.Code,
 						Field6 = string.Empty,
@@ -95,7 +95,7 @@ namespace CyroNor.IxdeRa.Records
 						Field1 = $"{bom.Field1}.{bom.Field1_2.ToString("00")}",
 						Field2 = bom.Field2,
 						Field3 = bom.Field3.ToString("F2"),
-						Field4 = bom.Field4.ToString("ddMMyyyyHHmmss"),
+						Field4 = (bom.Field4 ?? default(DateTime)).ToString("ddMMyyyyHHmmss"),
 						Field5 = bom.Field5,
 						Field6 = bom.Field6,
 						Field7 = bom.Field7,
