@@ -26,7 +26,7 @@ namespace CyroNor.JaldaLixInbound
 
 			if (values.Any())
 			{
-				var currentColumns = values.FirstOrDefault().Select(x => x.Value.ToString()).ToList();
+				var currentColumns = values.FirstOrDefault().Select(x => x.Value?.ToString() ?? string.Empty).ToList();
 				var currentColumnsString = string.Join(" - ", currentColumns);
 				var config = _getConfigurations();
 
@@ -45,8 +45,8 @@ namespace CyroNor.JaldaLixInbound
 						{
 							// The paper type and dimension columns are read without a key check,
 							// so the template must map them to keys that exist in every row.
-							var paperTypeCode = dict[fileTemplate.FileToPalletMap.PaperTypeCode].ToString();
-							var decimalValue = dict[fileTemplate.FileToPalletMap.Dimension1].ToString();
+							var paperTypeCode = dict[fileTemplate.FileToPalletMap.PaperTypeCode]?.ToString() ?? string.Empty;
+							var decimalValue = dict[fileTemplate.FileToPalletMap.Dimension1]?.ToString() ?? string.Empty;
 							// A dimension that does not parse becomes 0, so such a row matches
 							// only when the requested dimension is 0.
 							decimal.TryParse(decimalValue, out decimal dim1);
