@@ -14,8 +14,8 @@ namespace CyroNor.Odoo.Requests
     public class Api
     {
         /// <summary>
-        /// Returns every request with IsRead = 0. A row that fails to parse stops the read, and the
-        /// rows already read are still returned.
+        /// Returns every request with IsRead = 0. A row that fails to parse, or any read error,
+        /// stops the read and the error is passed to the caller.
         /// </summary>
         public static async Task<List<OdooOrderItem>> GetOrders()
         {
@@ -32,8 +32,8 @@ namespace CyroNor.Odoo.Requests
                 SqlDataReader reader = await command.ExecuteReaderAsync();
                 try
                 {
-                    // Any read or parse error is swallowed below, so an empty or short list can
-                    // mean a failure as well as no pending work.
+                    // Any read or parse error is rethrown below, so an empty list means no
+                    // pending work.
                     while (await reader.ReadAsync())
                     {
                         // CustomerCode is held as text in staging and parsed to int here; text
@@ -60,6 +60,7 @@ namespace CyroNor.Odoo.Requests
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
                 finally
                 {
