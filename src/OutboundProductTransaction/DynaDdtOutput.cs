@@ -210,8 +210,8 @@ namespace CyroNor.OutboundProductTransaction
                 if (productTransactionRow.DeliveryId != null)
                 {
                     // Order reference fallback: delivery, then sales order row, then order. When
-                    // the delivery has no sales order row, or that row has no order, nothing is
-                    // appended and the record is 8 characters short.
+                    // the delivery has no sales order row, or that row has no order, eight zeros
+                    // are appended.
                     if (!string.IsNullOrWhiteSpace(productTransactionRow.Delivery.CustomerReference))
                     {
                         sb.Append(productTransactionRow.Delivery.CustomerReference.PadLeft(8, '0'));
@@ -234,6 +234,14 @@ namespace CyroNor.OutboundProductTransaction
                                 sb.Append("".PadLeft(8, '0'));
                             }
                         }
+                        else
+                        {
+                            sb.Append("".PadLeft(8, '0'));
+                        }
+                    }
+                    else
+                    {
+                        sb.Append("".PadLeft(8, '0'));
                     }
                 }
                 else
@@ -244,8 +252,7 @@ namespace CyroNor.OutboundProductTransaction
                 //Riga Ordine Cliente
                 if (productTransactionRow.DeliveryId != null)
                 {
-                    // When the delivery exists but has no sales order row, this field is skipped
-                    // entirely and the record is 4 characters short.
+                    // When the delivery exists but has no sales order row, four zeros are written.
                     if (productTransactionRow.Delivery.SalesOrderRowId.HasValue)
                     {
                         if (productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceRow.HasValue)
@@ -256,6 +263,10 @@ namespace CyroNor.OutboundProductTransaction
                         {
                             sb.Append("".PadLeft(4, '0'));
                         }
+                    }
+                    else
+                    {
+                        sb.Append("".PadLeft(4, '0'));
                     }
                 }
                 else
@@ -272,13 +283,11 @@ namespace CyroNor.OutboundProductTransaction
                         productTransactionRow.Delivery.CustomerReferenceRow != null ||
                         productTransactionRow.Delivery.CustomerReferenceDate != null)
                     {
-                        // Given C# precedence, a blank reference yields " " concatenated with the
-                        // row number and the rest, and that string compared with null is always
-                        // true, so the Value of the reference row is then read even when it is
-                        // null.
-                        string delCusRef = (!string.IsNullOrWhiteSpace(productTransactionRow.Delivery.CustomerReference) ? productTransactionRow.Delivery.CustomerReference : " " +
-                                           productTransactionRow.Delivery.CustomerReferenceRow.ToString() != null ? productTransactionRow.Delivery.CustomerReferenceRow.Value.ToString() : " " +
-                                           productTransactionRow.Delivery.CustomerReferenceDate.ToString() != null ? productTransactionRow.Delivery.CustomerReferenceDate.Value.ToString("yyyyMMdd") : " ");
+                        // A blank reference falls back to the reference row, then to the
+                        // reference date.
+                        string delCusRef = (!string.IsNullOrWhiteSpace(productTransactionRow.Delivery.CustomerReference) ? productTransactionRow.Delivery.CustomerReference :
+                                           productTransactionRow.Delivery.CustomerReferenceRow != null ? productTransactionRow.Delivery.CustomerReferenceRow.Value.ToString() :
+                                           productTransactionRow.Delivery.CustomerReferenceDate != null ? productTransactionRow.Delivery.CustomerReferenceDate.Value.ToString("yyyyMMdd") : " ");
                         sb.Append(delCusRef.PadRight(20, ' '));
                     }
                     else if (productTransactionRow.Delivery.SalesOrderRowId.HasValue)
@@ -287,9 +296,9 @@ namespace CyroNor.OutboundProductTransaction
                             productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceRow != null ||
                             productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceDate != null)
                         {
-                            string salOrdCusRef = (!string.IsNullOrWhiteSpace(productTransactionRow.Delivery.SalesOrderRow.CustomerReference) ? productTransactionRow.Delivery.SalesOrderRow.CustomerReference : " " +
-                                                  productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceRow.ToString() != null ? productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceRow.Value.ToString() : " " +
-                                                  productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceDate.ToString() != null ? productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceDate.Value.ToString("yyyyMMdd") : "");
+                            string salOrdCusRef = (!string.IsNullOrWhiteSpace(productTransactionRow.Delivery.SalesOrderRow.CustomerReference) ? productTransactionRow.Delivery.SalesOrderRow.CustomerReference :
+                                                  productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceRow != null ? productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceRow.Value.ToString() :
+                                                  productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceDate != null ? productTransactionRow.Delivery.SalesOrderRow.CustomerReferenceDate.Value.ToString("yyyyMMdd") : "");
                             sb.Append(salOrdCusRef.PadRight(20, ' '));
                         }
                         else if (productTransactionRow.Delivery.SalesOrderRow.Order != null)
@@ -298,9 +307,9 @@ namespace CyroNor.OutboundProductTransaction
                                 productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceRow != null ||
                                 productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceDate != null)
                             {
-                                string ordCusRef = (!string.IsNullOrWhiteSpace(productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReference) ? productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReference : " " +
-                                                    productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceRow.ToString() != null ? productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceRow.Value.ToString() : " " +
-                                                    productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceDate.ToString() != null ? productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceDate.Value.ToString("yyyyMMdd") : " ");
+                                string ordCusRef = (!string.IsNullOrWhiteSpace(productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReference) ? productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReference :
+                                                    productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceRow != null ? productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceRow.Value.ToString() :
+                                                    productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceDate != null ? productTransactionRow.Delivery.SalesOrderRow.Order.CustomerReferenceDate.Value.ToString("yyyyMMdd") : " ");
                                 sb.Append(ordCusRef.PadRight(20, ' '));
                             }
                             else
@@ -308,6 +317,14 @@ namespace CyroNor.OutboundProductTransaction
                                 sb.Append("".PadLeft(20, ' '));
                             }
                         }
+                        else
+                        {
+                            sb.Append("".PadLeft(20, ' '));
+                        }
+                    }
+                    else
+                    {
+                        sb.Append("".PadLeft(20, ' '));
                     }
                 }
                 else
@@ -369,7 +386,7 @@ namespace CyroNor.OutboundProductTransaction
                                          .Select(x => new
                                          {
                                              Quantity = x.Quantity,
-                                             Udc = productTransactionRow.ProductTransactionRowPallets.Count(collectionItem => collectionItem.Quantity == x.Quantity),
+                                             Udc = productTransactionRow.ProductTransactionRowPallets.Count(collectionItem => !collectionItem.IsDeleted && collectionItem.Quantity == x.Quantity),
                                          })
                                          .Distinct()
                                          .OrderByDescending(x => x.Udc)
@@ -381,9 +398,8 @@ namespace CyroNor.OutboundProductTransaction
                 // pallet groups exist.
                 for (int i = 0; i < 3; i++)
                 {
-                    // Udc counts every pallet row with that quantity, including deleted rows and
-                    // rows with zero quantity. Groups are ordered by that count, then by quantity,
-                    // and only the top three are kept.
+                    // Udc counts every non-deleted pallet row with that quantity. Groups are
+                    // ordered by that count, then by quantity, and only the top three are kept.
                     if (i < palletGroups.Count)
                     {
                         sb.Append(palletGroups[i].Udc.ToString("0000"));
