@@ -25,8 +25,8 @@ namespace CyroNor.PcTopp.Transfers.OTDATA
         /// <summary>
         /// Widths in the order the fields are written, indexed by OTDATA_OrderFields. An entry must
         /// never be added, removed or moved without the same change to the enum, or every later
-        /// field reads the wrong width. The last entry, 923, has no enum member, but it is counted
-        /// by _orderFieldsLenght.Sum() in _delete.
+        /// field reads the wrong width. The last entry, 923, has no enum member and is not counted
+        /// in _delete.
         /// </summary>
         private static List<int> _orderFieldsLenght = new List<int>
         {
@@ -804,7 +804,7 @@ namespace CyroNor.PcTopp.Transfers.OTDATA
             var notes = dbContext.Notes.Where(x => !x.IsDeleted && x.TableRecordId == bom.Id && x.NoteUsage.EntityName == "Bom" && x.NoteUsage.Name == "Scheda: Note generali").Select(x => x.Text).ToList();
             foreach (var note in notes)
             {
-                notesInTransfers += $"{note}";
+                notesInTransfers += $"{note.Replace("\n", " ").Replace("\r", string.Empty)}";
             }
             stringBuilder.Append(_padChars(OTDATA_OrderFields._083_01_NotaCommessa, notesInTransfers));
 
@@ -897,8 +897,8 @@ namespace CyroNor.PcTopp.Transfers.OTDATA
 
         /// <summary>
         /// A delete record carries only the action digit and the order number, followed by blanks.
-        /// The number of blanks is _orderFieldsLenght.Sum() minus those two widths, including the
-        /// final 923 entry, so the padding matches the whole width list.
+        /// The number of blanks is the record width, without the final 923 entry and with all six
+        /// machine blocks, minus those two widths, so the padding matches an insert record.
         /// </summary>
         private static string _delete(ProductionOrderRow productionOrderRowItem, OTDATA_Actions action, ErpDatabaseContainer dbContext)
         {
@@ -914,9 +914,12 @@ namespace CyroNor.PcTopp.Transfers.OTDATA
             stringBuilder.Append(_padChars(OTDATA_OrderFields._002_OrderNumber, productionOrderRowItem.Order.DocumentNumber));
 
             // Tipo di ordine 03
-            stringBuilder.Append(string.Empty.PadLeft(_orderFieldsLenght.Sum() - _orderFieldsLenght[(int)OTDATA_OrderFields._001_Transaction] - _orderFieldsLenght[(int)OTDATA_OrderFields._002_OrderNumber], ' '));
-            // The delete record gets no final line break, so the next record appended to the file
-            // continues on the same line.
+            stringBuilder.Append(string.Empty.PadLeft(_orderFieldsLenght.Take((int)OTDATA_OrderFields._099_TUTTOILRESTO + 1).Sum()
+                + 5 * (_orderFieldsLenght[(int)OTDATA_OrderFields._022a_Machine] + _orderFieldsLenght[(int)OTDATA_OrderFields._022b_NooutsOnMachine] + _orderFieldsLenght[(int)OTDATA_OrderFields._022c_RunTimeMachine])
+                - _orderFieldsLenght[(int)OTDATA_OrderFields._001_Transaction] - _orderFieldsLenght[(int)OTDATA_OrderFields._002_OrderNumber], ' '));
+            // Ends the delete record, so the next record appended to the file starts on a fresh
+            // line.
+            stringBuilder.AppendLine();
             return _generateFile(stringBuilder);
         }
 
