@@ -304,10 +304,9 @@ namespace CyroNor.PcTopp.Transfers.OrderStatus
             ulong qtSched;
             if (ulong.TryParse(_getRawValue((int)OrderStatusGenFields._17_QuantityScheduled, line), out qtSched))
             {
-                // bomOutput is cast to ulong before multiplying, so a fractional scale is
-                // truncated: 2.5 becomes 2, and 0.5 becomes 0, which zeroes the quantity. The
-                // division by numOut is integer division and drops the remainder.
-                res.QuantityScheduled = qtSched * (ulong)bomOutput / (ulong)numOut;
+                // The quantity is scaled by bomOutput and divided by numOut in decimal, and the
+                // result is truncated to a whole number.
+                res.QuantityScheduled = (ulong)(qtSched * bomOutput / numOut);
             }
             else
             {
@@ -317,7 +316,7 @@ namespace CyroNor.PcTopp.Transfers.OrderStatus
             ulong qtProd;
             if (ulong.TryParse(_getRawValue((int)OrderStatusGenFields._18_QuantityGood, line, true), out qtProd))
             {
-                res.QuantityProduced = qtProd * (ulong)bomOutput / (ulong)numOut;
+                res.QuantityProduced = (ulong)(qtProd * bomOutput / numOut);
             }
             else
             {
@@ -386,7 +385,7 @@ namespace CyroNor.PcTopp.Transfers.OrderStatus
                 ulong goodQty;
                 if (ulong.TryParse(_getRawValue((int)OrderStatusGenFields._18_QuantityGood, line, true), out goodQty))
                 {
-                    prData.GoodQuantity = goodQty * (ulong)bomOutput / (ulong)numOut;
+                    prData.GoodQuantity = (ulong)(goodQty * bomOutput / numOut);
                 }
                 else
                 {
@@ -396,10 +395,9 @@ namespace CyroNor.PcTopp.Transfers.OrderStatus
                 ulong runQty;
                 if (ulong.TryParse(_getRawValue((int)OrderStatusGenFields._19_WasteQuantity, line, true), out runQty))
                 {
-                    // Waste uses the reverse formula to the quantities above: divided by the
-                    // scale, then multiplied by numOut. If the scale truncates to 0, the long
-                    // division throws DivideByZeroException.
-                    prData.RunWasteQuantity = (long)runQty / (long)bomOutput * (long)numOut;
+                    // Waste uses the same formula as the quantities above: multiplied by the
+                    // scale, then divided by numOut, in decimal.
+                    prData.RunWasteQuantity = (long)(runQty * bomOutput / numOut);
                 }
                 else
                 {
