@@ -198,7 +198,7 @@ namespace CyroNor.Peltezo.Requests
 			conversionWastePerMachinePercent = containsCorrugator ? bomComponents.Count == 1
 				? decimal.Zero
 				: ConversionCycleWastePercent /
-				  (bomComponents.Count - 1) : ConversionCycleWastePercent / bomComponents.Count;
+				  (bomComponents.Count - 1) : bomComponents.Count == 0 ? decimal.Zero : ConversionCycleWastePercent / bomComponents.Count;
 		}
 
 		/// <summary>
