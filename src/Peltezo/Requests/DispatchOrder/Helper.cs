@@ -124,10 +124,9 @@ namespace CyroNor.Peltezo.Requests.DispatchOrder
                         if (productTransactionRow.ProductTransactionRowPallets
                             .Where(x => !x.IsDeleted).Any())
                         {
-                            // The grouping includes deleted pallets; a group made only of deleted
-                            // pallets makes First throw inside _buildRowBody, and that exception
-                            // is not a PeltezoExceptions, so it is not gathered here.
-                            foreach (var partial in productTransactionRow.ProductTransactionRowPallets.GroupBy(x => x.Pallet.ProductionOrderRowId))
+                            // The grouping leaves out deleted pallets, so every group has a live
+                            // pallet for First inside _buildRowBody.
+                            foreach (var partial in productTransactionRow.ProductTransactionRowPallets.Where(x => !x.IsDeleted).GroupBy(x => x.Pallet.ProductionOrderRowId))
                             {
                                 purchaseOrderBody.lines.Add(await _buildRowBody(productTransactionRow, dbContext, partial,
                                     productTransaction.Customer.OrderAdmissionId.GetValueOrDefault() == 252 && productTransaction.Customer.OrderAdmissionId.HasValue));
