@@ -30,7 +30,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
                     x.ProductId == productionOrderRow.ProductId
                     && !x.IsDeleted)
                 .Include("BomDetail")
-                .Include("BomCOmponents.BomRouting.Machine")
+                .Include("BomComponents.BomRouting.Machine")
                 .AsNoTracking()
                 .FirstAsync();
 
@@ -147,7 +147,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
             // corrugator-only BOM gets no conversion waste.
             conversionWastePerMachinePercent = usesCorrugator ? 
                 (bomComponents.Count == 1 ? decimal.Zero : conversionCycleWastePercent / (bomComponents.Count - 1))
-                : conversionCycleWastePercent / bomComponents.Count;
+                : (bomComponents.Count == 0 ? decimal.Zero : conversionCycleWastePercent / bomComponents.Count);
         }
   
         private static async Task<decimal> _getCustomerWaste(ErpDatabaseContainer dbContext, Bom bom, decimal quantity, int? customerId = null)
