@@ -35,9 +35,11 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
             //prendo i fogli per trovare il PaperWeight (grammatura)
             CostsHelper.IterateQualityPapers(bomDetail.ProductionQuality, (productPaperType, flute, weightByMq, flutedCuttingDieLengthInMeters) =>
             {
-                // Keyed by paper code, so a later layer with the same code overwrites the earlier
-                // one and each paper type yields one expense line.
-                paperTypeKgs[productPaperType.Code] = weightByMq * flutedCuttingDieLengthInMeters;
+                // Keyed by paper code, so layers sharing the same code are summed and each paper
+                // type yields one expense line.
+                decimal existingKgs;
+                paperTypeKgs.TryGetValue(productPaperType.Code, out existingKgs);
+                paperTypeKgs[productPaperType.Code] = existingKgs + weightByMq * flutedCuttingDieLengthInMeters;
             }, null);
 
             //calcolo kg usati: 
