@@ -52,11 +52,12 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
                     .Include(ppt => ppt.PaperType)
                     .Include(ppt => ppt.FluteDefinition)
                     .Include(ppt => ppt.PaperType.CalculationType)
+                    .Where(ppt => ppt.Product.Code == lotItem.PieceId)
                     .ToListAsync())
                     .Where(ppt => {
                         // Only entries whose whole navigation chain is loaded and whose
                         // calculation type code is PAPEL count; the filter runs in memory after
-                        // loading every row.
+                        // loading the lot product's rows.
                         return
                             ppt != null &&
                             ppt.FluteDefinition != null &&
