@@ -453,10 +453,10 @@ namespace CyroNor.Pelvinex
                 conn.Open();
                 DataTable sheets = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "TABLE" });
 
-                // Only the first table in the schema list is read, and "$" is appended to its name
-                // to address the sheet. With HDR=YES the first row becomes column names and is not
+                // Only the first table in the schema list is read; its name already ends with "$"
+                // and addresses the sheet. With HDR=YES the first row becomes column names and is not
                 // returned as data.
-                using (var cmd = new OleDbDataAdapter("SELECT * FROM [" + sheets.Rows[0].Field<string>("TABLE_NAME") + "$]", conn))
+                using (var cmd = new OleDbDataAdapter("SELECT * FROM [" + sheets.Rows[0].Field<string>("TABLE_NAME") + "]", conn))
                 {
                     cmd.Fill(Tb);
                 }
