@@ -253,9 +253,8 @@ namespace CyroNor.SAP.Requests.InboundProductTransactionRows
             // grammage is passed as 0.
             if (!((int?)sapInboundProductTransactionRow.AlternativeMeasureUnitId).IsNullOrZero())
             {
-                // The success result of TryConvert is ignored, so a failed conversion still writes
-                // whatever value it set in converted.
-                MeasureUnitsHelpers.TryConvert(
+                // The alternative quantity is written only when TryConvert succeeds.
+                if (MeasureUnitsHelpers.TryConvert(
                     sapInboundProductTransactionRow.ProductId,
                     sapInboundProductTransactionRow.MainMeasureUnitId,
                     sapInboundProductTransactionRow.AlternativeMeasureUnitId,
@@ -263,9 +262,8 @@ namespace CyroNor.SAP.Requests.InboundProductTransactionRows
                     sapInboundProductTransactionRow.Dimension2,
                     sapInboundProductTransactionRow.Grammage ?? 0,
                     sapInboundProductTransactionRow.MainQuantity,
-                    out decimal converted);
-
-                sapInboundProductTransactionRow.AlternativeQuantity = converted;
+                    out decimal converted))
+                    sapInboundProductTransactionRow.AlternativeQuantity = converted;
             }
 
             if (rowsExceptions.Any())
@@ -289,7 +287,7 @@ namespace CyroNor.SAP.Requests.InboundProductTransactionRows
             {
                 // Matches on document number, row number and supplier code together.
                 await dbContext.Database.ExecuteSqlCommandAsync(
-                    "UPDATE SAP_ReservationInvoice SET LastUpdated = @p0, Processed = @p1, JalvovikId = @p2 WHERE DocumentNumber = @p3 AND Processed = 0 AND RowNumber = @p4 AND SupplierCode = @p5",
+                    "UPDATE SAP_InboundProductTransactionRows SET LastUpdated = @p0, Processed = @p1, JalvovikId = @p2 WHERE DocumentNumber = @p3 AND Processed = 0 AND RowNumber = @p4 AND SupplierCode = @p5",
                     DateTime.Now,
                     1,
                     id,
