@@ -186,7 +186,7 @@ namespace CyroNor.SAP.Requests.InboundProductTransactions
             {
                 // Only unprocessed rows for this document and supplier are stamped; this does not
                 // set Processed itself.
-                await dbContext.Database.ExecuteSqlCommandAsync($"UPDATE dbo.SAP_ReservationInvoice SET LastUpdated = @p0, JalvovikProductTransactionId = @p1 WHERE DocumentNumber = @p2 AND Processed = 0 AND SupplierCode = @p3",
+                await dbContext.Database.ExecuteSqlCommandAsync($"UPDATE dbo.SAP_InboundProductTransactions SET LastUpdated = @p0, JalvovikProductTransactionId = @p1 WHERE DocumentNumber = @p2 AND Processed = 0 AND SupplierCode = @p3",
                 DateTime.Now, id, documentNumber, supplierCode);
             }
         }
