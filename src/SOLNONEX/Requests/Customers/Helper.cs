@@ -79,6 +79,7 @@ namespace CyroNor.SOLNONEX.Requests.Customers
                     {
                         // Errors accumulate across groups. One failing customer does not stop the
                         // rest, and everything is rethrown together at the end.
+                        int firstGroupError = rowsExceptions.Count;
                         if (ex is SOLNONEXExceptions exceptions)
                             rowsExceptions.AddRange(exceptions.Exceptions);
                         else
@@ -96,7 +97,7 @@ namespace CyroNor.SOLNONEX.Requests.Customers
                                 Read = true,
                                 Processed = true,
                                 ImportCode = groupedSolnonexCustomers.First().Code,
-                                ErrorMessage = System.Text.Json.JsonSerializer.Serialize(rowsExceptions.Select(x => new { Code = groupedSolnonexCustomers.First().Code, x.Title, x.DynaMessage }))
+                                ErrorMessage = System.Text.Json.JsonSerializer.Serialize(rowsExceptions.Skip(firstGroupError).Select(x => new { Code = groupedSolnonexCustomers.First().Code, x.Title, x.DynaMessage }))
                             });
                             await dbContext.SaveChangesAsync();
                         }
