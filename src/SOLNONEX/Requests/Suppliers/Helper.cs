@@ -89,6 +89,8 @@ namespace CyroNor.SOLNONEX.Requests.Suppliers
                     }
                     catch (Exception ex)
                     {
+                        var firstRowError = rowsExceptions.Count;
+
                         if (ex is SOLNONEXExceptions)
                         {
                             // Grouped errors are flattened so the final exception lists every
@@ -101,8 +103,7 @@ namespace CyroNor.SOLNONEX.Requests.Suppliers
                         }
 
                         // rowsExceptions keeps growing across rows, so this log entry serializes
-                        // the errors of earlier failed rows too, each tagged with the current
-                        // code.
+                        // only the errors added for the current row, tagged with its code.
                         if (string.IsNullOrEmpty(specificCode) || createCyroNorionRecord)
                         {
                             dbContext.CyroNorions.Add(new CyroNorion()
@@ -113,7 +114,7 @@ namespace CyroNor.SOLNONEX.Requests.Suppliers
                                 Read = true,
                                 Processed = true,
                                 ImportCode = SOLNONEXSupplier.Code,
-                                ErrorMessage = JsonSerializer.Serialize(rowsExceptions.Select(x => new
+                                ErrorMessage = JsonSerializer.Serialize(rowsExceptions.Skip(firstRowError).Select(x => new
                                 {
                                     Code = SOLNONEXSupplier.Code,
                                     Title = x.Title,
