@@ -57,9 +57,10 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
         public void ReadCustomersUpdatesByCodeNumbersNewOnesAndFilesEachInputFile() {
             var (db, folder) = Setup();
             using (db) {
+                string newCustomer = "\"SF-2\",\"Nuevo SA\",\"6666\",\"\",\"999\",\"\",\"Calle 5\",\"Calle 6\",\"1\",\"\",\"Nuevo\",\"\",\"1\",\"1\",\"1\",\"GTQ\",\"\",\"Mixco\",\"Mixco\"";
                 File.WriteAllLines(Path.Combine(folder, "in", "good.csv"), new[] { Header,
                     "\"SF-1\",\"Cajas SA\",\"5555\",\"C000007\",\"123\",\"\",\"Av 1\",\"Bodega 2\",\"1\",\"Retail\",\"Cajas\",\"\",\"1\",\"1\",\"1\",\"USD\",\"\",\"Guatemala\",\"Mixco\"",
-                    "\"SF-2\",\"Nuevo SA\",\"6666\",\"\",\"999\",\"\",\"Calle 5\",\"Calle 6\",\"1\",\"\",\"Nuevo\",\"\",\"1\",\"1\",\"1\",\"GTQ\",\"\",\"Mixco\",\"Mixco\"" });
+                    newCustomer });
                 // No payment method: the customer is saved, but it can't be written back.
                 File.WriteAllLines(Path.Combine(folder, "in", "bad.csv"), new[] { Header,
                     "\"SF-8\",\"Eight SA\",\"\",\"C000008\",\"888\",\"\",\"\",\"\",\"\",\"\",\"\",\"\",\"1\",\"1\",\"1\",\"GTQ\",\"\",\"\",\"\"" });
@@ -74,6 +75,9 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
                 // is its statistical group, read in and written back out.
                 Assert.Equal("SF-OLD,Cajas SA,5555,C000007,123,,Av 1,Bodega 2,1,Retail,Cajas,,1,1,1,USD,,Guatemala,Mixco", Lines(folder, $"out/{today}-C000007.csv")[1]);
                 Assert.Equal("SF-2,Nuevo SA,6666,C000042,999,,Calle 5,Calle 6,1,,Nuevo,,1,1,1,GTQ,,Mixco,Mixco", Lines(folder, $"out/{today}-C000042.csv")[1]);
+                // Imported again, the new customer is found through its Salesforce id and is not created twice.
+                File.WriteAllLines(Path.Combine(folder, "in", "again.csv"), new[] { Header, newCustomer });
+                Assert.Equal(0, Start.Run("Salesforce.ReadCustomers").ExitCode);
                 using var context = db.Context();
                 Assert.Equal(43, context.Counters.Single().NextAvailableNumber);
                 Assert.Equal(4, context.AdditionalFields.Count());

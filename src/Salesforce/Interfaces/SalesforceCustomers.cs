@@ -220,10 +220,13 @@ namespace CyroNor.Salesforce.Interfaces
         {
             using (var context = new ErpDatabaseContainer(ConnectionStringsManager.SelectedConnectionString))
             {
-                // The match is by code among non-deleted customers. A new customer gets a
-                // counter-generated code, not the CSV code, so the same CSV row imported again
-                // will not find it. It creates another customer instead.
-                var customer = context.Customers.Where(x => x.Code == parsedCustomer.Code && !x.IsDeleted).FirstOrDefault();
+                // The match is by code among non-deleted customers, then by the linked CRM id. A
+                // new customer gets a counter-generated code, not the CSV code, so the same CSV
+                // row imported again is found through its CRM id link.
+                var linkedId = string.IsNullOrEmpty(parsedCustomer.SalesforceId) ? null : context.AdditionalFields.Where(x => x.AdditionalFieldDefinition.Table.EntityName == nameof(Customer)
+                    && x.AdditionalFieldDefinition.Name == SalesforceManager.AdditionalFieldName && x.Value == parsedCustomer.SalesforceId).Select(x => (int?)x.RecordId).FirstOrDefault();
+                var customer = context.Customers.Where(x => x.Code == parsedCustomer.Code && !x.IsDeleted).FirstOrDefault()
+                    ?? (linkedId == null ? null : context.Customers.Where(x => x.Id == linkedId.Value && !x.IsDeleted).FirstOrDefault());
                 if (customer == null)
                 {
                     customer = new Customer
