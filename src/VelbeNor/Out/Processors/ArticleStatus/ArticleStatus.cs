@@ -62,8 +62,8 @@ namespace CyroNor.VelbeNor.Out.Processors.ArticleStatus
             var nrow = await dbContext.SaveChangesAsync();
 
             // If nothing changed because the values were already equal, the count is 0 and this
-            // reports an error.
-            if (nrow != 1)
+            // is treated as success.
+            if (nrow > 1)
             {
                 articleStatus.AddError("Savechanges error");
                 return false;
