@@ -181,7 +181,7 @@ namespace CyroNor.VelbeNor.Out.Processors.CombinationStatus
 
         private static async Task<int?> _getPaperType(string paperCode, ErpDatabaseContainer dbContext)
         {
-            string trimmedPaperCode = paperCode.Trim();
+            string trimmedPaperCode = paperCode?.Trim();
             if (!string.IsNullOrEmpty(trimmedPaperCode))
             {
                 var conversionOuterPaper = await dbContext.PaperTypes.Where(x => x.Code == trimmedPaperCode && x.IsDeleted == false)
