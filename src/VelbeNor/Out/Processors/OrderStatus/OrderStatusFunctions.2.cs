@@ -66,7 +66,7 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
                 productTransaction.IsDeleted = true;
             }
 
-            return await dbContext.SaveChangesAsync() == 1;
+            return await dbContext.SaveChangesAsync() > 0;
         }
 
         #endregion
