@@ -78,7 +78,7 @@ public static partial class OrderStatusFunctions
                 continue;
             }
 
-            var productTransaction =  await _getProductTransaction(productionOrderRowRoutingStatus, null, false,dbContext, depositId, transactionTypeId);
+            var productTransaction = productTransactions.FirstOrDefault(x => x.DepositId == depositId) ?? await _getProductTransaction(productionOrderRowRoutingStatus, null, false,dbContext, depositId, transactionTypeId);
 
             if (productTransaction == null)
             {
@@ -99,7 +99,10 @@ public static partial class OrderStatusFunctions
             var quantity = Math.Round(reservationRow.MainQuantity / reservationRowQuantity * coefficient, reservationRow.Product.ProductGroup.DecimalsNumber, MidpointRounding.AwayFromZero) * (-1);
             await _getProductTransactionRow(productTransaction, reservationRow.Product, productionOrderRowRoutingStatus, quantity, orderStatus, dbContext);
 
-            productTransactions.Add(productTransaction);
+            if (!productTransactions.Contains(productTransaction))
+            {
+                productTransactions.Add(productTransaction);
+            }
         }
 
         return productTransactions;
@@ -144,7 +147,7 @@ public static partial class OrderStatusFunctions
             return null;
         }
         
-        var productTransaction = await _getProductTransaction(productionOrderRowRoutingStatus, product, false,  dbContext);
+        var productTransaction = await _getProductTransaction(productionOrderRowRoutingStatus, product, true,  dbContext);
 
         if (productTransaction == null)
         {
@@ -309,9 +312,9 @@ public static partial class OrderStatusFunctions
         productTransactionRow.AlternativeMeasureUnitId = product.AlternativeMeasureUnitId;
         productTransactionRow.MainQuantity = quantity;
         
-        // Grammage is still unset on the row at this point, so the conversion receives 0 for it;
-        // it is copied from the product after the conversion.
-        productTransactionRow.ProductId.TryConvert(productTransactionRow.MainMeasureUnitId, productTransactionRow.AlternativeMeasureUnitId, productTransactionRow.Dimension1, productTransactionRow.Dimension2, productTransactionRow.Grammage.GetValueOrDefault(), productTransactionRow.MainQuantity, out decimal alternativeValue);
+        // Grammage is still unset on the row at this point, so the conversion receives the
+        // product's grammage; it is copied from the product after the conversion.
+        productTransactionRow.ProductId.TryConvert(productTransactionRow.MainMeasureUnitId, productTransactionRow.AlternativeMeasureUnitId, productTransactionRow.Dimension1, productTransactionRow.Dimension2, product.Grammage.GetValueOrDefault(), productTransactionRow.MainQuantity, out decimal alternativeValue);
         productTransactionRow.AlternativeQuantity = Math.Round(alternativeValue, product.ProductGroup.DecimalsNumber);
         productTransactionRow.Grammage = product.Grammage;
         productTransactionRow.ProductCategoryId = product.ProductCategoryId;
