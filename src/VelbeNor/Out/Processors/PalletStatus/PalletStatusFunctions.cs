@@ -306,6 +306,26 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
                 return false;
             }
 
+            var outboundTreatmentId = AppSettings.GetValue<int>("Advanced.ComboBoxItemsIds.TransactionTypeTreatments:Outbound");
+            var depositAccountType = AppSettings.GetValue<int>("Advanced.ComboBoxItemsIds.TransactionTypeAccountTypes:Deposit");
+            // The target deposit is taken first from an earlier outbound deposit-account movement
+            // of this pallet out of its current deposit. Only when none is found does it fall back
+            // to the deposit whose QualityDepositId is the pallet's deposit.
+            int? transferToDeposit = dbContext.ProductTransactionRowPallets.Where(x => !x.IsDeleted && x.PalletId == pallet.Id && x.ProductTransactionRow.ProductTransaction.HolderDepositId == pallet.DepositLocation.DepositId && x.ProductTransactionRow.ProductTransaction.TransactionType.TreatmentId == outboundTreatmentId && x.ProductTransactionRow.ProductTransaction.TransactionType.AccountTypeId == depositAccountType).Select(x => x.ProductTransactionRow.ProductTransaction.DepositId).FirstOrDefault();
+
+            if (transferToDeposit.IsNullOrZero())
+            {
+                transferToDeposit = await dbContext.Deposits.Where(x => !x.IsDeleted && x.QualityDepositId == pallet.DepositLocation.DepositId).Select(x => x.Id).FirstOrDefaultAsync();
+            }
+
+            // A null or zero result from both lookups stops the split before any pallet is
+            // changed or saved.
+            if (transferToDeposit.IsNullOrZero())
+            {
+                palletStatus.AddError("Missing transferToDeposit for creating transfer from qualitydeposit to deposit");
+                return false;
+            }
+
             // The original pallet is closed by pointing its outbound row at the consumption row.
             // It leaves stock and is replaced by the two child pallets created below.
             pallet.HasBeenDownloaded = true;
@@ -349,27 +369,6 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
             if (dbContext.SaveChanges() == -1) // Save the sscc updated loaded pallet
             {
                 palletStatus.AddError("Cannot create sscc/save unloadedPallet sscc in SplitInQuarantine");
-                return false;
-            }
-
-            var outboundTreatmentId = AppSettings.GetValue<int>("Advanced.ComboBoxItemsIds.TransactionTypeTreatments:Outbound");
-            var depositAccountType = AppSettings.GetValue<int>("Advanced.ComboBoxItemsIds.TransactionTypeAccountTypes:Deposit");
-            // The target deposit is taken first from an earlier outbound deposit-account movement
-            // of this pallet out of its current deposit. Only when none is found does it fall back
-            // to the deposit whose QualityDepositId is the pallet's deposit.
-            int? transferToDeposit = dbContext.ProductTransactionRowPallets.Where(x => !x.IsDeleted && x.PalletId == pallet.Id && x.ProductTransactionRow.ProductTransaction.HolderDepositId == pallet.DepositLocation.DepositId && x.ProductTransactionRow.ProductTransaction.TransactionType.TreatmentId == outboundTreatmentId && x.ProductTransactionRow.ProductTransaction.TransactionType.AccountTypeId == depositAccountType).Select(x => x.ProductTransactionRow.ProductTransaction.DepositId).FirstOrDefault();
-
-            if (transferToDeposit.IsNullOrZero())
-            {
-                transferToDeposit = await dbContext.Deposits.Where(x => !x.IsDeleted && x.QualityDepositId == pallet.DepositLocation.DepositId).Select(x => x.Id).FirstOrDefaultAsync();
-            }
-
-            // A null or zero result from both lookups stops the split. The original pallet is
-            // already marked downloaded and the unloaded child is already saved at this point, so
-            // those changes stay in the database.
-            if (transferToDeposit.IsNullOrZero())
-            {
-                palletStatus.AddError("Missing transferToDeposit for creating transfer from qualitydeposit to deposit");
                 return false;
             }
 
@@ -552,8 +551,8 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
             };
 
             dbContext.BackInStockPallets.Add(backInStockPallet);
-            // Notifications are sent only when the save affects exactly one entry.
-            if (await dbContext.SaveChangesAsync() == 1)
+            // Notifications are sent only when the save affects at least one entry.
+            if (await dbContext.SaveChangesAsync() > 0)
             {
                 if (OutputProcessorsUtils.IsMilalor())
                 {
