@@ -51,6 +51,8 @@ namespace CyroNor.WebOrd.Requests.Orders
 						//Se non è presente il FileName nel content disposition, usa come nome il ContentType.Name (caso in cui il file è allegato all'interno della mail).
 						//Gli ordini allegati nel corpo della mail sono MessagePart e non hanno il FileName.
 						var filename = Path.GetFileName(attachment.ContentDisposition?.FileName == null ? attachment.ContentType.Name : attachment.ContentDisposition.FileName);
+						if (string.IsNullOrEmpty(filename))
+							filename = Guid.NewGuid().ToString("N");
 						string fullFileName = Path.GetFullPath(Path.Combine(tempDwnld.FullName, filename));
 						// The attachment name comes from the email, so the resolved path is
 						// checked to still lie inside the temp folder. A name such as "..\x"
@@ -78,7 +80,16 @@ namespace CyroNor.WebOrd.Requests.Orders
 							}
 						}
 
-						DynaOrdOrder docAttachedProcessed = BuildOrder(fullFileName, message.MessageId);
+						DynaOrdOrder docAttachedProcessed = null;
+						try
+						{
+							docAttachedProcessed = BuildOrder(fullFileName, message.MessageId);
+						}
+						catch (ArgumentOutOfRangeException ex)
+						{
+							// A file not in the fixed-width order layout is skipped.
+							exceptions.Add(new Exception("ERROR LOADING DOCUMENTS", ex));
+						}
 
 						if (docAttachedProcessed != null)
 							result.Add(docAttachedProcessed);
@@ -127,7 +138,9 @@ namespace CyroNor.WebOrd.Requests.Orders
 					
 				}
 			}
-			// An empty file leaves result null, and this line then throws NullReferenceException.
+			// An empty file leaves result null, and no order is returned for it.
+			if (result == null)
+				return null;
 			result.Interface = WebOrdInterface.Mail;
 			return result;
 		}
