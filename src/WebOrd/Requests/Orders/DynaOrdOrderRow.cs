@@ -319,7 +319,7 @@ namespace CyroNor.WebOrd.Requests.Orders
         /// Reading this triggers the ProductionQualityId lookup, which is what sets
         /// OriginalProductionQualityId.
         /// </summary>
-        public bool HasEditedQuality { get => OriginalProductionQualityId != ProductionQualityId; }
+        public bool HasEditedQuality { get => ProductionQualityId != OriginalProductionQualityId; }
         public string CustomerReferenceString
         {
             get
