@@ -47,7 +47,7 @@ namespace CyroNor.WebOrd.Requests.Orders
                     {
                         // TypeId is already cached here, so this does not query again for the id.
                         var scoreType = ctx.ScoreTypes.Where(x => !x.IsDeleted && x.Id == TypeId).FirstOrDefault();
-                        if (scoreType.IsDefault)
+                        if (scoreType == null || scoreType.IsDefault)
                         {
                             _scoreType = string.Empty;
                         }
