@@ -207,9 +207,10 @@ namespace CyroNor.WebOrd
             }
             catch (Exception e)
             {
-                // The collected exception is neither rethrown nor returned, so a failure yields
-                // only the transactions gathered before it.
+                // The collected exception is rethrown, so a failure is reported to the caller
+                // instead of a partial list.
                 exceptions.Add(new Exception("ERROR LOADING DOCUMENTS", e));
+                throw exceptions.Last();
             }
 
             // Only transactions that report IsNew are returned.
