@@ -38,7 +38,7 @@ namespace CyroNor.XPORT.TripWeightMeasurement {
                     var ackBuffer = new byte[64];
                     // The first reply must contain "+" to acknowledge the SI command; anything
                     // else throws with the reply text.
-                    var bytesRead1 = await stream.ReadAsync(ackBuffer, 0, ackBuffer.Length);
+                    var bytesRead1 = await stream.ReadAsync(ackBuffer, 0, ackBuffer.Length, cts.Token);
                     var ack = Encoding.ASCII.GetString(ackBuffer, 0, bytesRead1).Trim();
                     if (!ack.Contains("+"))
                     {
@@ -49,14 +49,14 @@ namespace CyroNor.XPORT.TripWeightMeasurement {
                     byte[] buffer = new byte[64];
                     // The weight is expected in a second read after the acknowledgement, taking at
                     // most 64 bytes.
-                    int numberOfBytesRead = await stream.ReadAsync(buffer, 0, buffer.Length);
+                    int numberOfBytesRead = await stream.ReadAsync(buffer, 0, buffer.Length, cts.Token);
                     var response = Encoding.ASCII.GetString(buffer, 0, numberOfBytesRead).Trim();
 
                     // Parse the weight (remove unit, extra spaces)
                     var parsed = new string(response.Where(c => char.IsDigit(c) || c == '.' || c == '-').ToArray());
                     // Only digits, '.' and '-' are kept, so "12.5 kg" becomes "12.5". An empty
                     // result fails to parse and throws with the raw response.
-                    if (!decimal.TryParse(parsed, NumberStyles.Any, CultureInfo.CurrentCulture, out decimal weight))
+                    if (!decimal.TryParse(parsed, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal weight))
                     {
                         throw new Exception($"{Infralution.Localization.Wpf.Properties.Resources.XPORT_CannotParseResponse_Text}: '{response}'");
                     }
