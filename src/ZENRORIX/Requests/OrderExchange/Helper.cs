@@ -76,7 +76,7 @@ namespace CyroNor.ZENRORIX.Requests.OrderExchange
                 // Takes the machine of the first routing that uses this ink. The ToList switches
                 // to in-memory filtering over the included entities. If no routing matches,
                 // machineCode is null.
-                var machineCode = productionOrderRow.Product.Boms.FirstOrDefault().BomComponents.Where(x => !x.IsDeleted && x.BomRouting != null).ToList().Where(x => x.BomRouting.BomRoutingMaterials.Any(y => !y.IsDeleted && y.ProductId == groupedReservationRow.First().ProductId)).Select(x => x.BomRouting.Machine.Code).FirstOrDefault();
+                var machineCode = productionOrderRow.Product.Boms.FirstOrDefault(b => !b.IsDeleted).BomComponents.Where(x => !x.IsDeleted && x.BomRouting != null).ToList().Where(x => x.BomRouting.BomRoutingMaterials.Any(y => !y.IsDeleted && y.ProductId == groupedReservationRow.First().ProductId)).Select(x => x.BomRouting.Machine.Code).FirstOrDefault();
 
                 // Every call uses ToImport and the local current time as its timestamp.
                 var message = await _performQuery(fullOrderNumber, productionOrderRow.Order.Date, groupedReservationRow.First().Product.Code, groupedReservationRow.First().Product.Description1, groupedReservationRow.Sum(x => x.MainQuantity), machineCode, CyroNorivityHelper.SendToZENRORIXStatusEnum.ToImport, DateTime.Now);
@@ -106,7 +106,7 @@ namespace CyroNor.ZENRORIX.Requests.OrderExchange
                     cmd.Parameters.Add(new OleDbParameter() { OleDbType = System.Data.OleDb.OleDbType.VarChar, Value = inkDescription });
                     // Sends the quantity multiplied by 1000, so 2.5 in the ERP unit becomes 2500.
                     cmd.Parameters.Add(new OleDbParameter() { OleDbType = System.Data.OleDb.OleDbType.Decimal, Value = quantity * 1000 });
-                    cmd.Parameters.Add(new OleDbParameter() { OleDbType = System.Data.OleDb.OleDbType.VarChar, Value = machineCode });
+                    cmd.Parameters.Add(new OleDbParameter() { OleDbType = System.Data.OleDb.OleDbType.VarChar, Value = (object)machineCode ?? DBNull.Value });
                     cmd.Parameters.Add(new OleDbParameter() { OleDbType = System.Data.OleDb.OleDbType.Integer, Value = (int)status });
                     cmd.Parameters.Add(new OleDbParameter() { OleDbType = System.Data.OleDb.OleDbType.DBTimeStamp, Value = timeStamp });
                     con.Open();
