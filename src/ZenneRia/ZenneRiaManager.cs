@@ -410,18 +410,25 @@ namespace CyroNor.ZenneRia
                 var lotUDC = row.ProductTransactionRowPallets.Where(x => x.Quantity != 0 && !x.IsDeleted).Select(x => new
                 {
                     Quantity = x.Quantity,
-                    Udc = row.ProductTransactionRowPallets.Count(collectionItem => collectionItem.Quantity == x.Quantity)
+                    Udc = row.ProductTransactionRowPallets.Count(collectionItem => collectionItem.Quantity == x.Quantity && !collectionItem.IsDeleted)
                 }).Distinct().OrderByDescending(x => x.Udc).ThenByDescending(x => x.Quantity).Take(3).ToList();
                 if (lotUDC != null && lotUDC.Any())
                 {
-                    // Each group writes a 16-character block. Only the case with no groups is
-                    // padded to three blocks, so one or two groups write one or two blocks.
+                    // Each group writes a 16-character block. Missing groups are padded with
+                    // zero blocks, so three blocks are always written.
                     foreach (var lot in lotUDC)
                     {
                         sb.Append(lot.Udc.ToString("0000"));
                         sb.Append("0000");
                         sb.Append("0000");
                         sb.Append(lot.Quantity.ToString("0000"));
+                    }
+                    for (int i = lotUDC.Count; i < 3; i++)
+                    {
+                        sb.Append("0000");
+                        sb.Append("0000");
+                        sb.Append("0000");
+                        sb.Append("0000");
                     }
                 }
                 else

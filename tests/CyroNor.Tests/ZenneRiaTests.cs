@@ -20,7 +20,8 @@ INSERT INTO ProductCategories (Id, Code) VALUES (1, 'PF'); UPDATE Products SET P
 INSERT INTO ProductTransactions (Id, TransactionTypeId, DepositId, CustomerId, InvoiceCustomerId, DestinationId, CurrencyId, CarriageTypeId, TransportTypeId, DocumentNumber, DocumentDate)
     VALUES (3, 10, 2, 1, 1, 1, 1, 1, 1, 'DDT7', '2026-03-04');
 INSERT INTO ProductTransactionRows (ProductTransactionId, ProductId, MainMeasureUnitId, InvoiceMeasureUnitId, RowNumber, MainQuantity, InvoiceQuantity, ValuePerUnit, InvoiceValuePerUnit, UdcNumber, DeliveryId, Description1)
-    VALUES (3, 1, 1, 3, 0, 200, 24, 0.06, 0.5, 2, 1, 'Scatola');");
+    VALUES (3, 1, 1, 3, 0, 200, 24, 0.06, 0.5, 2, 1, 'Scatola');
+INSERT INTO ProductTransactionRowPallets (ProductTransactionRowId, PalletId, Quantity) SELECT Id, 1, 100 FROM ProductTransactionRows WHERE ProductTransactionId = 3;");
 
             Assert.Equal(0, Start.Run("ZenneRia.SendOutbounds", "3").ExitCode);
 
@@ -28,7 +29,10 @@ INSERT INTO ProductTransactionRows (ProductTransactionId, ProductId, MainMeasure
             var json = drop.Client.ReadAllText("zenneria/20260304-DDT7.json");
             Assert.Contains("\"COD_CLIENTE\":\"Z1\",\"DATA_BOLLA\":\"20260304\",\"NUM_BOLLA\":\"DDT7\"", json);
             Assert.Contains("\"QTY1_UM\":\"PZ\",\"QTY1\":2000000,\"NUM_COLLI\":20000,\"QTY2_UM\":\"MQ\",\"QTY2\":240000,\"PREZZO_UNIT\":5000000", json);
-            Assert.StartsWith("Z1   2026030400DDT70001", drop.Client.ReadAllText("zenneria/20260304-DDT7.ven"));
+            var ven = drop.Client.ReadAllText("zenneria/20260304-DDT7.ven");
+            Assert.StartsWith("Z1   2026030400DDT70001", ven);
+            // One pallet group of one 100-piece pallet, then two empty groups: three blocks of 16.
+            Assert.Contains("0001000000000100" + new string('0', 32) + new string(' ', 653), ven);
             using var context = db.Context();
             Assert.Equal("ZenneRia", context.ProductTransactionSyncs.Single(x => x.ProductTransactionId == 3).Type);
         }
