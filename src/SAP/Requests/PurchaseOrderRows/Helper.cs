@@ -264,7 +264,7 @@ namespace CyroNor.SAP.Requests.PurchaseOrderRows
             {
                 // Sets Processed to 1 and stores the ERP id; the Processed = 0 filter makes a
                 // repeat call change nothing.
-                await dbContext.Database.ExecuteSqlCommandAsync($"UPDATE dbo.SAP_PurchaseOrders SET LastUpdated = @p0, Processed = @p1, JalvovikId = @p2 WHERE DocumentNumber = @p3 AND Processed = 0 AND RowNumber = @p4 AND SupplierCode = @p5",
+                await dbContext.Database.ExecuteSqlCommandAsync($"UPDATE dbo.SAP_PurchaseOrderRows SET LastUpdated = @p0, Processed = @p1, JalvovikId = @p2 WHERE DocumentNumber = @p3 AND Processed = 0 AND RowNumber = @p4 AND SupplierCode = @p5",
                 DateTime.Now, 1, id, documentNumber, rowNumber, supplierCode);
             }
         }
