@@ -48,7 +48,7 @@ namespace CyroNor.Renmevia.Input
             {
                 foreach (var attachment in message.Attachments)
                 {
-                    var name = attachment.ContentDisposition?.FileName ?? attachment.ContentType.Name;
+                    var name = attachment.ContentDisposition?.FileName ?? attachment.ContentType.Name ?? string.Empty;
 
                     // Only the last path segment of the sender-supplied name is kept, then the
                     // full path is resolved so the check below can compare it against the
