@@ -100,7 +100,7 @@ namespace CyroNor.Evrarex
             }
             catch (Exception ex)
             {
-                NotificationManager.SendNotification(1, 1, $"Evrarex Interface: {productTransactionId}", $"User: {SessionHandler.CurrentSession.UserId} - Exception: {ex.Message}");
+                NotificationManager.SendNotification(NotificationArea.Management, NotificationType.Error, $"Evrarex Interface: {productTransactionId}", $"User: {SessionHandler.CurrentSession.UserId} - Exception: {ex.Message}");
             }
         }
         public static async Task SendTransferToEvrarex(int productTransactionId)
@@ -146,7 +146,7 @@ namespace CyroNor.Evrarex
             }
             catch (Exception ex)
             {
-                NotificationManager.SendNotification(1, 1, $"Evrarex Interface: {tripId}", $"User: {SessionHandler.CurrentSession.UserId} - Exception: {ex.Message}");
+                NotificationManager.SendNotification(NotificationArea.Management, NotificationType.Error, $"Evrarex Interface: {tripId}", $"User: {SessionHandler.CurrentSession.UserId} - Exception: {ex.Message}");
             }
         }
     }
