@@ -32,7 +32,7 @@ namespace CyroNor.Odoo.Requests
                 SqlDataReader reader = await command.ExecuteReaderAsync();
                 try
                 {
-                    // Any read or parse error is rethrown below, so an empty list means no
+                    // Any read or parse error goes to the caller, so an empty list means no
                     // pending work.
                     while (await reader.ReadAsync())
                     {
@@ -57,10 +57,6 @@ namespace CyroNor.Odoo.Requests
                             OrderType = reader.IsDBNull(reader.GetOrdinal("OrderType")) ? 0 : reader.GetInt32(reader.GetOrdinal("OrderType")),
                         });
                     }
-                }
-                catch (Exception)
-                {
-                    throw;
                 }
                 finally
                 {
