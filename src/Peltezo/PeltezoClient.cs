@@ -24,8 +24,7 @@ namespace CyroNor.Peltezo
             var options = new RestClientOptions(RoutesManager.Domain);
             if (IsAuthenticated)
             {
-                var myOAuth2 = new OAuth2AuthorizationRequestHeaderAuthenticator(Token, "Token");
-                options.Authenticator = myOAuth2;
+                options.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(Token, "Token");
             }
             var restClient = new RestClient(options);
             return restClient;

@@ -288,8 +288,7 @@ public static partial class OrderStatusFunctions
         productTransaction.DepositId = depositId.GetValueOrDefault();
         productTransaction.MachineId = productionOrderRowRoutingStatus.MachineId;
         // A new transaction is only built and numbered here, not added to the context.
-        var docNUmber = await productTransaction.GetDocumentNumber();
-        productTransaction.DocumentNumber = docNUmber;
+        productTransaction.DocumentNumber = await productTransaction.GetDocumentNumber();
         return productTransaction;
     }
     
