@@ -43,7 +43,7 @@ namespace CyroNor.Drarotix.SLO20OCC
 
                     // If the file holds several COCT records, the last one wins. If it holds none,
                     // this stays null.
-                    COCT cocd = null;
+                    COCT coct = null;
                     List<COCD> cocds = new List<COCD>();
 
                     while (csv.Read())
@@ -53,7 +53,7 @@ namespace CyroNor.Drarotix.SLO20OCC
                         switch (csv.GetField(0))
                         {
                             case "COCT":
-                                cocd = csv.GetRecord<COCT>();
+                                coct = csv.GetRecord<COCT>();
                                 break;
                             case "COCD":
                                 var drarotixCocd = csv.GetRecord<COCD>();
@@ -72,7 +72,7 @@ namespace CyroNor.Drarotix.SLO20OCC
                         }
                     }
 
-                    return (cocd, cocds);
+                    return (coct, cocds);
                 }
             }
         }

@@ -386,7 +386,7 @@ namespace CyroNor.Peltezo.Requests.ProductionOrder
             }
         }
 
-        private static async Task<ExpenseLine> _buildUsedRowBody(ERP.Database.Product product, string measureUnitExternalCode, decimal quantity, bool shoudlAddCode)
+        private static async Task<ExpenseLine> _buildUsedRowBody(ERP.Database.Product product, string measureUnitExternalCode, decimal quantity, bool shouldAddCode)
         {
             var expenseLine = new ExpenseLine
             {

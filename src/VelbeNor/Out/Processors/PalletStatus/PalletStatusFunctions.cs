@@ -165,7 +165,7 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
                     var tripRowPalletIds = await _getToUpdateTripRowPallets(pallet, dbContext);
                     if (tripRowPalletIds.Any())
                     {
-                        await _updatepdateTripRowPallets(tripRowPalletIds, pallet.Quantity, dbContext);
+                        await _updateTripRowPallets(tripRowPalletIds, pallet.Quantity, dbContext);
                     }
                 }
 
@@ -193,7 +193,7 @@ namespace CyroNor.VelbeNor.Out.Processors.PalletStatus
         /// <param name="newPalletQuantity">The new pallet quantity.</param>
         /// <param name="dbContext">The database context.</param>
         /// <returns>Result.</returns>
-        private static async Task<bool> _updatepdateTripRowPallets(List<int> tripRowPalletIds, decimal newPalletQuantity, ErpDatabaseContainer dbContext)
+        private static async Task<bool> _updateTripRowPallets(List<int> tripRowPalletIds, decimal newPalletQuantity, ErpDatabaseContainer dbContext)
         {
             var tripRowPallets = await dbContext.TripRowPallets.Where(x => tripRowPalletIds.Contains(x.Id)).ToListAsync();
             tripRowPallets.ForEach(x => x.Quantity = newPalletQuantity);
