@@ -456,9 +456,9 @@ namespace CyroNor.Pelvinex
                 // Only the first table in the schema list is read; its name already ends with "$"
                 // and addresses the sheet. With HDR=YES the first row becomes column names and is not
                 // returned as data.
-                using (var cmd = new OleDbDataAdapter("SELECT * FROM [" + sheets.Rows[0].Field<string>("TABLE_NAME") + "]", conn))
+                using (var adapter = new OleDbDataAdapter("SELECT * FROM [" + sheets.Rows[0].Field<string>("TABLE_NAME") + "]", conn))
                 {
-                    cmd.Fill(Tb);
+                    adapter.Fill(Tb);
                 }
 
                 conn.Close();

@@ -94,12 +94,12 @@ namespace CyroNor.Odoo.Requests
                     }
 
                     string update = $"UPDATE OrdersRequests SET IsRead = 1, IsProcessed = 0 WHERE Id = @orderRequestId";
-                    using (SqlCommand insertCommand = new SqlCommand(update))
+                    using (SqlCommand updateCommand = new SqlCommand(update))
                     {
-                        insertCommand.Connection = openCon;
-                        insertCommand.Parameters.Add("@orderRequestId", System.Data.SqlDbType.Int).Value = orderRequestId;
+                        updateCommand.Connection = openCon;
+                        updateCommand.Parameters.Add("@orderRequestId", System.Data.SqlDbType.Int).Value = orderRequestId;
 
-                        await insertCommand.ExecuteNonQueryAsync();
+                        await updateCommand.ExecuteNonQueryAsync();
                     }
                 }
             }
@@ -144,12 +144,12 @@ namespace CyroNor.Odoo.Requests
                     // As in SetNotProcessed, the log row comes first. A failed update leaves the
                     // request unread and it is processed again on the next run.
                     string update = $"UPDATE OrdersRequests SET IsRead = 1, IsProcessed = 1 WHERE Id = @orderItemId";
-                    using (SqlCommand insertCommand = new SqlCommand(update))
+                    using (SqlCommand updateCommand = new SqlCommand(update))
                     {
-                        insertCommand.Connection = openCon;
-                        insertCommand.Parameters.Add("@orderItemId", System.Data.SqlDbType.Int).Value = orderItemId;
+                        updateCommand.Connection = openCon;
+                        updateCommand.Parameters.Add("@orderItemId", System.Data.SqlDbType.Int).Value = orderItemId;
 
-                        await insertCommand.ExecuteNonQueryAsync();
+                        await updateCommand.ExecuteNonQueryAsync();
                     }
                 }
             }

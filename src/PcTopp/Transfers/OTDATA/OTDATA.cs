@@ -505,15 +505,15 @@ namespace CyroNor.PcTopp.Transfers.OTDATA
                 // Steps 1 to 6 are written in turn. Each occupies 6 + 2 + 4 characters, so the
                 // machine block is always 72 characters even though the list holds the three
                 // widths only once. A missing step keeps its place as blanks.
-                var machines = productionOrderRowItem.ProductionOrderRowRoutings.Where(x => !x.IsDeleted && x.Sequence == i).FirstOrDefault();
+                var routing = productionOrderRowItem.ProductionOrderRowRoutings.Where(x => !x.IsDeleted && x.Sequence == i).FirstOrDefault();
 
                 // NumberOut is formatted "00", so 3 outs become "03".
-                if (machines != null)
+                if (routing != null)
                 {
                     // This requires the routing's Machine to be loaded, which the Include on the
                     // row provides.
-                    stringBuilder.Append(_padChars(OTDATA_OrderFields._022a_Machine, machines.Machine.Code));
-                    stringBuilder.Append(_padChars(OTDATA_OrderFields._022b_NooutsOnMachine, machines.NumberOut.ToString("00")));
+                    stringBuilder.Append(_padChars(OTDATA_OrderFields._022a_Machine, routing.Machine.Code));
+                    stringBuilder.Append(_padChars(OTDATA_OrderFields._022b_NooutsOnMachine, routing.NumberOut.ToString("00")));
                     stringBuilder.Append(_padChars(OTDATA_OrderFields._022c_RunTimeMachine, string.Empty));
                 }
                 else

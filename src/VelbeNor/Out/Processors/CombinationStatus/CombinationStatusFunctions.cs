@@ -184,13 +184,13 @@ namespace CyroNor.VelbeNor.Out.Processors.CombinationStatus
             string trimmedPaperCode = paperCode?.Trim();
             if (!string.IsNullOrEmpty(trimmedPaperCode))
             {
-                var conversionOuterPaper = await dbContext.PaperTypes.Where(x => x.Code == trimmedPaperCode && x.IsDeleted == false)
+                var paperTypeId = await dbContext.PaperTypes.Where(x => x.Code == trimmedPaperCode && x.IsDeleted == false)
                 .AsNoTracking().Select(x => x.Id).FirstOrDefaultAsync();
                 // An id of 0 from FirstOrDefault means no paper type was found, and is turned into
                 // null.
-                if (!conversionOuterPaper.IsNullOrZero())
+                if (!paperTypeId.IsNullOrZero())
                 {
-                    return conversionOuterPaper;
+                    return paperTypeId;
                 }
             }
             return null;

@@ -278,8 +278,8 @@ public static partial class OrderStatusFunctions
         var alreadyExisting = await dbContext.ProductTransactions.AnyAsync(x => x.DocumentDate == date && x.MachineId == productionOrderRowRoutingStatus.MachineId && x.TransactionTypeId == transactionTypeId && x.DepositId == depositId && !x.IsDeleted);
         if (alreadyExisting)
         {
-            var productTransactions = await dbContext.ProductTransactions.Include(nameof(productTransaction.ProductTransactionRows)).Where(x => x.DocumentDate == date && x.MachineId == productionOrderRowRoutingStatus.MachineId && x.TransactionTypeId == transactionTypeId && x.DepositId == depositId && !x.IsDeleted).FirstAsync();
-            return productTransactions;
+            var existingProductTransaction = await dbContext.ProductTransactions.Include(nameof(productTransaction.ProductTransactionRows)).Where(x => x.DocumentDate == date && x.MachineId == productionOrderRowRoutingStatus.MachineId && x.TransactionTypeId == transactionTypeId && x.DepositId == depositId && !x.IsDeleted).FirstAsync();
+            return existingProductTransaction;
         }
         
         
