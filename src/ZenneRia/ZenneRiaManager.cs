@@ -412,34 +412,21 @@ namespace CyroNor.ZenneRia
                     Quantity = x.Quantity,
                     Udc = row.ProductTransactionRowPallets.Count(collectionItem => collectionItem.Quantity == x.Quantity && !collectionItem.IsDeleted)
                 }).Distinct().OrderByDescending(x => x.Udc).ThenByDescending(x => x.Quantity).Take(3).ToList();
-                if (lotUDC != null && lotUDC.Any())
+                // Each group writes a 16-character block. Missing groups are padded with zero
+                // blocks, so three blocks are always written.
+                foreach (var lot in lotUDC)
                 {
-                    // Each group writes a 16-character block. Missing groups are padded with
-                    // zero blocks, so three blocks are always written.
-                    foreach (var lot in lotUDC)
-                    {
-                        sb.Append(lot.Udc.ToString("0000"));
-                        sb.Append("0000");
-                        sb.Append("0000");
-                        sb.Append(lot.Quantity.ToString("0000"));
-                    }
-                    for (int i = lotUDC.Count; i < 3; i++)
-                    {
-                        sb.Append("0000");
-                        sb.Append("0000");
-                        sb.Append("0000");
-                        sb.Append("0000");
-                    }
+                    sb.Append(lot.Udc.ToString("0000"));
+                    sb.Append("0000");
+                    sb.Append("0000");
+                    sb.Append(lot.Quantity.ToString("0000"));
                 }
-                else
+                for (int i = lotUDC.Count; i < 3; i++)
                 {
-                    for (int i = 0; i < 3; i++)
-                    {
-                        sb.Append("0000");
-                        sb.Append("0000");
-                        sb.Append("0000");
-                        sb.Append("0000");
-                    }
+                    sb.Append("0000");
+                    sb.Append("0000");
+                    sb.Append("0000");
+                    sb.Append("0000");
                 }
                 //End Udc
                 sb.Append("".PadLeft(653, ' '));
