@@ -75,12 +75,15 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
                 // is its statistical group, read in and written back out.
                 Assert.Equal("SF-OLD,Cajas SA,5555,C000007,123,,Av 1,Bodega 2,1,Retail,Cajas,,1,1,1,USD,,Guatemala,Mixco", Lines(folder, $"out/{today}-C000007.csv")[1]);
                 Assert.Equal("SF-2,Nuevo SA,6666,C000042,999,,Calle 5,Calle 6,1,,Nuevo,,1,1,1,GTQ,,Mixco,Mixco", Lines(folder, $"out/{today}-C000042.csv")[1]);
-                // Imported again, the new customer is found through its Salesforce id and is not created twice.
-                File.WriteAllLines(Path.Combine(folder, "in", "again.csv"), new[] { Header, newCustomer });
+                // Imported again with another shipping address, the new customer is found through its Salesforce id: it
+                // is not created twice, and its one destination gets the new address.
+                File.WriteAllLines(Path.Combine(folder, "in", "again.csv"), new[] { Header, newCustomer.Replace("Calle 6", "Calle 9") });
                 Assert.Equal(0, Start.Run("Salesforce.ReadCustomers").ExitCode);
                 using var context = db.Context();
                 Assert.Equal(43, context.Counters.Single().NextAvailableNumber);
                 Assert.Equal(4, context.AdditionalFields.Count());
+                Assert.Equal("C000042 Calle 9", context.Destinations.Where(x => x.CustomerDestinations.Any(y => y.Customer.Code == "C000042" && !y.IsDeleted))
+                    .Select(x => x.Code + " " + x.Address).Single());
             }
             Directory.Delete(folder, true);
         }

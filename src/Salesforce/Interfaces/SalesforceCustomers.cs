@@ -313,7 +313,7 @@ namespace CyroNor.Salesforce.Interfaces
 
                 // A destination is reused only when its code equals the customer code. Otherwise a
                 // new destination with that code is created and linked.
-                var destination = context.Destinations.Where(x => x.Code == customer.Code && !x.IsDeleted && x.CustomerDestinations.Any(y => y.Customer.Code == parsedCustomer.Code && !y.IsDeleted)).FirstOrDefault();
+                var destination = context.Destinations.Where(x => x.Code == customer.Code && !x.IsDeleted && x.CustomerDestinations.Any(y => y.Customer.Code == customer.Code && !y.IsDeleted)).FirstOrDefault();
                 if (destination == null)
                 {
                     destination = new Destination
