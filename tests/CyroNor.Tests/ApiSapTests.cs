@@ -211,5 +211,16 @@ namespace CyroNor.Tests
             // Reverted: the cost account is credited; cost x quantity x the rate of March 1st.
             Assert.Equal("_SYS00000004181 619.4335 0 _SYS00000004328", Lines(entry, "JournalEntryLines").Select(x => $"{x["AccountCode"]} {(decimal)x["Debit"]:0.####} {x["Credit"]} {x["ContraAccount"]}").First());
         }
+
+        [DbFact]
+        public void StandardSalesCostOfABomWithNoRoutedStepHasNoMachineWaste() {
+            _db.Sql("DELETE FROM BomComponents; INSERT INTO BomComponents (BomId, BomRoutingId) VALUES (1, NULL)");
+            Assert.Equal(0, Start.Run("ApiSAP.SetStandardSalesCostPerUnit", "1", "false").ExitCode);
+
+            using var db = _db.Context();
+            // 100 pieces are 100 sheets: 14 kg of KL at 1.0 and 7.8 kg of fluting at 0.8, surcharge 10 %, and with no machine
+            // hours the estimate's own machine lines (90): (20.24 + 2.024 + 90) / 1000.
+            Assert.Equal(0.112264m, db.ProductTransactionRows.Single(x => x.Id == 2).StandardSalesCostPerUnit);
+        }
     }
 }

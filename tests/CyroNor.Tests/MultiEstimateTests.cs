@@ -66,6 +66,23 @@ INSERT INTO EstimateStructureDetails (Id, TypeId, CostId) VALUES (1, 186, NULL),
         }
 
         [DbFact]
+        public void BomWithNoRoutedStepIsPricedFromItsPaperAlone() {
+            using var db = PlantDatabase();
+            // The second component becomes BOM 3 of customer 2 (2 % tolerance), whose only component has no routing.
+            db.Sql("INSERT INTO Customers (Id, MachineWasteTolerancePercent) VALUES (2, 2); INSERT INTO Products (Id) VALUES (203);" +
+                   "INSERT INTO Boms (Id, CreatedAt, CustomerId, ProductId) VALUES (3, '2024-01-01', 2, 203);" +
+                   "INSERT INTO BomDetails (Id, SheetLength, SheetWidth, M2Sheet, ProductionQualityId) VALUES (3, 1000, 500, 0.5, 1);" +
+                   "INSERT INTO BomComponents (BomId, BomRoutingId) VALUES (3, NULL); UPDATE MultiBomComponents SET BomId = 3, Ratio = 1 WHERE BomId = 2");
+
+            Assert.Equal(0, Start.Run().ExitCode);
+            using var dbContext = db.Context();
+            var prices = dbContext.EstimateDetails.Where(x => x.EstimateStructureDetail.CostId != null).OrderBy(x => x.Estimate.BomId).ThenBy(x => x.EstimateStructureDetailId)
+                .Select(x => x.Price).ToList();
+            // BOM 3: 5000 + 2 % = 5100 sheets of 0.5 m² at 0.3248 a m² (140 g at 0.8, 168 g at 0.6, 140 g at 0.8), and no machine.
+            Assert.Equal(new[] { 894.577152m, 5100 * 0.5m * 0.3248m, 0, 0 }, prices.Take(1).Concat(prices.Skip(3)));
+        }
+
+        [DbFact]
         public void MissingMultiBomStopsTheStartWithEntityFrameworksError() {
             using var db = new TestDatabase();
             var result = Start.Run();

@@ -427,7 +427,7 @@ GROUP BY MonthlyValues.Year, MonthlyValues.Month, PaperTypes.Id";
                 : decimal.Zero;
             conversionWastePerMachinePercent = isCorrugation
                 ? (bomComponents.Count == 1 ? decimal.Zero : conversionCycleWastePercent / (bomComponents.Count - 1))
-                : conversionCycleWastePercent / bomComponents.Count;
+                : (bomComponents.Count == 0 ? decimal.Zero : conversionCycleWastePercent / bomComponents.Count);
         }
         private static async Task<decimal> _getCustomerWaste(ErpDatabaseContainer dbContext, Bom bom, decimal quantity, int? customerId = null)
         {

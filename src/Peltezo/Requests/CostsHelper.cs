@@ -33,6 +33,9 @@ namespace CyroNor.Peltezo.Requests
             var machineProductionSpeeds = new List<MachineProductionSpeed>();
 			IterateBomComponentsAndGetQuantities(dbContext, bom, quantity, (bomComponent, machine, machineQuantity) =>
 			{
+				// A bom with no routed component gets one last call with no machine: it has no
+				// machine entry.
+				if (machine == null) return;
                 var speed = (decimal)machine.Speed;
                 var minimumProductionTime = machine.MinimumProductionTime;
 				
