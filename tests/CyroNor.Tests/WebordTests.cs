@@ -177,8 +177,13 @@ INSERT INTO Subjects (Id, TableId, TableRecordId) VALUES (1, 1, 1), (2, 2, 1);";
             foreach (var supplier in new[] { "renmevia", "cydavan" })
                 new MailSender($"albaranes@{supplier}.example", "127.0.0.1", 2525, "", "", false).Send(new Email(new[] { "cyronor@localhost" }.ToList(), $"Albaran {supplier}{Doc} XML", "",
                     new[] { new Attachment(new MemoryStream(Encoding.UTF8.GetBytes(DeliveryNote(supplier + Doc))), "albaran.xml") }.ToList()));
+            // Renmevia also gets a note with no pallet footer.
+            new MailSender("albaranes@renmevia.example", "127.0.0.1", 2525, "", "", false).Send(new Email(new[] { "cyronor@localhost" }.ToList(), $"Albaran renmevia{Doc}B XML", "",
+                new[] { new Attachment(new MemoryStream(Encoding.UTF8.GetBytes(string.Join("\n", DeliveryNote($"renmevia{Doc}B").Split('\n').Where(x => !x.Contains("PieAlbaran"))))), "albaran.xml") }.ToList()));
             var cydavan = Start.Run("CydaVan.ImportInbounds", "5");
-            var renmevia = Renmevia.RenmeviaManager.ImportInbounds(5, message => { }).Result.Single(x => x.DocumentNumber == "renmevia" + Doc);
+            var renmeviaNotes = Renmevia.RenmeviaManager.ImportInbounds(5, message => { }).Result;
+            var renmevia = renmeviaNotes.Single(x => x.DocumentNumber == "renmevia" + Doc);
+            var noFooter = renmeviaNotes.Single(x => x.DocumentNumber == $"renmevia{Doc}B");
 
             Assert.Equal((0, 0), (sent[0].ExitCode, sent[1].ExitCode));
             Assert.Contains("<Planta>1</Planta>", orders["pedidos@renmevia.example"]);
@@ -191,6 +196,7 @@ INSERT INTO Subjects (Id, TableId, TableRecordId) VALUES (1, 1, 1), (2, 2, 1);";
             // 2500 sheets of 1200 x 800 mm are 2400 square meters.
             Assert.Equal((4, 2500m, 2400m, 2400m, true, 1), (row.PurchaseOrderRowId.Value, row.MainQuantity, row.AlternativeQuantity, row.InvoiceQuantity.Value, row.IsClosed, row.CertificationId.Value));
             Assert.Equal(new[] { (6, -5m, 1), (6, 5m, 2) }, renmevia.PalletMovements.Select(x => (x.ProductId.Value, x.Quantity, x.SubjectId.Value)));
+            Assert.Equal((1, 0), (noFooter.ProductTransactionRows.Count, noFooter.PalletMovements.Count));
         }
 
         private static string DeliveryNote(string number) => $@"<AlbaranCompra>

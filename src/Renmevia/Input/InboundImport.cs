@@ -330,9 +330,9 @@ namespace CyroNor.Renmevia.Input
                         trans.ProductTransactionRows.Add(row);
                     }
 
-                    // PieAlbaran.Palets is null when the XML has no Palets element, and Any() then
-                    // throws, which lands in the general error path.
-                    if (albaranCompra.PieAlbaran.Palets.Any())
+                    // A note with no PieAlbaran or no Palets element is imported with no pallet
+                    // movements.
+                    if (albaranCompra.PieAlbaran?.Palets?.Any() == true)
                     {
                         List<Palets> pallets = new List<Palets>(albaranCompra.PieAlbaran.Palets);
 
