@@ -29,13 +29,13 @@ namespace CyroNor.PMOne
                 rolls = await Requests.Api.APIS_GetRolls();
 
             // Only the first roll's deposit, supplier, transaction type and machine codes are
-            // used, so every roll in one batch is assumed to share them. An empty list makes
-            // First() throw, and a mode other than 0 or 1 leaves rolls null.
-            string depositCode = rolls.First().DepositCode;
-            string supplierCode = rolls.First().SupplierCode;
+            // used, so every roll in one batch is assumed to share them. An empty list leaves them
+            // null and stores nothing, and a mode other than 0 or 1 leaves rolls null.
+            string depositCode = rolls.FirstOrDefault()?.DepositCode;
+            string supplierCode = rolls.FirstOrDefault()?.SupplierCode;
 
-            string transactionTypeCode = rolls.First().TransactionTypeCode;
-            string machineCode = rolls.First().MachineCode;
+            string transactionTypeCode = rolls.FirstOrDefault()?.TransactionTypeCode;
+            string machineCode = rolls.FirstOrDefault()?.MachineCode;
 
             bool result = await _loadInbounds(transactionTypeCode,
                 depositCode,
@@ -104,8 +104,8 @@ namespace CyroNor.PMOne
                     }
 
                     // The stored document number is the roll's number followed by the deposit
-                    // code, for example "1234" and "D1" give "1234D1". The lookup matches it with
-                    // Contains, so a re-run reuses the existing transaction instead of creating a
+                    // code, for example "1234" and "D1" give "1234D1". The lookup matches it
+                    // exactly, so a re-run reuses the existing transaction instead of creating a
                     // new one.
                     var productTransaction = _getInboundProductTransaction(dbContext, productionOrderPallets.Key.DocumentNumber + depositCode, productionOrderPallets.Key.DocumentDate, depositCode, supplierCode, machineCode, inboundTransactionTypeCode);
 
@@ -181,24 +181,24 @@ namespace CyroNor.PMOne
             //Ricerco con il mio documentNumber
             if (!string.IsNullOrEmpty(supplierCode))
             {
-                productTransaction = dbContext.ProductTransactions.Where(x => x.Supplier.Code == supplierCode && x.Deposit.Code == depositCode && x.TransactionType.Code == transactionTypeCode && x.DocumentNumber.Contains(documentNumber) && !x.IsDeleted).OrderByDescending(x => x.Id).FirstOrDefault();
+                productTransaction = dbContext.ProductTransactions.Where(x => x.Supplier.Code == supplierCode && x.Deposit.Code == depositCode && x.TransactionType.Code == transactionTypeCode && x.DocumentNumber == documentNumber && !x.IsDeleted).OrderByDescending(x => x.Id).FirstOrDefault();
             }
 
             // When both a supplier code and a machine code are given, the machine lookup runs
             // second and its result replaces the supplier match.
             if (!string.IsNullOrEmpty(machineCode))
             {
-                productTransaction = dbContext.ProductTransactions.Where(x => x.Machine.Code == machineCode && x.Deposit.Code == depositCode && x.TransactionType.Code == transactionTypeCode && x.DocumentNumber.Contains(documentNumber) && !x.IsDeleted).OrderByDescending(x => x.Id).FirstOrDefault();
+                productTransaction = dbContext.ProductTransactions.Where(x => x.Machine.Code == machineCode && x.Deposit.Code == depositCode && x.TransactionType.Code == transactionTypeCode && x.DocumentNumber == documentNumber && !x.IsDeleted).OrderByDescending(x => x.Id).FirstOrDefault();
             }
             
             if (productTransaction==null)
             {
                 // Each First() throws if no non-deleted record has the code. The machine and
-                // supplier lookups run even when their codes are empty.
+                // supplier are optional: an empty code leaves them null.
                 int inboundTransactionTypeId = dbContext.TransactionTypes.Where(x => x.Code == transactionTypeCode && !x.IsDeleted).Select(x => x.Id).First();
                 int destinationDepositId = dbContext.Deposits.Where(x => x.Code == depositCode && !x.IsDeleted).Select(x => x.Id).First();
-                int destinationMachineId = dbContext.Machines.Where(x => x.Code == machineCode && !x.IsDeleted).Select(x => x.Id).First();
-                int destinationsupplierId = dbContext.Suppliers.Where(x => x.Code == supplierCode && !x.IsDeleted).Select(x => x.Id).First();
+                int? destinationMachineId = dbContext.Machines.Where(x => x.Code == machineCode && !x.IsDeleted).Select(x => (int?)x.Id).FirstOrDefault();
+                int? destinationsupplierId = dbContext.Suppliers.Where(x => x.Code == supplierCode && !x.IsDeleted).Select(x => (int?)x.Id).FirstOrDefault();
 
                 // The state id is read from application settings instead of being fixed here.
                 var printedState = AppSettings.GetValue<int>("Advanced.ComboBoxItemsIds.ProductTransactionStates:Printed");

@@ -74,5 +74,33 @@ INSERT INTO Products (Id, MainMeasureUnitId) VALUES (101, 1), (102, 1);");
             Assert.All(dbContext.Pallets, x => Assert.Equal(5, x.DepositLocationId));
             Assert.Equal(new[] { "1", "1", "1" }, plant.Rows("SELECT IsRead FROM PMOne_RollsImport"));
         }
+
+        [DbFact]
+        public void ImportRollsFinishesWithNoNewRollsAndMatchesTheWholeDocumentNumberWithOrWithoutSupplierAndMachine() {
+            using var plant = new StandInDatabase(@"
+CREATE TABLE PMOne_RollsImport (MachineCode VARCHAR(20), SupplierCode VARCHAR(20), DepositCode VARCHAR(20), TransactionTypeCode VARCHAR(20), DocumentNumber VARCHAR(20),
+    DocumentDate DATETIME, Sscc VARCHAR(20), Barcode VARCHAR(30), ExternalReference VARCHAR(50), ProductionDateTime DATETIME, PaperTypeCode VARCHAR(20),
+    Grammage INT, Width INT, LinearMeters INT, Quantity INT, ProductId INT, ProductionOrderRowId INT, IsRead BIT NOT NULL DEFAULT 0);");
+            using var db = new TestDatabase();
+            db.Setting("CyroNor.PMOne.Server", plant.Address);
+            db.Setting("Advanced.ComboBoxItemsIds.ProductTransactionStates:Printed", 30);
+            db.Sql(@"INSERT INTO Deposits (Id, Code) VALUES (1, 'D1'); INSERT INTO DepositLocations (Id, DepositId) VALUES (5, 1);
+INSERT INTO Suppliers (Id, Code) VALUES (1, 'SUP1'); INSERT INTO Machines (Id, Code) VALUES (1, 'PM1'); INSERT INTO TransactionTypes (Id, Code) VALUES (3, 'ENT');
+INSERT INTO Products (Id, MainMeasureUnitId) VALUES (101, 1);
+INSERT INTO ProductTransactions (Id, TransactionTypeId, SupplierId, MachineId, DepositId, DocumentNumber, DocumentDate) VALUES (1, 3, 1, 1, 1, 'R100D1', '2025-03-01');");
+
+            var nothingNew = Start.Run("PMOne.ImportRolls", "0");
+            plant.Rows(@"INSERT INTO PMOne_RollsImport VALUES
+    ('PM1', 'SUP1', 'D1', 'ENT', '00', '2025-03-02', '380000000000000042', 'KL1401600120007500', 'r4', '2025-03-02 06:10:00', 'KL', 140, 1600, 7500, 1200, 101, 7, 0);");
+            var endingTheSame = Start.Run("PMOne.ImportRolls", "0");
+            plant.Rows(@"INSERT INTO PMOne_RollsImport VALUES
+    ('', '', 'D1', 'ENT', 'R200', '2025-03-03', '380000000000000059', 'KL1401600120007500', 'r5', '2025-03-03 06:10:00', 'KL', 140, 1600, 7500, 1200, 101, 7, 0);");
+            var noSupplierOrMachine = Start.Run("PMOne.ImportRolls", "0");
+
+            Assert.Equal(new[] { 0, 0, 0 }, new[] { nothingNew.ExitCode, endingTheSame.ExitCode, noSupplierOrMachine.ExitCode });
+            using var dbContext = db.Context();
+            Assert.Equal(new[] { "R100D1:1:1:0", "00D1:1:1:1", "R200D1:::1" }, dbContext.ProductTransactions.Include("ProductTransactionRows").OrderBy(x => x.Id).ToList()
+                .Select(x => $"{x.DocumentNumber}:{x.SupplierId}:{x.MachineId}:{x.ProductTransactionRows.Count}"));
+        }
     }
 }
