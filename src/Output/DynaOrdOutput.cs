@@ -441,7 +441,7 @@ namespace CyroNor.Output
                     // Quality comes from the product's own BOM when the product is a corrugated
                     // sheet. It is replaced by the sheet detail quality when the group treatment
                     // matches the configured id. If neither applies, quality stays null and the
-                    // FluteId lookup below dereferences it.
+                    // flute and quality codes are written as blanks.
                     Quality quality = null;
 
                     var corrugateSheetProductType = AppSettings.GetValue<int>("Advanced.ComboBoxItemsIds.ProductGroupProductTypes:CorrugatedSheet");
@@ -483,11 +483,12 @@ namespace CyroNor.Output
 
                     // This flute code plus the 42-character quality code take up the same 3 + 42 =
                     // 45 characters as the layered block in the other branch.
-                    outputRow.Append(dbContext.FluteDefinitions.Where(x => x.Id == quality.FluteId).Select(x => x.Code).FirstOrDefault().ToUpper().PadRight(3, ' '), 0, 3);
+                    outputRow.Append(((quality == null ? null : dbContext.FluteDefinitions.Where(x => x.Id == quality.FluteId).Select(x => x.Code).FirstOrDefault()) ?? String.Empty).ToUpper().PadRight(3, ' '), 0, 3);
                     // Quality codes for this supplier are kept in an additional field named
-                    // "ProgroupQualityCode", keyed on the quality id.
-                    var qualityCode = dbContext.AdditionalFields.Where(x => !x.IsDeleted && x.RecordId == quality.Id && x.AdditionalFieldDefinition.Name == "ProgroupQualityCode").Select(x => x.Value).FirstOrDefault();
-                    outputRow.Append(qualityCode.PadRight(42, ' '), 0, 42);
+                    // "ProgroupQualityCode", keyed on the quality id. A missing one is written as
+                    // blanks.
+                    var qualityCode = quality == null ? null : dbContext.AdditionalFields.Where(x => !x.IsDeleted && x.RecordId == quality.Id && x.AdditionalFieldDefinition.Name == "ProgroupQualityCode").Select(x => x.Value).FirstOrDefault();
+                    outputRow.Append((qualityCode ?? String.Empty).PadRight(42, ' '), 0, 42);
                 }
 
                 outputRow.Append(String.Empty.PadLeft(5, '0'), 0, 5);
@@ -800,11 +801,11 @@ namespace CyroNor.Output
                 }
                 else
                 {
-                    // Quality is not null-checked in this branch, so the sheet detail must carry a
-                    // quality.
-                    outputRow.Append(dbContext.FluteDefinitions.Where(x => x.Id == productSheetDetail.Quality.FluteId).Select(x => x.Code).FirstOrDefault().ToUpper().PadRight(3, ' '), 0, 3);
-                    var qualityCode = dbContext.AdditionalFields.Where(x => !x.IsDeleted && x.RecordId == productSheetDetail.Quality.Id && x.AdditionalFieldDefinition.Name == "ProgroupQualityCode").Select(x => x.Value).FirstOrDefault();
-                    outputRow.Append(qualityCode.PadRight(42, ' '), 0, 42);
+                    // A sheet detail without a quality, or a quality without a code, is written as
+                    // blanks, as in the BOM layout.
+                    outputRow.Append(((productSheetDetail.Quality == null ? null : dbContext.FluteDefinitions.Where(x => x.Id == productSheetDetail.Quality.FluteId).Select(x => x.Code).FirstOrDefault()) ?? String.Empty).ToUpper().PadRight(3, ' '), 0, 3);
+                    var qualityCode = productSheetDetail.Quality == null ? null : dbContext.AdditionalFields.Where(x => !x.IsDeleted && x.RecordId == productSheetDetail.Quality.Id && x.AdditionalFieldDefinition.Name == "ProgroupQualityCode").Select(x => x.Value).FirstOrDefault();
+                    outputRow.Append((qualityCode ?? String.Empty).PadRight(42, ' '), 0, 42);
                 }
 
                 outputRow.Append(String.Empty.PadLeft(5, '0'), 0, 5);
