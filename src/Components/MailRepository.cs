@@ -214,11 +214,10 @@ namespace CyroNor.Components
         /// </summary>
         public void Capabilities()
         {
-            // Always connects to imap.gmail.com on port 993, whatever host and port the
-            // constructor received, but logs in with the stored credentials.
+            // Connects to the host and port the constructor received, like the other methods.
             using (var client = new ImapClient())
             {
-                client.Connect("imap.gmail.com", 993, SecureSocketOptions.SslOnConnect);
+                client.Connect(pop, port, SecureSocketOptions.SslOnConnect);
 
                 // Note: Print some information to let the user know what SASL authentication mechanisms are supported by the IMAP server.
                 var sasl = string.Join(", ", client.AuthenticationMechanisms);

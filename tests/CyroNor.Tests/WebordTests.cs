@@ -34,7 +34,8 @@ INSERT INTO Certifications (Id, Code) VALUES (1, 'FSCM100');
 INSERT INTO Suppliers (Id, Code, ExternalCode, Name1, VatNumber, Cap, CurrencyId, Discount1, Discount2, CertificationId) VALUES (1, 'F001', 'CLI-77', 'ONDULATI FORNITORE SRL', '09876543210', '37100', 1, 2, 3, 1);
 INSERT INTO Customers (Id, Code, Name1, VatNumber) VALUES (1, '00042', 'CARTOTECNICA ESEMPIO SPA', '01234567890');
 INSERT INTO Deposits (Id, ExternalCode, Description, Address, CityId) VALUES (1, 'DEP01', 'Magazzino centrale', 'Via Roma 1', 1);
-INSERT INTO ProductGroups (Id, Code) VALUES (1, 'LA');
+INSERT INTO Materials (Id, ProductTypeId) VALUES (1, 0);
+INSERT INTO ProductGroups (Id, Code, MaterialId) VALUES (1, 'LA', 1);
 INSERT INTO MeasureUnits (Id, Code, Type) VALUES (1, 'NR', 0), (2, 'MQ', 4);
 INSERT INTO FluteDefinitions (Id, Code, Position) VALUES (1, 'BC', 1);
 INSERT INTO PaperTypes (Id, Code) VALUES (1, 'KRA 25'), (2, 'FLU 11'), (3, 'TES 14');
@@ -49,9 +50,11 @@ INSERT INTO BomDetails (Id, SheetWidth, SheetLength, ProductionQualityId) VALUES
 INSERT INTO BomComponents (BomId, ProductId) VALUES (1, 1), (2, 3);
 INSERT INTO BomsScoreTypes (BomId, OrientationId, ScoreTypeId, Sequence, Value) VALUES (1, 156, 1, 1, 120), (1, 156, 1, 2, 560), (1, 156, 1, 3, 120);
 INSERT INTO ProductSheetDetails (Id, ProductId, SheetWidth, SheetLength) VALUES (1, 5, 900, 600);
-INSERT INTO PurchaseOrders (Id, SupplierId, DocumentNumber, DocumentDate, CurrencyId, DepositId) VALUES (1, 1, '{Doc}', '2025-06-10', 1, 1), (2, 1, '{Doc + 1}', '2026-12-05', 1, 1);
+INSERT INTO Suppliers (Id, Code, Name1, CurrencyId) VALUES (2, 'F002', 'PROGROUP PAPIER GMBH', 1);
+INSERT INTO PurchaseOrders (Id, SupplierId, DocumentNumber, DocumentDate, CurrencyId, DepositId) VALUES (1, 1, '{Doc}', '2025-06-10', 1, 1), (2, 1, '{Doc + 1}', '2026-12-05', 1, 1), (3, 2, '{Doc + 2}', '2025-06-10', 1, 1);
 INSERT INTO PurchaseOrderRows (Id, PurchaseOrderId, RowNumber, ProductId, DeliveryDate, MainQuantity, InvoiceValuePerUnit, MainMeasureUnitId, InvoiceMeasureUnitId, AlternativeMeasureUnitId) VALUES
-    (1, 1, 1, 1, '2025-06-20', 1500, 0.4575, 1, 2, 2), (2, 1, 2, 3, '2025-06-21', 900, 0.312, 1, 2, 2), (3, 1, 3, 5, '2025-06-22', 700, 0.25, 1, 2, 2), (4, 2, 1, 1, '2026-12-18', 2500, 0.44, 1, 2, 2);
+    (1, 1, 1, 1, '2025-06-20', 1500, 0.4575, 1, 2, 2), (2, 1, 2, 3, '2025-06-21', 900, 0.312, 1, 2, 2), (3, 1, 3, 5, '2025-06-22', 700, 0.25, 1, 2, 2), (4, 2, 1, 1, '2026-12-18', 2500, 0.44, 1, 2, 2),
+    (5, 3, 1, 1, '2025-06-20', 1500, 0.4575, 1, 2, 2), (6, 3, 2, 3, '2025-06-21', 900, 0.312, 1, 2, 2), (7, 3, 3, 5, '2025-06-22', 700, 0.25, 1, 2, 2);
 INSERT INTO NoteUsages (Id, EntityName, IsPrintable) VALUES (1, 'PurchaseOrder', 1), (2, 'PurchaseOrderRow', 1);
 INSERT INTO Notes (NoteUsageId, TableRecordId, Text) VALUES (1, 1, 'Consegna mattino'), (2, 1, 'Bancali 120x80'), (2, 4, 'Bancali da 500');
 INSERT INTO TransactionTypes (Id, Code, TreatmentId) VALUES (2, '01', 30);
@@ -99,6 +102,38 @@ INSERT INTO Subjects (Id, TableId, TableRecordId) VALUES (1, 1, 1), (2, 2, 1);";
                 "  row 1 1200x800 quantity 1500 price 0.4575 per unit 2 delivery 2025-06-20 quality 1 scores 120A-560A-120A notes 'Consegna mattino  Bancali 120x80'",
                 "  row 2 1000x700 quantity 900 price 0.312 per unit 2 delivery 2025-06-21 quality 0 scores  notes 'Consegna mattino'",
                 "  row 2 900x600 quantity 700 price 0.25 per unit 2 delivery 2025-06-22 quality 0 scores  notes 'Consegna mattino'" }, Lines(read, header, 4));
+
+            // A mailbox that can't be read is an error, not an empty list of orders.
+            db.Sql("UPDATE Settings SET Value = 'wrong' WHERE Name = 'Password' AND SettingCategoryId = (SELECT Id FROM SettingCategories WHERE Name = 'Webord.MailSettings')");
+            var failed = Start.Run("Webord.GetOrders", "7");
+            Assert.Equal((1, ""), (failed.ExitCode, failed.Output.Trim()));
+        }
+
+        [DbFact]
+        public void ProgroupOrderWritesBlanksForAMissingQualityOrQualityCode() {
+            using var db = Seeded();
+            var sent = Start.Run("Webord.SendPurchaseOrder", "3", "bestellung@progroup.example");
+
+            Assert.Equal(0, sent.ExitCode);
+            var rows = File.ReadAllLines(sent.Output.Split('\n').Select(x => x.Trim()).First(x => x.EndsWith(".txt")));
+            // The flute code and the 42-character quality code, or 45 blanks, then the sheet's size.
+            Assert.Contains("BC".PadRight(45) + "0000012000800", rows[0]);
+            Assert.Contains(new string(' ', 45) + "0000010000700", rows[1]);
+            Assert.Contains(new string(' ', 45) + "0000009000600", rows[2]);
+        }
+
+        [Fact]
+        public void CapabilitiesAreReadFromTheConfiguredMailHost() {
+            var output = new StringWriter();
+            var oldOut = Console.Out;
+            Console.SetOut(output);
+            try {
+                new MailRepository("localhost", 993, "cyronor", "cyronor").Capabilities();
+            }
+            finally {
+                Console.SetOut(oldOut);
+            }
+            Assert.Contains("name = Dovecot", output.ToString());
         }
 
         [DbFact]

@@ -102,9 +102,9 @@ namespace CyroNor.WebOrd.Requests.Orders
 			}
 			catch (Exception ex)
 			{
-				// Collected errors are never returned or rethrown: on failure the caller only
-				// receives the orders parsed before the error.
-				exceptions.Add(new Exception("ERROR LOADING DOCUMENTS", ex));
+				// A failure while downloading or reading the mails reaches the caller, so a partial
+				// list is never taken for the whole. Files skipped above are only collected.
+				throw new Exception("ERROR LOADING DOCUMENTS", ex);
 			}
 
 			return result.ToList();
