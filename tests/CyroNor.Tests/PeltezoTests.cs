@@ -82,6 +82,18 @@ INSERT INTO ProductTransactionRows (Id, ProductTransactionId, RowNumber, Product
         }
 
         [DbFact]
+        public void CustomerStatusWithoutARateKeepsTheRiskAndStillGivesTheStatusAndPaymentMethod() {
+            using var env = new Env("UPDATE Customers SET AccountingRisk = 50;");
+            env.Peltezo.SetCreditStatus(JsonNode.Parse(@"{""migrationCode"": ""1"", ""customerTotalOverdueDebtAmount"": 696, ""customerTotalCurrentDebtAmount"": 1392,
+                ""customerTotalAmountNonInvoiceSales"": 69.6, ""customerPositiveBalance"": 0, ""creditLinePaymentLimitInDays"": 60, ""isBlacklisted"": true}").AsObject());
+
+            var result = Start.Run("Peltezo.CustomerStatus", "1");
+
+            Assert.Equal("blocked", LastLine(result));
+            Assert.Equal("0|50|0|0|2", env.Query("SELECT ExpiredAccountingRisk || '|' || AccountingRisk || '|' || ShippedRisk || '|' || AdvanceAccountingRisk || '|' || PaymentMethodId FROM Customers"));
+        }
+
+        [DbFact]
         public void CustomerDueWritesTheReportedAmountsToTheCustomerOfThatCode() {
             using var env = new Env();
             env.Db.Setting("CyroNor.Peltezo.CustomerDueURL", env.StandIn.BaseUrl + "/erp-reports");

@@ -279,9 +279,8 @@ namespace CyroNor.Peltezo.Requests.Customer
                     $"{response.StatusCode}");
             }
 
-            // Starts at zero; if no non-deleted BOB rate exists the divisions below divide a
-            // decimal by zero and throw DivideByZeroException after the API call has already
-            // succeeded.
+            // Starts at zero; if no non-deleted BOB rate exists the risks cannot be converted and
+            // keep their values, while the payment method and the blocked status still come back.
             var exchangeRateValue = default(decimal);
             var exchangeRates = dbContext.ExchangeRates.Where(x =>
                 !x.IsDeleted && x.Currency.Code == "BOB");
@@ -301,11 +300,14 @@ namespace CyroNor.Peltezo.Requests.Customer
 
             // Amounts arrive in the platform currency and are stored divided by the rate, e.g. 700
             // overdue at rate 6.96 is saved as about 100.57.
-            customer.ExpiredAccountingRisk = response.Data.customerTotalOverdueDebtAmount /
-                                                exchangeRateValue;
-            customer.AccountingRisk = response.Data.customerTotalCurrentDebtAmount / exchangeRateValue;
-            customer.ShippedRisk = response.Data.customerTotalAmountNonInvoiceSales / exchangeRateValue;
-            customer.AdvanceAccountingRisk = response.Data.customerPositiveBalance / exchangeRateValue;
+            if (exchangeRateValue != decimal.Zero)
+            {
+                customer.ExpiredAccountingRisk = response.Data.customerTotalOverdueDebtAmount /
+                                                    exchangeRateValue;
+                customer.AccountingRisk = response.Data.customerTotalCurrentDebtAmount / exchangeRateValue;
+                customer.ShippedRisk = response.Data.customerTotalAmountNonInvoiceSales / exchangeRateValue;
+                customer.AdvanceAccountingRisk = response.Data.customerPositiveBalance / exchangeRateValue;
+            }
             // A term with no matching FirstPaymentIn yields 0 from FirstOrDefault, so the customer
             // is given PaymentMethodId 0 rather than keeping the old value.
             customer.PaymentMethodId = dbContext.PaymentMethods.Where(x =>
