@@ -22,12 +22,12 @@ INSERT INTO Counters (TableId, ConditionTableFieldId, TableFieldValueConditions,
 INSERT INTO AdditionalFieldDefinitions (Name, TableId) VALUES ('SalesforceId', 1), ('SalesforceId', 2), ('SalesforceId', 3);
 INSERT INTO Commercials (Code) VALUES ('COM1'); INSERT INTO CustomersStatisticalGroups (Description) VALUES ('Retail');
 INSERT INTO Customers (Code, Name1, PaymentMethodId, CarriageTypeId, TransportTypeId, DeadlineId, CurrencyId, CityId, VatNumber, CommercialId)
-    VALUES ('C000007', 'Old name', 1, 1, 1, 1, 1, 1, '111', 1), ('C000008', 'Eight', 1, 1, 1, 1, 1, 1, '888', NULL);
+    VALUES ('C000007', 'Old name, SA', 1, 1, 1, 1, 1, 1, '111', 1), ('C000008', 'Eight', 1, 1, 1, 1, 1, 1, '888', NULL);
 INSERT INTO Destinations (Code, Name1, Address) VALUES ('C000007', 'Old name', 'Old address');
 INSERT INTO CustomerDestinations (CustomerId, DestinationId, IsDeleted) VALUES (1, 1, 1);
 INSERT INTO AdditionalFields (AdditionalFieldDefinitionId, RecordId, Value) VALUES (1, 1, 'SF-OLD'), (2, 1, 'SFQ-1');
 INSERT INTO ProductCategories (Code) VALUES ('BOX');
-INSERT INTO Products (Code, Description1, ProductCategoryId, MainMeasureUnitId) VALUES ('P1', 'Caja 30x20', 1, 1);
+INSERT INTO Products (Code, Description1, ProductCategoryId, MainMeasureUnitId) VALUES ('P1', 'Caja 30x20, doble', 1, 1);
 INSERT INTO Quotes (CustomerId, CustomerReference, Date, Discount1, DocumentNumber, PaymentMethodId) VALUES (1, 'REF-A', '2026-03-02 00:00:00', 10, 'Q26/5', 1);
 INSERT INTO QuoteRows (QuoteId, ProductId, Price, Quantity, Discount1) VALUES (1, 1, 0.5, 1000, 5), (1, 1, 0.4, 2000, 0);
 INSERT INTO Orders (CreatedAt, CustomerId, DocumentNumber, Date) VALUES ('2026-03-03 00:00:00', 1, 'OV9', '2026-03-03 00:00:00');
@@ -57,7 +57,7 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
         public void ReadCustomersUpdatesByCodeNumbersNewOnesAndFilesEachInputFile() {
             var (db, folder) = Setup();
             using (db) {
-                string newCustomer = "\"SF-2\",\"Nuevo SA\",\"6666\",\"\",\"999\",\"\",\"Calle 5\",\"Calle 6\",\"1\",\"\",\"Nuevo\",\"\",\"1\",\"1\",\"1\",\"GTQ\",\"\",\"Mixco\",\"Mixco\"";
+                string newCustomer = "\"SF-2\",\"Nuevo, SA\",\"6666\",\"\",\"999\",\"\",\"Calle 5\",\"Calle 6\",\"1\",\"\",\"Nuevo\",\"\",\"1\",\"1\",\"1\",\"GTQ\",\"\",\"Mixco\",\"Mixco\"";
                 File.WriteAllLines(Path.Combine(folder, "in", "good.csv"), new[] { Header,
                     "\"SF-1\",\"Cajas SA\",\"5555\",\"C000007\",\"123\",\"\",\"Av 1\",\"Bodega 2\",\"1\",\"Retail\",\"Cajas\",\"\",\"1\",\"1\",\"1\",\"USD\",\"\",\"Guatemala\",\"Mixco\"",
                     newCustomer });
@@ -74,7 +74,7 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
                 // gets a destination of its own. The old destination's link is deleted, so C000007 gets a new one too. Its INDUSTRY
                 // is its statistical group, read in and written back out.
                 Assert.Equal("SF-OLD,Cajas SA,5555,C000007,123,,Av 1,Bodega 2,1,Retail,Cajas,,1,1,1,USD,,Guatemala,Mixco", Lines(folder, $"out/{today}-C000007.csv")[1]);
-                Assert.Equal("SF-2,Nuevo SA,6666,C000042,999,,Calle 5,Calle 6,1,,Nuevo,,1,1,1,GTQ,,Mixco,Mixco", Lines(folder, $"out/{today}-C000042.csv")[1]);
+                Assert.Equal("SF-2,\"Nuevo, SA\",6666,C000042,999,,Calle 5,Calle 6,1,,Nuevo,,1,1,1,GTQ,,Mixco,Mixco", Lines(folder, $"out/{today}-C000042.csv")[1]);
                 // Imported again with another shipping address, the new customer is found through its Salesforce id: it
                 // is not created twice, and its one destination gets the new address.
                 File.WriteAllLines(Path.Combine(folder, "in", "again.csv"), new[] { Header, newCustomer.Replace("Calle 6", "Calle 9") });
@@ -96,12 +96,12 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
                 Assert.Equal(0, Start.Run("Salesforce.WriteQuote", "1").ExitCode);
                 Assert.Equal(0, Start.Run("Salesforce.WriteOrder", "1").ExitCode);
 
-                Assert.Equal("SF-OLD,Old name,,C000007,111,,,,1,,,,1,1,1,GTQ,1,Guatemala,", Lines(folder, $"out/{DateTime.Today:yyyyMMdd}-C000007.csv")[1]);
+                Assert.Equal("SF-OLD,\"Old name, SA\",,C000007,111,,,,1,,,,1,1,1,GTQ,1,Guatemala,", Lines(folder, $"out/{DateTime.Today:yyyyMMdd}-C000007.csv")[1]);
                 // 0.5 x 1000 less 5% (row), 10% (quote) and 2% (payment method).
-                Assert.Equal(new[] { "SFQ-1,418.95,Q26/5,P1,1,REF-A,Caja 30x20,GT1,1000,1,2026-03-02,SF-OLD", ",705.60,Q26/5,P1,1,REF-A,Caja 30x20,GT1,2000,1,2026-03-02,SF-OLD" },
+                Assert.Equal(new[] { "SFQ-1,418.95,Q26/5,P1,1,REF-A,\"Caja 30x20, doble\",GT1,1000,1,2026-03-02,SF-OLD", ",705.60,Q26/5,P1,1,REF-A,\"Caja 30x20, doble\",GT1,2000,1,2026-03-02,SF-OLD" },
                     Lines(folder, "out/20260302-REF-A.csv").Skip(1));
                 // An order row linked to a quote row carries that row's Salesforce id.
-                Assert.Equal(new[] { ",490.00,SFQ-1,P1,1,OV9.01,Caja 30x20,GT1,1000,1,2026-03-03,SF-OLD", ",176.40,OV9.02,P1,1,OV9.02,Caja 30x20,GT1,500,1,2026-03-03,SF-OLD" },
+                Assert.Equal(new[] { ",490.00,SFQ-1,P1,1,OV9.01,\"Caja 30x20, doble\",GT1,1000,1,2026-03-03,SF-OLD", ",176.40,OV9.02,P1,1,OV9.02,\"Caja 30x20, doble\",GT1,500,1,2026-03-03,SF-OLD" },
                     Lines(folder, "out/20260303-OV9.01.csv").Skip(1));
             }
             Directory.Delete(folder, true);
@@ -112,7 +112,7 @@ INSERT INTO SalesOrderRows (SalesOrderId, ProductId, RowNumber, ShippingDate, Pr
             var (db, folder) = Setup();
             using (db) {
                 File.WriteAllLines(Path.Combine(folder, "in", "opportunities.csv"), new[] { "header",
-                    "\"SFQ-2\",\"705.60\",\"Q26/5\",\"P1\",\"1\",\"REF-A\",\"Caja\",\"GT1\",\"2000\",\"1\",\"2026-03-02\",\"SF-OLD\"",
+                    "\"SFQ-2\",\"705.60\",\"Q26/5\",\"P1\",\"1\",\"REF-A\",\"Caja, doble\",\"GT1\",\"2000\",\"1\",\"2026-03-02\",\"SF-OLD\"",
                     "\"SFO-2\",\"176.40\",\"OV9.02\",\"P1\",\"1\",\"OV9.02\",\"Caja\",\"GT1\",\"500\",\"1\",\"2026-03-03\",\"SF-OLD\"",
                     "\"SFX\",\"1\",\"Q26/5\",\"P1\",\"1\",\"REF-A\",\"Caja\",\"GT2\",\"1000\",\"1\",\"2026-03-02\",\"SF-OLD\"" });
 

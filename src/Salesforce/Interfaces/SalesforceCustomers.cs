@@ -38,10 +38,10 @@ namespace CyroNor.Salesforce.Interfaces
 
             public ParsedCustomer(string csvLine)
             {
-                // The split is on every comma, with no quote handling. A quoted field containing a
-                // comma shifts all later columns. A line with fewer than 19 fields throws
-                // IndexOutOfRangeException, which escapes to ReadCustomers.
-                var components = csvLine.Split(',');
+                // The split is on every comma outside double quotes, so a quoted field keeps its
+                // commas. A line with fewer than 19 fields throws IndexOutOfRangeException, which
+                // escapes to ReadCustomers.
+                var components = System.Text.RegularExpressions.Regex.Split(csvLine, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
                 SalesforceId = components[0].Replace("\"", string.Empty);
                 Name1 = components[1].Replace("\"", string.Empty);
                 PhoneNumber = components[2].Replace("\"", string.Empty);
@@ -158,9 +158,9 @@ namespace CyroNor.Salesforce.Interfaces
             values.Add(customer.Commercial?.Id.ToString());
             values.Add(customer.City?.Name);
             values.Add(destination?.City?.Name);
-            // Values are not quoted or escaped, so a comma inside a name or address adds columns
-            // for the reader.
-            builder.AppendLine(string.Join(",", values));
+            // A value with a comma, such as a name or an address, is written in double quotes so
+            // that it stays one column.
+            builder.AppendLine(string.Join(",", values.Select(x => x != null && x.Contains(",") ? "\"" + x.Replace("\"", "\"\"") + "\"" : x)));
 
             var today = DateTime.Today;
             // Example: code "C000042" on 2024-03-05 gives "20240305-C000042.csv". Exporting the

@@ -119,7 +119,9 @@ namespace CyroNor.Salesforce.Interfaces
                 values.Add(
                     salesforceQuote.CustomerSalesforceId?.ToString());
 
-                csv.AppendLine(string.Join(",", values));
+                // A value with a comma, such as a description, is written in double quotes so
+                // that it stays one column.
+                csv.AppendLine(string.Join(",", values.Select(x => x != null && x.Contains(",") ? "\"" + x.Replace("\"", "\"\"") + "\"" : x)));
             }
 
             // The file name comes from the first row's date and customer reference. A later export
@@ -160,9 +162,9 @@ namespace CyroNor.Salesforce.Interfaces
 
         private static bool _processFile(string filePath, Action<int> onRead)
         {
-            // The first line is the header and is skipped. Fields are split on every comma, and
-            // quote characters are stripped rather than parsed, so column positions must match the
-            // layout written by _generateDocument.
+            // The first line is the header and is skipped. Fields are split on every comma outside
+            // double quotes, and quote characters are then stripped, so column positions must
+            // match the layout written by _generateDocument.
             var parsedQuotes = File.ReadAllLines(filePath).Skip(1).Select(v => new ParsedQuote(v)).ToList();
 
             var success = true;
@@ -454,7 +456,7 @@ namespace CyroNor.Salesforce.Interfaces
         /// </summary>
         public ParsedQuote(string csvLine)
         {
-            var csvLines = csvLine.Split(',');
+            var csvLines = System.Text.RegularExpressions.Regex.Split(csvLine, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
 
             SalesforceId = csvLines[0].Replace("\"", string.Empty);
             decimal.TryParse(csvLines[1].Replace("\"", string.Empty), out var amount);
