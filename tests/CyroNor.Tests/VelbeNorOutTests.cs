@@ -106,16 +106,25 @@ INSERT INTO Deliveries (Id, ProductionOrderRowId, ShippingDate) VALUES (1, 1, '2
         [DbFact]
         public void CombinationStatusStoresTheRunAndTheRollItMade() {
             using var db = Database();
-            Assert.Null(Process("<CombinationStatus><TimeStamp>2024-03-05T11:00:00</TimeStamp><Transaction>1</Transaction><RunID>42</RunID><MachineCode>COR</MachineCode>" +
-                "<BoardGrade>BC</BoardGrade><Status>2</Status><MetersProduced>1500</MetersProduced><Orders><CombinationOrderStatus><OrderNumber>1001</OrderNumber>" +
-                "<PartNumber>01</PartNumber><Outs>2</Outs><SheetsProduced>2900</SheetsProduced><SheetsWaste>40</SheetsWaste></CombinationOrderStatus></Orders></CombinationStatus>"));
+            string Run(int meters) => $"<CombinationStatus><TimeStamp>2024-03-05T11:00:00</TimeStamp><Transaction>1</Transaction><RunID>42</RunID><MachineCode>COR</MachineCode>" +
+                $"<BoardGrade>BC</BoardGrade><Status>2</Status><MetersProduced>{meters}</MetersProduced><Orders><CombinationOrderStatus><OrderNumber>1001</OrderNumber>" +
+                "<PartNumber>01</PartNumber><Outs>2</Outs><SheetsProduced>2900</SheetsProduced><SheetsWaste>40</SheetsWaste></CombinationOrderStatus></Orders></CombinationStatus>";
+            Assert.Null(Process(Run(1500)));
 
-            using var erp = db.Context();
-            var run = erp.ProductionOrderRowRoutingCombinationStatus.Single();
-            Assert.Equal((1, 2, 4200, 2900, 1500m), (run.ProductionOrderRowId.Value, run.MachineId.Value, run.VelbeNorRunReference, run.SheetsProduced, run.MetersProduced));
-            // 1500 m of a 1 m wide roll of 150 g/m²: 225 kg, on the corrugator's document of the day; the SSCC has no check digit.
-            var roll = erp.Pallets.Include("InboundProductTransactionRow.ProductTransaction").Single();
-            Assert.Equal(("00000000000000001", 225m, 3, 225m), (roll.Sscc, roll.Quantity, roll.InboundProductTransactionRow.ProductTransaction.TransactionTypeId, roll.InboundProductTransactionRow.MainQuantity));
+            using (var erp = db.Context()) {
+                var run = erp.ProductionOrderRowRoutingCombinationStatus.Single();
+                Assert.Equal((1, 2, 4200, 2900, 1500m), (run.ProductionOrderRowId.Value, run.MachineId.Value, run.VelbeNorRunReference, run.SheetsProduced, run.MetersProduced));
+                // 1500 m of a 1 m wide roll of 150 g/m²: 225 kg, on the corrugator's document of the day; the SSCC has no check digit.
+                var roll = erp.Pallets.Include("InboundProductTransactionRow.ProductTransaction").Single();
+                Assert.Equal(("00000000000000001", 225m, 3, 225m), (roll.Sscc, roll.Quantity, roll.InboundProductTransactionRow.ProductTransaction.TransactionTypeId, roll.InboundProductTransactionRow.MainQuantity));
+            }
+
+            // A later report of the run, at 2000 m: the same roll, now 300 kg.
+            Assert.Null(Process(Run(2000)));
+            using (var erp = db.Context()) {
+                var roll = erp.Pallets.Include("InboundProductTransactionRow").Single();
+                Assert.Equal(("00000000000000001", 300m, 300m, 300m), (roll.Sscc, roll.Quantity, roll.InboundProductTransactionRow.MainQuantity, erp.ProductTransactionRowPallets.Single().Quantity));
+            }
         }
 
         [DbFact]
@@ -201,6 +210,19 @@ INSERT INTO Pallets (Id, Sscc, ProductId, Quantity, DepositLocationId) VALUES (1
 
             Assert.Null(Process(Status(0)));
             using (var erp = db.Context()) Assert.Equal(22, erp.ProductionOrderRowRoutingStatus.Single().StatusId);
+        }
+
+        [DbFact]
+        public void ProduceGivesAScheduledRowOfNoQuantityTheScheduledQuantityAndSucceeds() {
+            using var db = Database();
+            string Status(int status, int scheduled, string more = "") => $"<OrderStatus><OrderNumber>1001</OrderNumber><PartNumber>01</PartNumber><MachineCode>MC1</MachineCode>" +
+                $"<Sequence>1</Sequence><RouteNumber>1</RouteNumber><Status>{status}</Status><NumPartsScheduled>1</NumPartsScheduled><QuantityScheduled>{scheduled}</QuantityScheduled>{more}</OrderStatus>";
+
+            Assert.Null(Process(Status(1, 0)));
+            Assert.Null(Process(Status(2, 1000, "<QuantityProduced>980</QuantityProduced>")));
+            using var erp = db.Context();
+            Assert.Equal(new[] { "21 1000 ", "22 980 1" }, erp.ProductionOrderRowRoutingStatus.OrderBy(x => x.Id).ToList()
+                .Select(x => $"{x.StatusId} {x.Quantity:0} {x.FatherProductionOrderRowRoutingStatusId}"));
         }
 
         [DbFact]

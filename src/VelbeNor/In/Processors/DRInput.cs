@@ -69,7 +69,7 @@ namespace CyroNor.VelbeNor.In.Processors
             //It is loaded from an xml exemple.
             var inputMap = new Classes.XML.InputMaps.DRDataTransfer();
             var serializer = new XmlSerializer(typeof(Classes.XML.InputMaps.DRDataTransfer));
-            using (var stream = new FileStream(path, FileMode.Open))
+            using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
                 inputMap = (Classes.XML.InputMaps.DRDataTransfer)serializer.Deserialize(stream);
             }

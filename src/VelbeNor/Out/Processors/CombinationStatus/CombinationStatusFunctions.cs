@@ -321,6 +321,18 @@ namespace CyroNor.VelbeNor.Out.Processors.CombinationStatus
 
             // The pallet quantity is a weight derived from the produced meters, not a sheet count.
             decimal quantity = PalletExtensions.GetWeightFromLinearMeters(productId, combinationStatus.MetersProduced);
+            // A later report of the same run carries the run's whole weight, so the pallet the run
+            // already made takes it, instead of a new pallet on top of it.
+            var runPallet = await dbContext.Pallets.Where(x => x.InboundProductTransactionRowId == productTransactionRow.Id && !x.IsDeleted).FirstOrDefaultAsync();
+            if (runPallet != null)
+            {
+                runPallet.Quantity = quantity;
+                (await dbContext.ProductTransactionRowPallets.Where(x => x.PalletId == runPallet.Id && x.ProductTransactionRowId == productTransactionRow.Id && !x.IsDeleted).ToListAsync()).ForEach(x => x.Quantity = quantity);
+                productTransactionRow.MainQuantity = quantity;
+                await dbContext.SaveChangesAsync();
+                return true;
+            }
+
             int depositLocationId = await _getDepositLocation(productTransactionRow.ProductTransaction.DepositId, dbContext);
             var newPallet = new Pallet()
             {

@@ -100,8 +100,9 @@ namespace CyroNor.VelbeNor.Out.Processors.OrderStatus
             // same save as the produced row.
             await _checkFather(orderStatus, newProductionOrderRowRoutingStatus, dbContext);
 
-            // A count other than one is treated as a failed save, and the method returns null.
-            if (await dbContext.SaveChangesAsync() != 1)
+            // Saving no row is treated as a failed save, and the method returns null. The scheduled
+            // father row may be saved with it, which makes two.
+            if (await dbContext.SaveChangesAsync() < 1)
             {
                 orderStatus.AddError("SaveChanges Error on Produce");
                 return null;
