@@ -30,6 +30,8 @@ namespace CyroNor.Drarotix
 
 		public static string FTPServer => AppSettings.GetValue("CyroNor.Drarotix.FTP.Server");
 
+		public static string FTPHostKey => AppSettings.GetValue("CyroNor.Drarotix.FTP.HostKey");
+
 		public static bool IsConnected => AppSettings.GetValue<bool>("CyroNor.Drarotix.IsConnected");
 
 		/// <summary>
@@ -99,6 +101,9 @@ namespace CyroNor.Drarotix
 		{
 			using (var sFtp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 			{
+				// The server must show the host key of the configured SHA-256 fingerprint (as
+				// ssh-keygen -l prints it), else the connection ends before the login.
+				sFtp.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
 				sFtp.Connect();
 
 				var fileInfo = new FileInfo(fileName);
@@ -120,6 +125,7 @@ namespace CyroNor.Drarotix
 		{
 			using (var sFtp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 			{
+				sFtp.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
 				sFtp.Connect();
 				sFtp.Delete(drarotixOutbound.FptFileName);
 
@@ -369,6 +375,7 @@ namespace CyroNor.Drarotix
 
 				using (var sFtp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 				{
+					sFtp.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
 					sFtp.Connect();
 
 					var ftpFiles = sFtp.ListDirectory(ftpFolder)

@@ -24,6 +24,7 @@ namespace CyroNor.Evrarex
         public static string FTPUser => AppSettings.GetValue("CyroNor.Evrarex.FTP.User");
         public static string FTPPassword => AppSettings.GetValue("CyroNor.Evrarex.FTP.Password");
         public static string FTPServer => AppSettings.GetValue("CyroNor.Evrarex.FTP.Server");
+        public static string FTPHostKey => AppSettings.GetValue("CyroNor.Evrarex.FTP.HostKey");
         public static string FTPPath => AppSettings.GetValue("CyroNor.Evrarex.FTP.Path");
         public static bool IsConnected => AppSettings.GetValue<bool>("CyroNor.Evrarex.IsConnected");
         /// <summary>
@@ -47,6 +48,9 @@ namespace CyroNor.Evrarex
             // Port 22 is fixed; a new connection is opened for every file, so two uploads mean two
             // logins.
             using var client = new SftpClient(FTPServer, 22, FTPUser, FTPPassword);
+            // The server must show the host key of the configured SHA-256 fingerprint (as
+            // ssh-keygen -l prints it), else the connection ends before the login.
+            client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
             client.Connect();
             var fi = new FileInfo(fileName);
             // The remote name keeps only the local file name, e.g. C:\att\SLO20OF\123.csv becomes

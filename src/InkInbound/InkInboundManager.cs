@@ -25,6 +25,7 @@ namespace CyroNor.InkInbound
 		public static string FTPUser => AppSettings.GetValue("CyroNor.InkInbound.Ftp.User");
 		public static string FTPPassword => AppSettings.GetValue("CyroNor.InkInbound.Ftp.Password");
 		public static string FTPServer => AppSettings.GetValue("CyroNor.InkInbound.Ftp.Server");
+		public static string FTPHostKey => AppSettings.GetValue("CyroNor.InkInbound.Ftp.HostKey");
 		public static string FTPPath => AppSettings.GetValue("CyroNor.InkInbound.Ftp.Path");
 		public static string ImportPath => AppSettings.GetValue("CyroNor.InkInbound.Ftp.ImportPath");
 		#endregion
@@ -106,6 +107,9 @@ namespace CyroNor.InkInbound
 
 			using (var client = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 			{
+				// The server must show the host key of the configured SHA-256 fingerprint (as
+				// ssh-keygen -l prints it), else the connection ends before the login.
+				client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
 				client.Connect();
 				// Only entries whose name has an extension are taken, so subfolders and
 				// extensionless files stay on the server.

@@ -96,6 +96,13 @@ namespace CyroNor.Pelvinex
                 return AppSettings.GetValue("CyroNor.Pelvinex.FTP.Server");
             }
         }
+        public static string FTPHostKey
+        {
+            get
+            {
+                return AppSettings.GetValue("CyroNor.Pelvinex.FTP.HostKey");
+            }
+        }
         public static string FTPPath
         {
             get
@@ -390,6 +397,9 @@ namespace CyroNor.Pelvinex
                 List<string> filenames = new List<string>();
                 using (SftpClient sftp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                 {
+                    // The server must show the host key of the configured SHA-256 fingerprint (as
+                    // ssh-keygen -l prints it), else the connection ends before the login.
+                    sftp.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
                     sftp.Connect();
 
                     // Only entries whose name has an extension are taken, which skips "." and ".."

@@ -42,6 +42,8 @@ namespace CyroNor.TOSCA
 
         public static string FTPServer => AppSettings.GetValue("CyroNor.TOSCA.Ftp.Server");
 
+        public static string FTPHostKey => AppSettings.GetValue("CyroNor.TOSCA.Ftp.HostKey");
+
         public static string FTPPath => AppSettings.GetValue("CyroNor.TOSCA.Ftp.Path");
 
         /// <summary>
@@ -120,6 +122,9 @@ namespace CyroNor.TOSCA
                     // Port is fixed at 22.
                     using (var client = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                     {
+                        // The server must show the host key of the configured SHA-256 fingerprint (as
+                        // ssh-keygen -l prints it), else the connection ends before the login.
+                        client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
                         client.Connect();
 
                         var fileInfo = new FileInfo(result.Item1);

@@ -40,6 +40,7 @@ namespace CyroNor.WELTEZO
         public static string FTPUser => AppSettings.GetValue("CyroNor.WELTEZO.FTP.User");
         public static string FTPPassword => AppSettings.GetValue("CyroNor.WELTEZO.FTP.Password");
         public static string FTPServer => AppSettings.GetValue("CyroNor.WELTEZO.FTP.Server");
+        public static string FTPHostKey => AppSettings.GetValue("CyroNor.WELTEZO.FTP.HostKey");
         public static string FTPPath => AppSettings.GetValue("CyroNor.WELTEZO.FTP.Path");
 
         #endregion
@@ -94,6 +95,9 @@ namespace CyroNor.WELTEZO
                     // Port 22 is fixed; only host, user and password come from settings.
                     using (SftpClient connection = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                     {
+                        // The server must show the host key of the configured SHA-256 fingerprint (as
+                        // ssh-keygen -l prints it), else the connection ends before the login.
+                        connection.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
                         connection.Connect();
                         // Entries without an extension are skipped, which also drops the "." and
                         // ".." directory entries that ListDirectory returns.
@@ -152,6 +156,7 @@ namespace CyroNor.WELTEZO
                 List<string> files = new List<string>();
                 using (SftpClient connection = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                 {
+                    connection.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
                     connection.Connect();
                     var allFiles = connection.ListDirectory(FTPPath).Select(x => x.FullName).ToList().Where(x => Path.GetExtension(x) != string.Empty).ToList();
                     if (allFiles.Any())

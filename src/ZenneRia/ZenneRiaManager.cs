@@ -27,6 +27,7 @@ namespace CyroNor.ZenneRia
         public static string FTPUser => ERP.Domain.Components.AppSettings.GetValue("CyroNor.ZenneRia.FTP.User");
         public static string FTPPassword => ERP.Domain.Components.AppSettings.GetValue("CyroNor.ZenneRia.FTP.Password");
         public static string FTPServer => ERP.Domain.Components.AppSettings.GetValue("CyroNor.ZenneRia.FTP.Server");
+        public static string FTPHostKey => ERP.Domain.Components.AppSettings.GetValue("CyroNor.ZenneRia.FTP.HostKey");
         public static string FTPPath => ERP.Domain.Components.AppSettings.GetValue("CyroNor.ZenneRia.FTP.Path");
         public static bool ShouldUseJSONFormat => ERP.Domain.Components.AppSettings.GetValue<bool>("CyroNor.ZenneRia.ShouldUseJSONFormat");
         public static bool ShouldUseTXTFormat => ERP.Domain.Components.AppSettings.GetValue<bool>("CyroNor.ZenneRia.ShouldUseTXTFormat");
@@ -108,6 +109,9 @@ namespace CyroNor.ZenneRia
                         // The port is fixed at 22, so FTPServer must hold only the host.
                         using (var client = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                         {
+                            // The server must show the host key of the configured SHA-256 fingerprint (as
+                            // ssh-keygen -l prints it), else the connection ends before the login.
+                            client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
                             client.Connect();
                             foreach (string path in productTransactionFilePath)
                             {

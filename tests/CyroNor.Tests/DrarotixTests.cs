@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
 using Renci.SshNet;
 using Xunit;
 
@@ -11,6 +12,9 @@ namespace CyroNor.Tests
     {
         public readonly SftpClient Client = new SftpClient("127.0.0.1", 22, "cyronor", "cyronor");
         public readonly string Local = Path.Combine(Path.GetTempPath(), $"cyronor-{Guid.NewGuid():N}");
+
+        /// <summary>The SHA-256 fingerprint of the server's host key (the Ed25519 one it shows), as ssh-keygen -l prints it.</summary>
+        public static string HostKey => "SHA256:" + Convert.ToBase64String(SHA256.HashData(Convert.FromBase64String(File.ReadAllText("/etc/ssh/ssh_host_ed25519_key.pub").Split(' ')[1]))).TrimEnd('=');
         private readonly string _root;
 
         /// <summary>Clears the remote root, then makes the remote and local folders.</summary>
@@ -89,6 +93,7 @@ INSERT INTO ProductTransactionRowPallets (ProductTransactionRowId, PalletId, Qua
             db.Setting("CyroNor.Drarotix.AttachmentPath", drop.Local);
             db.Setting("CyroNor.Drarotix.IsConnected", "true");
             db.Setting("CyroNor.Drarotix.FTP.Server", "127.0.0.1");
+            db.Setting("CyroNor.Drarotix.FTP.HostKey", SftpDrop.HostKey);
             db.Setting("CyroNor.Drarotix.FTP.User", "cyronor");
             db.Setting("CyroNor.Drarotix.FTP.Password", "cyronor");
             db.Setting("Advanced.ComboBoxItemsIds.TransactionTypeAccountTypes:Customer", 50);

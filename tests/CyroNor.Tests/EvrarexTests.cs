@@ -12,6 +12,7 @@ namespace CyroNor.Tests
             db.Setting("CyroNor.Evrarex.AttachmentPath", drop.Local);
             db.Setting("CyroNor.Evrarex.IsConnected", "1");
             db.Setting("CyroNor.Evrarex.FTP.Server", "127.0.0.1");
+            db.Setting("CyroNor.Evrarex.FTP.HostKey", SftpDrop.HostKey);
             db.Setting("CyroNor.Evrarex.FTP.User", "cyronor");
             db.Setting("CyroNor.Evrarex.FTP.Password", "cyronor");
             db.Setting("CyroNor.Evrarex.FTP.Path", Root);

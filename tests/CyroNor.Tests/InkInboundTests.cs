@@ -11,7 +11,7 @@ namespace CyroNor.Tests
             using var db = new TestDatabase();
             using var drop = new SftpDrop("ink", new[] { "" }, "import", "errors");
             foreach (var (key, value) in new[] { ("IsConnected", "1"), ("InboundTransactionTypeCode", "ENT"), ("ErrorFilePath", Path.Combine(drop.Local, "errors")),
-                ("Ftp.Server", "127.0.0.1"), ("Ftp.User", "cyronor"), ("Ftp.Password", "cyronor"), ("Ftp.Path", "ink"), ("Ftp.ImportPath", Path.Combine(drop.Local, "import")) })
+                ("Ftp.Server", "127.0.0.1"), ("Ftp.HostKey", "SHA256:another"), ("Ftp.User", "cyronor"), ("Ftp.Password", "cyronor"), ("Ftp.Path", "ink"), ("Ftp.ImportPath", Path.Combine(drop.Local, "import")) })
                 db.Setting("CyroNor.InkInbound." + key, value);
             db.Sql(@"INSERT INTO TransactionTypes (Id, Code) VALUES (20, 'ENT');
 INSERT INTO Suppliers (Id, Code) VALUES (1, 'F1');
@@ -22,6 +22,11 @@ INSERT INTO PurchaseOrderRows (PurchaseOrderId, ProductId, MainMeasureUnitId, In
             drop.Client.WriteAllText("ink/b100.csv", delivery);
             drop.Client.WriteAllText("ink/b200.csv", "B200;1;2026-03-05;PO-NONE;F1;INK-BLUE;L79;10\n");
 
+            // A server showing another host key gets no login, and its files are left alone.
+            var impostor = Start.Run("InkInbound.ImportInbounds");
+            Assert.Equal(1, impostor.ExitCode);
+            Assert.Equal(new[] { "b100.csv", "b200.csv" }, drop.Files("ink"));
+            db.Sql("UPDATE Settings SET Value = @key WHERE Name = 'HostKey'", ("@key", SftpDrop.HostKey));
             var first = Start.Run("InkInbound.ImportInbounds");
             // The same delivery note again is skipped.
             drop.Client.WriteAllText("ink/b100.csv", delivery);

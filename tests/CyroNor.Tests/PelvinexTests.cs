@@ -57,7 +57,7 @@ namespace CyroNor.Tests
     {
         private static void Settings(TestDatabase db, string attachmentPath, string server) {
             foreach (var (key, value) in new[] { ("IsConnected", "1"), ("CustomerCode", "C1"), ("SupplierCode", "SEDE"), ("AttachmentPath", attachmentPath),
-                ("FTP.Server", server), ("FTP.User", "cyronor"), ("FTP.Password", "cyronor"), ("FTP.Path", "pelvinex"), ("FTP.ImportPath", "pelvinex-in") })
+                ("FTP.Server", server), ("FTP.HostKey", SftpDrop.HostKey), ("FTP.User", "cyronor"), ("FTP.Password", "cyronor"), ("FTP.Path", "pelvinex"), ("FTP.ImportPath", "pelvinex-in") })
                 db.Setting("CyroNor.Pelvinex." + key, value);
             db.Sql(SftpDrop.Data);
         }

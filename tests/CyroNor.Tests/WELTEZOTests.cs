@@ -16,7 +16,7 @@ namespace CyroNor.Tests
     {
         private static SftpDrop Setup(TestDatabase db) {
             var drop = new SftpDrop("weltezo", new[] { "" });
-            foreach (var (key, value) in new[] { ("IsConnected", "1"), ("AttachmentPath", drop.Local), ("FTP.Server", "127.0.0.1"), ("FTP.User", "cyronor"), ("FTP.Password", "cyronor"), ("FTP.Path", "weltezo") })
+            foreach (var (key, value) in new[] { ("IsConnected", "1"), ("AttachmentPath", drop.Local), ("FTP.Server", "127.0.0.1"), ("FTP.HostKey", SftpDrop.HostKey), ("FTP.User", "cyronor"), ("FTP.Password", "cyronor"), ("FTP.Path", "weltezo") })
                 db.Setting("CyroNor.WELTEZO." + key, value);
             drop.Client.WriteAllText("weltezo/PED_2026_CONT7_1.xls", "sheet");
             return drop;

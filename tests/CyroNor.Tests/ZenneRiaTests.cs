@@ -10,7 +10,7 @@ namespace CyroNor.Tests
             using var db = new TestDatabase();
             using var drop = new SftpDrop("zenneria", new[] { "" });
             foreach (var (key, value) in new[] { ("IsConnected", "1"), ("CustomerCode", "C1"), ("AttachmentPath", drop.Local), ("ShouldUseJSONFormat", "1"), ("ShouldUseTXTFormat", "1"),
-                ("FTP.Server", "127.0.0.1"), ("FTP.User", "cyronor"), ("FTP.Password", "cyronor"), ("FTP.Path", "zenneria") })
+                ("FTP.Server", "127.0.0.1"), ("FTP.HostKey", SftpDrop.HostKey), ("FTP.User", "cyronor"), ("FTP.Password", "cyronor"), ("FTP.Path", "zenneria") })
                 db.Setting("CyroNor.ZenneRia." + key, value);
             db.Sql(SftpDrop.Data + @"
 INSERT INTO Currencies (Id, Code) VALUES (1, 'EUR'); INSERT INTO CarriageTypes (Id, Code) VALUES (1, 'F'); INSERT INTO TransportTypes (Id, Code) VALUES (1, 'V');
