@@ -15,6 +15,7 @@ using CyroNor.Drarotix.SLO20OCC;
 using CyroNor.Drarotix.SLO20OC;
 using ERP.Domain.Utilities.MathExtensions;
 using ERP.Domain.Components;
+using CyroNor.Components;
 
 namespace CyroNor.Drarotix
 {
@@ -101,9 +102,7 @@ namespace CyroNor.Drarotix
 		{
 			using (var sFtp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 			{
-				// The server must show the host key of the configured SHA-256 fingerprint (as
-				// ssh-keygen -l prints it), else the connection ends before the login.
-				sFtp.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+				sFtp.TrustOnly(FTPHostKey);
 				sFtp.Connect();
 
 				var fileInfo = new FileInfo(fileName);
@@ -125,7 +124,7 @@ namespace CyroNor.Drarotix
 		{
 			using (var sFtp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 			{
-				sFtp.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+				sFtp.TrustOnly(FTPHostKey);
 				sFtp.Connect();
 				sFtp.Delete(drarotixOutbound.FptFileName);
 
@@ -375,7 +374,7 @@ namespace CyroNor.Drarotix
 
 				using (var sFtp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 				{
-					sFtp.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+					sFtp.TrustOnly(FTPHostKey);
 					sFtp.Connect();
 
 					var ftpFiles = sFtp.ListDirectory(ftpFolder)

@@ -10,6 +10,7 @@ using System.Data.Entity;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CyroNor.Components;
 
 namespace CyroNor.Evrarex
 {
@@ -48,9 +49,7 @@ namespace CyroNor.Evrarex
             // Port 22 is fixed; a new connection is opened for every file, so two uploads mean two
             // logins.
             using var client = new SftpClient(FTPServer, 22, FTPUser, FTPPassword);
-            // The server must show the host key of the configured SHA-256 fingerprint (as
-            // ssh-keygen -l prints it), else the connection ends before the login.
-            client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+            client.TrustOnly(FTPHostKey);
             client.Connect();
             var fi = new FileInfo(fileName);
             // The remote name keeps only the local file name, e.g. C:\att\SLO20OF\123.csv becomes

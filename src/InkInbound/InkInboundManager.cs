@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using CyroNor.Components;
 
 namespace CyroNor.InkInbound
 {
@@ -107,9 +108,7 @@ namespace CyroNor.InkInbound
 
 			using (var client = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
 			{
-				// The server must show the host key of the configured SHA-256 fingerprint (as
-				// ssh-keygen -l prints it), else the connection ends before the login.
-				client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+				client.TrustOnly(FTPHostKey);
 				client.Connect();
 				// Only entries whose name has an extension are taken, so subfolders and
 				// extensionless files stay on the server.

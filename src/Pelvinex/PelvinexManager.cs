@@ -20,6 +20,7 @@ using ERP.Domain.Utilities.String;
 using ERP.Domain.Utilities.Database;
 using ERP.Domain.Utilities;
 using ERP.Database.Static;
+using CyroNor.Components;
 
 namespace CyroNor.Pelvinex
 {
@@ -397,9 +398,7 @@ namespace CyroNor.Pelvinex
                 List<string> filenames = new List<string>();
                 using (SftpClient sftp = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                 {
-                    // The server must show the host key of the configured SHA-256 fingerprint (as
-                    // ssh-keygen -l prints it), else the connection ends before the login.
-                    sftp.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+                    sftp.TrustOnly(FTPHostKey);
                     sftp.Connect();
 
                     // Only entries whose name has an extension are taken, which skips "." and ".."

@@ -122,5 +122,23 @@ namespace CyroNor.Salesforce
             }
 
         }
+
+        /// <summary>
+        /// One line of the CSV files: a value with a comma, such as a name, an address or a
+        /// description, is written in double quotes so that it stays one column.
+        /// </summary>
+        public static string ToCsvLine(System.Collections.Generic.IEnumerable<string> values)
+        {
+            return string.Join(",", values.Select(x => x != null && x.Contains(",") ? "\"" + x.Replace("\"", "\"\"") + "\"" : x));
+        }
+
+        /// <summary>
+        /// The fields of a line of the CSV files, split on every comma outside double quotes, so a
+        /// quoted field keeps its commas. The quotes stay in the fields.
+        /// </summary>
+        public static string[] SplitCsvLine(string csvLine)
+        {
+            return System.Text.RegularExpressions.Regex.Split(csvLine, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
+        }
     }
 }

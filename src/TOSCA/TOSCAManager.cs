@@ -19,6 +19,7 @@ using ERP.Domain.ViewManager;
 using Microsoft.Identity.Client;
 using ERP.Domain.Components;
 using System.Configuration;
+using CyroNor.Components;
 
 namespace CyroNor.TOSCA
 {
@@ -122,9 +123,7 @@ namespace CyroNor.TOSCA
                     // Port is fixed at 22.
                     using (var client = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                     {
-                        // The server must show the host key of the configured SHA-256 fingerprint (as
-                        // ssh-keygen -l prints it), else the connection ends before the login.
-                        client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+                        client.TrustOnly(FTPHostKey);
                         client.Connect();
 
                         var fileInfo = new FileInfo(result.Item1);

@@ -19,6 +19,7 @@ using System.Dynamic;
 using DocumentFormat.OpenXml.Spreadsheet;
 using System.Data.OleDb;
 using System.Threading;
+using CyroNor.Components;
 
 namespace CyroNor.WELTEZO
 {
@@ -95,9 +96,7 @@ namespace CyroNor.WELTEZO
                     // Port 22 is fixed; only host, user and password come from settings.
                     using (SftpClient connection = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                     {
-                        // The server must show the host key of the configured SHA-256 fingerprint (as
-                        // ssh-keygen -l prints it), else the connection ends before the login.
-                        connection.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+                        connection.TrustOnly(FTPHostKey);
                         connection.Connect();
                         // Entries without an extension are skipped, which also drops the "." and
                         // ".." directory entries that ListDirectory returns.
@@ -156,7 +155,7 @@ namespace CyroNor.WELTEZO
                 List<string> files = new List<string>();
                 using (SftpClient connection = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                 {
-                    connection.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+                    connection.TrustOnly(FTPHostKey);
                     connection.Connect();
                     var allFiles = connection.ListDirectory(FTPPath).Select(x => x.FullName).ToList().Where(x => Path.GetExtension(x) != string.Empty).ToList();
                     if (allFiles.Any())

@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using CyroNor.Components;
 
 namespace CyroNor.ZenneRia
 {
@@ -109,9 +110,7 @@ namespace CyroNor.ZenneRia
                         // The port is fixed at 22, so FTPServer must hold only the host.
                         using (var client = new SftpClient(FTPServer, 22, FTPUser, FTPPassword))
                         {
-                            // The server must show the host key of the configured SHA-256 fingerprint (as
-                            // ssh-keygen -l prints it), else the connection ends before the login.
-                            client.HostKeyReceived += (sender, e) => e.CanTrust = "SHA256:" + e.FingerPrintSHA256 == FTPHostKey;
+                            client.TrustOnly(FTPHostKey);
                             client.Connect();
                             foreach (string path in productTransactionFilePath)
                             {

@@ -69,11 +69,14 @@ INSERT INTO ProductTransactionRows (Id, ProductTransactionId, RowNumber, Product
             Assert.Equal((string)customer["guid"], env.Guid("Customers", 1));
         }
 
+        /// <summary>The customer's credit status on the platform, in bolivianos: 696 overdue, 1392 current, 69.6 not invoiced, 60 days, blacklisted.</summary>
+        private const string CreditStatus = @"{""migrationCode"": ""1"", ""customerTotalOverdueDebtAmount"": 696, ""customerTotalCurrentDebtAmount"": 1392,
+            ""customerTotalAmountNonInvoiceSales"": 69.6, ""customerPositiveBalance"": 0, ""creditLinePaymentLimitInDays"": 60, ""isBlacklisted"": true}";
+
         [DbFact]
         public void CustomerStatusWritesTheRiskInBolivianosAtTheNewestRate() {
             using var env = new Env("INSERT INTO ExchangeRates (CurrencyId, Date, ExchangeRateValue) VALUES (1, '2024-01-01', 7), (1, '2024-05-01', 6.96);");
-            env.Peltezo.SetCreditStatus(JsonNode.Parse(@"{""migrationCode"": ""1"", ""customerTotalOverdueDebtAmount"": 696, ""customerTotalCurrentDebtAmount"": 1392,
-                ""customerTotalAmountNonInvoiceSales"": 69.6, ""customerPositiveBalance"": 0, ""creditLinePaymentLimitInDays"": 60, ""isBlacklisted"": true}").AsObject());
+            env.Peltezo.SetCreditStatus(JsonNode.Parse(CreditStatus).AsObject());
 
             var result = Start.Run("Peltezo.CustomerStatus", "1");
 
@@ -84,8 +87,7 @@ INSERT INTO ProductTransactionRows (Id, ProductTransactionId, RowNumber, Product
         [DbFact]
         public void CustomerStatusWithoutARateKeepsTheRiskAndStillGivesTheStatusAndPaymentMethod() {
             using var env = new Env("UPDATE Customers SET AccountingRisk = 50;");
-            env.Peltezo.SetCreditStatus(JsonNode.Parse(@"{""migrationCode"": ""1"", ""customerTotalOverdueDebtAmount"": 696, ""customerTotalCurrentDebtAmount"": 1392,
-                ""customerTotalAmountNonInvoiceSales"": 69.6, ""customerPositiveBalance"": 0, ""creditLinePaymentLimitInDays"": 60, ""isBlacklisted"": true}").AsObject());
+            env.Peltezo.SetCreditStatus(JsonNode.Parse(CreditStatus).AsObject());
 
             var result = Start.Run("Peltezo.CustomerStatus", "1");
 

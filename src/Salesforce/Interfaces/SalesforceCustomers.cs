@@ -41,7 +41,7 @@ namespace CyroNor.Salesforce.Interfaces
                 // The split is on every comma outside double quotes, so a quoted field keeps its
                 // commas. A line with fewer than 19 fields throws IndexOutOfRangeException, which
                 // escapes to ReadCustomers.
-                var components = System.Text.RegularExpressions.Regex.Split(csvLine, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
+                var components = SalesforceManager.SplitCsvLine(csvLine);
                 SalesforceId = components[0].Replace("\"", string.Empty);
                 Name1 = components[1].Replace("\"", string.Empty);
                 PhoneNumber = components[2].Replace("\"", string.Empty);
@@ -158,9 +158,7 @@ namespace CyroNor.Salesforce.Interfaces
             values.Add(customer.Commercial?.Id.ToString());
             values.Add(customer.City?.Name);
             values.Add(destination?.City?.Name);
-            // A value with a comma, such as a name or an address, is written in double quotes so
-            // that it stays one column.
-            builder.AppendLine(string.Join(",", values.Select(x => x != null && x.Contains(",") ? "\"" + x.Replace("\"", "\"\"") + "\"" : x)));
+            builder.AppendLine(SalesforceManager.ToCsvLine(values));
 
             var today = DateTime.Today;
             // Example: code "C000042" on 2024-03-05 gives "20240305-C000042.csv". Exporting the

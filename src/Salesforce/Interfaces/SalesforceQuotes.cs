@@ -119,9 +119,7 @@ namespace CyroNor.Salesforce.Interfaces
                 values.Add(
                     salesforceQuote.CustomerSalesforceId?.ToString());
 
-                // A value with a comma, such as a description, is written in double quotes so
-                // that it stays one column.
-                csv.AppendLine(string.Join(",", values.Select(x => x != null && x.Contains(",") ? "\"" + x.Replace("\"", "\"\"") + "\"" : x)));
+                csv.AppendLine(SalesforceManager.ToCsvLine(values));
             }
 
             // The file name comes from the first row's date and customer reference. A later export
@@ -456,7 +454,7 @@ namespace CyroNor.Salesforce.Interfaces
         /// </summary>
         public ParsedQuote(string csvLine)
         {
-            var csvLines = System.Text.RegularExpressions.Regex.Split(csvLine, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
+            var csvLines = SalesforceManager.SplitCsvLine(csvLine);
 
             SalesforceId = csvLines[0].Replace("\"", string.Empty);
             decimal.TryParse(csvLines[1].Replace("\"", string.Empty), out var amount);
